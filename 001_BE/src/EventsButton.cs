@@ -1,0 +1,66 @@
+using UnityEngine;
+
+public class EventsButton : MonoBehaviour
+{
+    void Start()
+    {
+        // Hidden when no events are configured.
+        gameObject.SetActive(ClientApp.gameConfig.Events.Count > 0);
+    }
+    void OnEnable()
+    {
+
+        if (ClientApp.Ins.currentScence == ClientApp.ScenceName.MainMenu 
+            && ClientApp.gameConfig.Events.Count > 0)
+        {
+            
+
+            // In the main menu the banner opens on its own 5 seconds after this becomes enabled.
+            Utils.TimerHeap.AddTimer(5000, 0, () =>
+            {
+                
+                OnClick();
+            });
+        }
+    }
+    void Update()
+    {
+      
+
+    }
+
+    public void OnClick()
+    {
+        //Open Poup
+        UIManager.ShowWaitPanel();
+        int nCount = ClientApp.gameConfig.Events.Count;
+        int nLoad = 0;
+        // Opens the panel only after every event reports its sprites loaded, by counting callbacks
+        // up to the event count.
+        foreach (var v in ClientApp.gameConfig.Events)
+        {
+            v.LoadAllSprite(() => {
+                nLoad++;
+                if (nLoad == nCount)
+                {
+                    OnAllEventLoad();
+                    
+                }
+            });           
+        }
+    }
+
+
+    public void OnAllEventLoad()
+    {
+        SingletonMonoBehaviour<UIManager>.Instance.LoadPanel("ViewEventImage", UIManager.UIModuleType.Popup, (bref, panel) => 
+            {
+                UIManager.CloseWaitPanel();
+                if (bref)
+                { 
+                    panel.SetVisible(true, false, (show) => { });
+                }        
+            }
+            );
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Game process for this mode; all behaviour comes from UIGameProcess.
+/// </summary>
+public sealed class UIChanLeProcess : UIGameProcess
+{
+}
