@@ -9,7 +9,7 @@ public class BackgroundPopup : MonoBehaviour , IPointerClickHandler
     
     public void OnPointerClick(PointerEventData eventData)
     {
-        UIManager.Ins.ShowPreviousPage();
+        UIManager.Instance.ShowPreviousPage();
     }
 
 

@@ -173,7 +173,7 @@ public class BankTopup : BSingleton<BankTopup> {
             MessageMgr.ShowPopupError(GameData.ErrorMaps.GetDesc("bankcharge", 205));// Tên không hợp lệ
             return;
         }
-        if (!RendaLia.MIUtils.Validator.IsValidEmail(inputEmail.text))
+        if (!RendaLia.MIUtils.Validator.EmailIsValid(inputEmail.text))
         {
             MessageMgr.ShowPopupError(GameData.ErrorMaps.GetDesc("bankcharge", 207));// Email không hợp lệ
             return;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using KBEngine;
 using GameData;
-using RendaLia.MIUtils;
+using static RendaLia.MIUtils;
 
 /// <summary>
 /// Personal and security details form. Every field is checked on the client before the request,

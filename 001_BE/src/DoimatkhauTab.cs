@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using KBEngine;
 using GameData;
-using RendaLia.MIUtils;
+using static RendaLia.MIUtils;
 
 /// <summary>
 /// Password change form. The old password, the new one entered twice, and a captcha are all checked
@@ -57,7 +57,7 @@ public class DoimatkhauTab : MonoBehaviour
         {
             // Normal accounts show their own name, locked. Other sign-in types must type an
             // account name.
-            if(LoginSave.AccountType == ENUM_SIGNIN_ACCOUNT.Normal)
+            if(LoginSave.AccountType == LoginSave.loginType.RendaLia)
             {
                 taikhoan.text = ClientApp.Misrv.user.AccountName;
                 taikhoan.interactable = false;
@@ -79,7 +79,7 @@ public class DoimatkhauTab : MonoBehaviour
         {
             // The account name is checked only for non-Normal sign-ins, and it must be 6 to 16
             // characters.
-            if(LoginSave.AccountType != ENUM_SIGNIN_ACCOUNT.Normal && !Validator.AccountIsValid(taikhoan.text, 6, 16))
+            if(LoginSave.AccountType != LoginSave.loginType.RendaLia && !Validator.AccountIsValid(taikhoan.text, 6, 16))
             {
                 //Error user
                 MessageMgr.ShowMess(1110, 0);

@@ -17,6 +17,6 @@ public class FreeSpinButton : MonoBehaviour {
     /// </summary>
     public void OnFreeSpin()
     {
-        GameSlyce.RouletteMgr.Instance.OpenPoolDefault();
+        ObraNor.RouletteMgr.Instance.OpenPoolDefault();
     }
 }

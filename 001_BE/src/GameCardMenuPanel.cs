@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using GameData;
-using GameData.Slot;
+using static GameData.Slot;
 using DG.Tweening;
 using Event = KBEngine.Event;
 using Logger = Utils.Logger;

@@ -5,7 +5,6 @@ using KBEngine;
 using UnityEngine;
 using UnityEngine.UI;
 using RendaLia;
-using MIScene;
 
 /// <summary>
 /// Mailbox tab: paged list, detail view and captcha-gated claiming of attachments.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using KBEngine;
-using GameData.Slot;
+using static GameData.Slot;
 using Lean;
 using UnityEngine;
 using UnityEngine.UI;

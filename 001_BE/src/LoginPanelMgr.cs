@@ -1,6 +1,6 @@
 using System.Collections;
 using RendaLia;
-using RendaLia.MIUtils;
+using static RendaLia.MIUtils;
 using UnityEngine;
 using UnityEngine.Purchasing.Security;
 using UnityEngine.SocialPlatforms;

@@ -1,6 +1,6 @@
 using System;
 using RendaLia;
-using RendaLia.MIUtils;
+using static RendaLia.MIUtils;
 using UnityEngine;
 
 /// <summary>

@@ -496,10 +496,10 @@ public partial class PlayerManager : MonoBehaviour {
         scoreText.text = score.ToString();
     }
 
-    public void ShowExitIcon(bool isActive)
+    public void ShowExitIcon(bool isShowLeaveRoom = false)
     {
         if (gameObject.activeSelf)
-            iconExitObject.SetActive(isActive);
+            iconExitObject.SetActive(isShowLeaveRoom);
     }
 
     /// <summary>

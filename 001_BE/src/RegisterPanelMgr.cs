@@ -1,4 +1,4 @@
-using RendaLia.MIUtils;
+using static RendaLia.MIUtils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -373,7 +373,7 @@ public class UITLMNManager : BSingleton<UITLMNManager>
         List<Sprite> listSpt = new List<Sprite>();
         foreach (var info in cardInfos)
         {
-            listSpt.Add(Utils.Utilities.loadCardSprite(info));
+            listSpt.Add(Utilities.loadCardSprite(info));
         }
 
         return listSpt;

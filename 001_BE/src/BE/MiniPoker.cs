@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using KBEngine;
-using Spine.Unity;
 
 namespace BE
 {

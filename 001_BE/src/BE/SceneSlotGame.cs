@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using BigWin;
 using UnityEngine.Events;
 using System.Linq;
 using DG;

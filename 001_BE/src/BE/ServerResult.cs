@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using KBEngine;
-using GameData.Slot;
+using static GameData.Slot;
 
 namespace BE
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using Utils;
 using RendaLia;
 using System;
-using Obfuscation;
 
 namespace BE
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using KBEngine;
 using Utils;
-using Obfuscation;
 using RendaLia;
 
 namespace BE

@@ -8,16 +8,11 @@ namespace KBEngine
     using System.Collections.Concurrent;
     using KBEngine;
     using UnityEngine.Events;
-	using RendaLia.Config;
-	using RendaLia.Service;
 	using System.Collections.Generic;
 	using System.Linq;
-	using RendaLia.UI;
-	using RendaLia.Event;
 	using System.Collections;
-	using CARDDEF;
-	using PAIR;
-	using RendaLia.EventRouter;
+	using static KBEngine.CARDDEF;
+	using static KBEngine.PAIRUtils;
 	
 public class AvatarProxy : KBEngine.Entity
 {

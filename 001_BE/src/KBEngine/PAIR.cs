@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 namespace KBEngine
 {
-	public sealed class PAIRUtils
+	public static class PAIRUtils
 	{
-		public static List<List<T>> ConvertListOfListTo<T>(List<object> lstresult)
+		public static List<List<T>> ConvertListOfListTo<T>(this List<object> lstresult)
 		{
 			List<List<T>> Out = new List<List<T>>();
 
@@ -25,7 +25,7 @@ namespace KBEngine
 		/// Element casts unbox, so every item must already be boxed as exactly T. An empty input
 		/// yields an empty list.
 		/// </summary>
-		public static List<T> ConvertListTo<T>(List<object> lstresult)
+		public static List<T> ConvertListTo<T>(this List<object> lstresult)
 		{
 			List<T> Out = new List<T>();
 			for (int i = 0; i < lstresult.Count; i++)

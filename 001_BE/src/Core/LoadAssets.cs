@@ -1,0 +1,93 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Loads scenes, prefabs and sprites for the game. With LocalConfig.useAssetBunlde off (as shipped)
+/// everything comes from Resources and nothing needs downloading.
+/// Progress callbacks get (stage, fraction): stage 0 while a scene loads, 1 once it has loaded.
+/// </summary>
+public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
+{
+    public IEnumerator DoInit(Action onFinished)
+    {
+        if (LocalConfig.Ins.useAssetBunlde)
+            Utils.Logger.LogWarning("LoadAssets", "asset bundles are not available; loading from Resources");
+        yield return null;
+        if (onFinished != null)
+            onFinished();
+    }
+
+    /// <summary>Fetches bundles ahead of use; from Resources there is nothing to fetch.</summary>
+    public void PreDownload(string[] assetNames, Action<bool> onFinished, Action<int, float> progress)
+    {
+        if (progress != null)
+            progress(1, 1f);
+        if (onFinished != null)
+            onFinished(true);
+    }
+
+    /// <summary>Fetches the bundle of a game before it is opened; from Resources it is always there.</summary>
+    public void DownloadAsset(string assetName, Action<bool> onFinished, Action<int, float> progress)
+    {
+        if (progress != null)
+            progress(1, 1f);
+        if (onFinished != null)
+            onFinished(true);
+    }
+
+    public IEnumerator LoadSceneAsyn(string sceneName, bool additive, Action<bool> onFinished, Action<int, float> progress)
+    {
+        // Every caller loads a single scene (additive is always false).
+        AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName);
+        if (operation == null)
+        {
+            Utils.Logger.LogError("LoadSceneAsyn", sceneName, "cannot be loaded");
+            if (onFinished != null)
+                onFinished(false);
+            yield break;
+        }
+        while (!operation.isDone)
+        {
+            if (progress != null)
+                progress(0, operation.progress);
+            yield return null;
+        }
+        if (progress != null)
+            progress(1, 1f);
+        if (onFinished != null)
+            onFinished(true);
+    }
+
+    public void LoadSprite(string spriteName, Action<Sprite> onFinished, Action<int, float> progress = null)
+    {
+        Sprite sprite = string.IsNullOrEmpty(spriteName) ? null : Resources.Load<Sprite>(spriteName);
+        if (progress != null)
+            progress(1, 1f);
+        if (onFinished != null)
+            onFinished(sprite);
+    }
+
+    public void LoadResouce<T>(string assetName, Action<T> onFinished, Action<int, float> progress = null) where T : UnityEngine.Object
+    {
+        T asset = Resources.Load<T>(assetName);
+        if (asset == null)
+            Utils.Logger.LogError("LoadResouce", assetName, "not found");
+        if (progress != null)
+            progress(1, 1f);
+        if (onFinished != null)
+            onFinished(asset);
+    }
+
+    /// <summary>Loads the prefab and hands back a new copy of it, or null when there is none.</summary>
+    public void LoadInstantiateResouce(string prefabName, Action<GameObject> onFinished, Action<int, float> progress = null)
+    {
+        LoadResouce<GameObject>(prefabName, prefab =>
+        {
+            GameObject copy = prefab != null ? Instantiate(prefab) : null;
+            if (onFinished != null)
+                onFinished(copy);
+        }, progress);
+    }
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The store tab of the account popup: its buttons (MarketButtonItem) pick a page, and each page
+/// is a prefab loaded once by name into tabContent and then shown or hidden.
+/// </summary>
+public class MarketTab : BSingleton<MarketTab>
+{
+    /// <summary>Where the store pages are placed.</summary>
+    [SerializeField]
+    Transform tabContent;
+
+    /// <summary>Seconds a page may take to report it is ready before the store stops waiting.</summary>
+    const float OpenTimeout = 3f;
+
+    Dictionary<string, GameObject> tabs = new Dictionary<string, GameObject>();
+    string currentTab = null;
+    string pendingTab = null;
+    Action pendingOpened = null;
+
+    /// <summary>True from OpenTab until the page is shown and has reported it is ready.</summary>
+    public bool isLoading { get; private set; }
+
+    /// <summary>
+    /// Selects the store button of a sub-tab (the first shown button when none matches); the
+    /// button then opens its page.
+    /// </summary>
+    public void OpenTab(PopupTabManager.SubTabEnum subTab)
+    {
+        MarketButtonItem[] buttons = GetComponentsInChildren<MarketButtonItem>(true);
+        MarketButtonItem pick = Array.Find(buttons, b => b.subTab == subTab && b.gameObject.activeSelf);
+        if (pick == null)
+        {
+            pick = Array.Find(buttons, b => b.gameObject.activeSelf);
+        }
+        if (pick == null)
+        {
+            return;
+        }
+        if (pick.toggleButton != null && !pick.toggleButton.isOn)
+        {
+            pick.toggleButton.isOn = true;
+        }
+        else
+        {
+            pick.OnClick(true);
+        }
+    }
+
+    /// <summary>
+    /// Shows the page named prefab, loading it the first time. If it is already shown it is shown
+    /// again only when the currency changed, so it reloads its packages. onOpened runs once the page
+    /// reports it is ready (OnOpenTabFinish) or after OpenTimeout.
+    /// </summary>
+    public void OpenTab(string prefab, bool moneyChanged, Action onOpened)
+    {
+        if (currentTab == prefab && tabs.ContainsKey(prefab) && tabs[prefab].activeSelf && !moneyChanged)
+        {
+            if (onOpened != null)
+            {
+                onOpened();
+            }
+            return;
+        }
+        isLoading = true;
+        pendingTab = prefab;
+        pendingOpened = onOpened;
+        GameObject page;
+        if (tabs.TryGetValue(prefab, out page) && page)
+        {
+            ShowPage(prefab, page);
+            return;
+        }
+        SingletonMonoBehaviour<LoadAssets>.Instance.LoadInstantiateResouce(prefab, (GameObject go) =>
+        {
+            if (!go)
+            {
+                Utils.Logger.LogError("MarketTab: no page", prefab);
+                if (pendingTab == prefab)
+                {
+                    EndLoading(false);
+                }
+                return;
+            }
+            go.SetActive(false);
+            if (tabContent != null)
+            {
+                go.transform.SetParent(tabContent);
+            }
+            go.transform.localPosition = Vector3.zero;
+            go.transform.localScale = Vector3.one;
+            tabs[prefab] = go;
+            if (pendingTab == prefab)
+            {
+                ShowPage(prefab, go);
+            }
+        });
+    }
+
+    void ShowPage(string prefab, GameObject page)
+    {
+        foreach (KeyValuePair<string, GameObject> tab in tabs)
+        {
+            if (tab.Key != prefab && tab.Value)
+            {
+                tab.Value.SetActive(false);
+            }
+        }
+        currentTab = prefab;
+        // Re-enabling makes the page rebuild for the current currency.
+        page.SetActive(false);
+        page.SetActive(true);
+        if (pendingTab == prefab)
+        {
+            if (isActiveAndEnabled)
+            {
+                StartCoroutine(WaitOpenTimeout(prefab));
+            }
+            else
+            {
+                EndLoading(true);
+            }
+        }
+    }
+
+    IEnumerator WaitOpenTimeout(string prefab)
+    {
+        yield return new WaitForSeconds(OpenTimeout);
+        if (pendingTab == prefab)
+        {
+            EndLoading(true);
+        }
+    }
+
+    /// <summary>Called by a page when its data is in place.</summary>
+    public void OnOpenTabFinish(string prefab)
+    {
+        if (pendingTab == prefab)
+        {
+            EndLoading(true);
+        }
+    }
+
+    void EndLoading(bool opened)
+    {
+        Action done = pendingOpened;
+        pendingTab = null;
+        pendingOpened = null;
+        isLoading = false;
+        if (opened && done != null)
+        {
+            done();
+        }
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for the KBEngine client plugin's KBEMain component: server address, initKBEngine, main-thread event pump.
+namespace KBEngine
+{
+    using UnityEngine;
+
+    public class KBEMain : MonoBehaviour
+    {
+        public string ip = "127.0.0.1";
+        public int port = 20013;
+
+        public virtual void installEvents()
+        {
+        }
+
+        public void initKBEngine()
+        {
+            new KBEngineApp(new KBEngineArgs { ip = ip, port = port });
+        }
+
+        // LateUpdate, not Update: a subclass's own Update (ClientApp has one) hides a base Update in Unity.
+        protected void LateUpdate()
+        {
+            if (KBEngineApp.app != null)
+            {
+                KBEngineApp.app.process();
+            }
+            Event.processOutEvents();
+        }
+
+        protected void OnDestroy()
+        {
+            if (KBEngineApp.app != null)
+            {
+                KBEngineApp.app.destroy();
+            }
+        }
+    }
+}

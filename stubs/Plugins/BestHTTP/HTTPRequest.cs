@@ -1,0 +1,102 @@
+// Stand-in for BestHTTP (Tivadar Gyorgy Nagy): HTTP requests handed on to System.Net.Http, answered on the main thread.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace BestHTTP
+{
+    public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
+
+    public enum HTTPRequestStates { Initial, Processing, Finished, Error, TimedOut }
+
+    public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
+
+    public sealed class HTTPRequest
+    {
+        static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+        static readonly TimeSpan timeout = TimeSpan.FromSeconds(60);
+        readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
+
+        public HTTPRequest(Uri uri) => Uri = uri;
+
+        public Uri Uri { get; }
+        public HTTPMethods MethodType { get; set; } = HTTPMethods.Get;
+        public byte[] RawData { get; set; }
+        public OnRequestFinishedDelegate Callback { get; set; }
+        public HTTPRequestStates State { get; private set; } = HTTPRequestStates.Initial;
+        public Exception Exception { get; private set; }
+
+        /// <summary>Replaces every value of the header.</summary>
+        public void SetHeader(string name, string value)
+        {
+            headers.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
+            AddHeader(name, value);
+        }
+
+        public void AddHeader(string name, string value) => headers.Add(new KeyValuePair<string, string>(name, value));
+
+        /// <summary>
+        /// Sends in the background; Callback runs on the main thread with the response (any status code), or with
+        /// null when the connection fails or times out (60 s) (State and Exception tell which).
+        /// </summary>
+        public HTTPRequest Send()
+        {
+            State = HTTPRequestStates.Processing;
+            Task.Run(async () =>
+            {
+                HTTPResponse response = null;
+                try
+                {
+                    using var cts = new CancellationTokenSource(timeout);
+                    using var message = Build();
+                    using var answer = await client.SendAsync(message, cts.Token).ConfigureAwait(false);
+                    var data = await answer.Content.ReadAsByteArrayAsync(cts.Token).ConfigureAwait(false);
+                    response = new HTTPResponse((int)answer.StatusCode, answer.ReasonPhrase, data);
+                    State = HTTPRequestStates.Finished;
+                }
+                catch (OperationCanceledException e)
+                {
+                    Exception = e;
+                    State = HTTPRequestStates.TimedOut;
+                }
+                catch (Exception e)
+                {
+                    Exception = e;
+                    State = HTTPRequestStates.Error;
+                }
+                UnityHost.Post(() => Callback?.Invoke(this, response));
+            });
+            return this;
+        }
+
+        HttpRequestMessage Build()
+        {
+            var message = new HttpRequestMessage(new System.Net.Http.HttpMethod(MethodType.ToString().ToUpperInvariant()), Uri);
+            if (RawData != null) message.Content = new ByteArrayContent(RawData);
+            foreach (var h in headers)
+                if (!message.Headers.TryAddWithoutValidation(h.Key, h.Value))
+                    message.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
+            return message;
+        }
+    }
+
+    public sealed class HTTPResponse
+    {
+        internal HTTPResponse(int statusCode, string message, byte[] data)
+        {
+            StatusCode = statusCode;
+            Message = message;
+            Data = data;
+        }
+
+        public int StatusCode { get; }
+        public string Message { get; }
+        public byte[] Data { get; }
+        public string DataAsText => Data == null ? null : Encoding.UTF8.GetString(Data);
+        public bool IsSuccess => StatusCode >= 200 && StatusCode < 300;
+    }
+}
