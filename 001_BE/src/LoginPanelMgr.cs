@@ -2,9 +2,7 @@ using System.Collections;
 using RendaLia;
 using static RendaLia.MIUtils;
 using UnityEngine;
-using UnityEngine.Purchasing.Security;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.GameCenter;
 using UnityEngine.UI;
 
 public class LoginPanelMgr : BSingleton<LoginPanelMgr>

@@ -8,6 +8,12 @@ namespace KBEngine
         public string ip = "127.0.0.1";
         public int port = 20013;
 
+        // The connection outlives scene changes: the Start scene's object is kept when Login and MainMenu load.
+        protected void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+
         public virtual void installEvents()
         {
         }
@@ -29,6 +35,7 @@ namespace KBEngine
 
         protected void OnDestroy()
         {
+            Event.deregisterOut(null, this, null);
             if (KBEngineApp.app != null)
             {
                 KBEngineApp.app.destroy();

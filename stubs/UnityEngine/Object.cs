@@ -150,8 +150,9 @@ namespace UnityEngine
         // Unity copies serialized fields: public or [SerializeField] ones of game types; all fields of engine stand-ins.
         internal static bool Serialized(FieldInfo f, bool engine)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsLiteral) return false;
+            if (f.IsStatic || f.IsLiteral) return false;
             if (engine) return true;
+            if (f.IsInitOnly) return false;
             if (f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }

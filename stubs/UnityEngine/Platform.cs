@@ -113,15 +113,3 @@ namespace UnityEngine.SocialPlatforms
         void Authenticate(Action<bool> callback);
     }
 }
-
-namespace UnityEngine.SocialPlatforms.GameCenter
-{
-    // Imported by the login panel; nothing in it is called.
-    public static class GameCenterPlatform { }
-}
-
-namespace UnityEngine.Purchasing.Security
-{
-    // Imported by the login panel; nothing in it is called (the lead may drop that using instead).
-    public static class CrossPlatformValidator { }
-}

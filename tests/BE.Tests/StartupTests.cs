@@ -14,7 +14,7 @@ public class StartupTests
         var host = Game.Boot();
         try
         {
-            Assert.True(Runner.RunUntil(() => SceneManager.GetActiveScene().name == "Login" && LoginPanelMgr.Instance != null, 40));
+            Assert.True(Runner.RunUntil(() => SceneManager.GetActiveScene().name == "Login" && LoginPanelMgr.Instance != null, 40), Commands.Screen());
             Assert.True(ClientApp.Ins.isInit);
             Assert.Equal("127.0.0.1", ClientApp.Ins.ip);
             Assert.Equal(host.Game.Port, ClientApp.Ins.port);
