@@ -282,7 +282,6 @@ public class BankCashout : BSingleton<BankCashout>
             bank_code = bankcode
         };
         UIManager.ShowWaitPanel();
-        // Timer is not cancelled on success here, so the popup may still show after the response.
         timeWaitId = Utils.TimerHeap.AddTimer(waitTime, 0, () =>
         {
             UIManager.CloseWaitPanel();
@@ -307,7 +306,7 @@ public class BankCashout : BSingleton<BankCashout>
             } else
             {
                  textMsg.text = GameData.ErrorMaps.GetDesc("bankcashout", error);
-                UIManager.CloseWaitPanel();
+                CloseWait();
             }
         });
 
@@ -317,7 +316,7 @@ public class BankCashout : BSingleton<BankCashout>
     /// </summary>
     public void OnBuyProductResp(string productId, byte extra_data_type, string extra_data, ushort errorCode)
     {
-        UIManager.CloseWaitPanel();
+        CloseWait();
         if (errorCode == 0)
         {
             MessageMgr.ShowPopup(GameData.LanguageData.FixMessID.ThongBaoId, 20024, null, MessageMgr.MsgType.Ok, null);

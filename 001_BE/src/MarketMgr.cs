@@ -135,10 +135,18 @@ public class MarketMgr
         }
     }
 
+    /// <summary>
+    /// The charge result of a shown top-up page: the server's description is shown, then the page's
+    /// callback runs (it clears its form on success).
+    /// </summary>
     public void OnChargeResp(string orderID, int money, byte unit, ushort error, string desc)
     {
         if (OnChargeCallback != null)
         {
+            if (!string.IsNullOrEmpty(desc))
+            {
+                MessageMgr.ShowPopupError(desc);
+            }
             OnChargeCallback(error, desc);
         }
     }

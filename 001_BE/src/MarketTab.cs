@@ -25,16 +25,17 @@ public class MarketTab : BSingleton<MarketTab>
     public bool isLoading { get; private set; }
 
     /// <summary>
-    /// Selects the store button of a sub-tab (the first shown button when none matches); the
-    /// button then opens its page.
+    /// Selects the store button of a sub-tab (the first allowed button when none matches); the
+    /// button then opens its page. Buttons hide themselves only in their Start, so the store gate
+    /// is asked here too.
     /// </summary>
     public void OpenTab(PopupTabManager.SubTabEnum subTab)
     {
         MarketButtonItem[] buttons = GetComponentsInChildren<MarketButtonItem>(true);
-        MarketButtonItem pick = Array.Find(buttons, b => b.subTab == subTab && b.gameObject.activeSelf);
+        MarketButtonItem pick = Array.Find(buttons, b => b.subTab == subTab && MarketMgr.Ins.isAllow(b.prefabName));
         if (pick == null)
         {
-            pick = Array.Find(buttons, b => b.gameObject.activeSelf);
+            pick = Array.Find(buttons, b => MarketMgr.Ins.isAllow(b.prefabName));
         }
         if (pick == null)
         {
@@ -51,12 +52,17 @@ public class MarketTab : BSingleton<MarketTab>
     }
 
     /// <summary>
-    /// Shows the page named prefab, loading it the first time. If it is already shown it is shown
+    /// Shows the page named prefab (only a page the store gate allows), loading it the first time. If it is already shown it is shown
     /// again only when the currency changed, so it reloads its packages. onOpened runs once the page
     /// reports it is ready (OnOpenTabFinish) or after OpenTimeout.
     /// </summary>
     public void OpenTab(string prefab, bool moneyChanged, Action onOpened)
     {
+        if (!MarketMgr.Ins.isAllow(prefab))
+        {
+            Utils.Logger.LogInfo("MarketTab: not allowed", prefab);
+            return;
+        }
         if (currentTab == prefab && tabs.ContainsKey(prefab) && tabs[prefab].activeSelf && !moneyChanged)
         {
             if (onOpened != null)

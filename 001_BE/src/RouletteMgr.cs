@@ -23,10 +23,11 @@ namespace ObraNor
             }
         }
 
-        /// <summary>Popup title, and the texts: no spins left; reward "{0} x{1}".</summary>
+        /// <summary>Popup title, and the texts: no spins left; reward "{0} x{1}"; the empty slot.</summary>
         public const int TitleTextId = 20008;
         public const int NoSpinTextId = 20030;
         public const int RewardTextId = 20031;
+        public const int NoRewardTextId = 20032;
 
         /// <summary>Duration given to spins granted by mail: they do not expire.</summary>
         const int NoExpiry = int.MaxValue;
@@ -135,7 +136,10 @@ namespace ObraNor
             }
         }
 
-        /// <summary>Shows the rewards the server picked; a refused spin gives the spin back.</summary>
+        /// <summary>
+        /// Shows the rewards the server picked in one popup (item 0 is the empty slot); a refused
+        /// spin gives the spin back and shows the error.
+        /// </summary>
         public void RouletteSpinResp(ushort serviceId, List<ROULETTE_SPINDATA> datas, ushort errorCode)
         {
             int pool_id;
@@ -146,14 +150,20 @@ namespace ObraNor
             spinning.Remove(serviceId);
             if (errorCode != 0)
             {
-                AddCount(pool_id, 1);
-                MessageMgr.ShowPopup((int)errorCode);
+                bags[pool_id].count = bags[pool_id].count + 1;
+                MessageMgr.ShowPopupError(ErrorMaps.GetDesc("roulettespin", errorCode));
                 return;
             }
+            List<string> rewards = new List<string>();
             foreach (ROULETTE_SPINDATA spin in datas)
             {
-                MessageMgr.ShowPopup(TitleTextId, RewardTextId, new object[] { ItemName(spin.itemID), spin.itemHeld }, MessageMgr.MsgType.Ok, null);
+                if (spin.itemID != 0)
+                {
+                    rewards.Add(LanguageData.GetContent(RewardTextId, ItemName(spin.itemID), spin.itemHeld));
+                }
             }
+            string content = rewards.Count > 0 ? string.Join("\n", rewards.ToArray()) : LanguageData.GetContent(NoRewardTextId);
+            MessageMgr.ShowPopup(LanguageData.GetContent(TitleTextId), content, MessageMgr.MsgType.Ok, null);
         }
         #endregion
 

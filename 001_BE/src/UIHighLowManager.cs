@@ -247,10 +247,9 @@ public class UIHighLowManager : SingletonMonoBehaviour<UIHighLowManager>
         int dem = 0;
         foreach (var item in _history)
         {
-            if (item.cardnumber == 1)
+            if (item.cardnumber == 1 && dem < 3)
             {
-                // Only three markers exist, so a fourth ace in the history would go past the end
-                // of the arrays.
+                // Only three markers exist; aces after the third leave them as they are.
                 A_ObjectAfter[dem].SetActive(false);
                 A_ObjectFront[dem].SetActive(true);
                 dem++;

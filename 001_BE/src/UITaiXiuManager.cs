@@ -431,7 +431,7 @@ public class UITaiXiuManager : BSingleton<UITaiXiuManager> {
     }
 
     /// <summary>
-    /// Sends the typed amount to the chosen side; the value is cast to uint before sending.
+    /// Sends the typed amount to the chosen side.
     /// </summary>
     public void addMoneyToBeted()
     {
@@ -440,12 +440,12 @@ public class UITaiXiuManager : BSingleton<UITaiXiuManager> {
             case betCaseTaiXiu.tai:
                 moneyBeted += moneyBetting;
                 txtTaiBetInput.text = "0";
-                UITaiXiuProcess.Instance.DatTai((uint)moneyBetting);
+                UITaiXiuProcess.Instance.DatTai(moneyBetting);
                 break;
             case betCaseTaiXiu.xiu:
                 moneyBeted += moneyBetting;
                 txtXiuBetInput.text = "0";
-                UITaiXiuProcess.Instance.DatXiu((uint)moneyBetting);
+                UITaiXiuProcess.Instance.DatXiu(moneyBetting);
                 break;
         }
 
@@ -639,7 +639,7 @@ public class UITaiXiuManager : BSingleton<UITaiXiuManager> {
     {
         int lstLength = lstNotes.Count;
         int startIndex = 0;
-        if(listResult.Count > lstLength) {
+        if(listResult.Count >= lstLength) {
             startIndex = listResult.Count - lstLength + 1;
         }
         int index = 0;

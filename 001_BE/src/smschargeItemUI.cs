@@ -85,8 +85,8 @@ public class smschargeItemUI : MonoBehaviour
     {
         set
         {
-            textSMS.text = value;
             SMSContent = string.Empty;
+            textSMS.text = value;
         }
     }
     public void SetActive(bool value)

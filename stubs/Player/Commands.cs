@@ -62,10 +62,18 @@ namespace Player
             int dot = path.LastIndexOf('.');
             if (dot < 0) throw new ArgumentException("expected <Component>.<member>");
             string typeName = path.Substring(0, dot);
+            // "Type[objectName]" picks the component on the object of that name (e.g. one game tile among many).
+            string objectName = null;
+            int bracket = typeName.IndexOf('[');
+            if (bracket > 0 && typeName.EndsWith("]"))
+            {
+                objectName = typeName.Substring(bracket + 1, typeName.Length - bracket - 2);
+                typeName = typeName.Substring(0, bracket);
+            }
             var type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
                 .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.Name == typeName || t.FullName == typeName));
             if (type == null) throw new ArgumentException("no component type " + typeName);
-            var found = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>().Where(c => c != null)
+            var found = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>().Where(c => c != null && (objectName == null || c.name == objectName))
                 .OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
             if (found == null) throw new ArgumentException("no live " + typeName);
             return (found, path.Substring(dot + 1));
@@ -135,7 +143,7 @@ namespace Player
             return Newtonsoft.Json.JsonConvert.DeserializeObject(Newtonsoft.Json.JsonConvert.SerializeObject(value), type);
         }
 
-        /// <summary>The scene's name, then each active object's texts, toggles, inputs and dropdowns, in hierarchy order.</summary>
+        /// <summary>The scene's name, then each active object's texts, buttons, toggles, inputs and dropdowns, in hierarchy order.</summary>
         public static string Screen()
         {
             var sb = new StringBuilder();
@@ -155,6 +163,7 @@ namespace Player
                 {
                     case InputField input: sb.AppendLine(path + " = \"" + input.text + "\""); break;
                     case Toggle toggle: sb.AppendLine(path + (toggle.isOn ? " [x]" : " [ ]")); break;
+                    case Button _: sb.AppendLine(path + " [button]"); break;
                     case Dropdown dropdown when dropdown.options.Count > dropdown.value: sb.AppendLine(path + " <" + dropdown.options[dropdown.value].text + ">"); break;
                     case Text text when !string.IsNullOrEmpty(text.text) && t.GetComponentInParent<InputField>() == null: sb.AppendLine(path + ": " + text.text); break;
                 }

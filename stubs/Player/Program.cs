@@ -13,7 +13,8 @@ namespace Player
 
         public static int Main(string[] args)
         {
-            var host = Runner.Boot();
+            // --free-ports: the servers on free loopback ports (several Players at once).
+            var host = Runner.Boot(Array.IndexOf(args, "--free-ports") >= 0);
             Console.WriteLine("Player: web stand-in at " + host.BaseUrl + ", game server on port " + host.Game.Port);
             var lines = new BlockingCollection<string>();
             new Thread(() =>

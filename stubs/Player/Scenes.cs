@@ -33,7 +33,8 @@ namespace Player
         /// <summary>A prefab is an inactive template; the game instantiates it.</summary>
         public static GameObject Prefab(string name)
         {
-            var make = typeof(Scenes).GetMethod("Prefab_" + name, Any);
+            // A Resources path such as "MiniGames/TaiXiu/TaiXiu" names the prefab by its last part.
+            var make = typeof(Scenes).GetMethod("Prefab_" + name.Substring(name.LastIndexOf('/') + 1), Any);
             if (make == null) return null;
             var holder = new GameObject("prefabs");
             holder.SetActive(false);

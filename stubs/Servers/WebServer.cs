@@ -143,6 +143,8 @@ namespace Servers
             string code;
             lock (random) code = random.Next(0, 10000).ToString("D4");
             captchas[ctx.Request.QueryString["k"] ?? ""] = code;
+            // The Player's stand-in for looking at the picture.
+            Console.WriteLine("web: captcha " + code);
             Send(ctx, 200, "image/png", Png.Text(code));
         }
 

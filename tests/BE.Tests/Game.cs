@@ -28,6 +28,35 @@ public static class Game
         UnityHost.Reset();
     }
 
+    /// <summary>
+    /// Logs in through the Login scene as a player would (AccountTests.cs lists the same typed commands): makes the
+    /// account on the web stand-in if missing, types name and password, presses login, creates the character (named
+    /// after the account) when the account has none, and runs frames until ClientApp.thePlayer is set, no scene load
+    /// is pending and, when the Player has a MainMenu scene, that scene is loaded. Throws with the screen on failure.
+    /// </summary>
+    public static void Login(ServerHost host, string name = "player01", string password = "secret01")
+    {
+        if (host.Accounts.Find(name) == null) host.Accounts.Add(name, password);
+        var run = new Commands(host, System.IO.TextWriter.Null);
+        Require(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Login" && LoginPanelMgr.Instance != null
+            && LoginPanelMgr.Instance.gameObject.activeInHierarchy, "the Login scene");
+        run.Run("set LoginPanelMgr.username \"" + name + "\"");
+        run.Run("set LoginPanelMgr.password \"" + password + "\"");
+        run.Run("call LoginPanelMgr.RendaLiaLogin");
+        Require(() => ClientApp.thePlayer != null || (CreateCharacterPanelMgr.Instance != null
+            && CreateCharacterPanelMgr.Instance.gameObject.activeInHierarchy), "the login");
+        if (ClientApp.thePlayer == null) run.Run("call CreateCharacterPanelMgr.CreateCharacter \"" + name + "\"");
+        bool menu = typeof(Scenes).GetMethod("Scene_MainMenu", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public) != null;
+        var loadings = typeof(ClientApp).GetField("scenceLoadings", BindingFlags.Instance | BindingFlags.NonPublic);
+        Require(() => ClientApp.thePlayer != null && ClientApp.Ins.IsLogin && ((ICollection)loadings.GetValue(ClientApp.Ins)).Count == 0
+            && (!menu || (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu" && UIManager.Instance != null)), "entering the game");
+    }
+
+    static void Require(Func<bool> done, string what)
+    {
+        if (!Runner.RunUntil(done, 40)) throw new TimeoutException("Game.Login: no " + what + "\n" + Commands.Screen());
+    }
+
     static List<(FieldInfo field, object value)> initial;
 
     /// <summary>

@@ -11,15 +11,12 @@ namespace BE
         JackpotLarge,
     }
 
-    /// <summary>Plays the slot machines' sound effects; the last one played is kept.</summary>
+    /// <summary>Plays the slot machines' sound effects (no audio output here: the play is logged).</summary>
     public static class BEAudioManager
     {
-        public static AudioClip LastPlayed { get; private set; }
-
         public static void SoundPlay(int clip)
         {
-            LastPlayed = (AudioClip)clip;
-            Utils.Logger.LogDebug("BEAudioManager.SoundPlay", LastPlayed.ToString());
+            Utils.Logger.LogDebug("BEAudioManager.SoundPlay", ((AudioClip)clip).ToString());
         }
     }
 }

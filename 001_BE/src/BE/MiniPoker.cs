@@ -36,8 +36,8 @@ namespace BE
         {
             // Loading the slot data triggers OnSetSlotData, which fills the bet buttons, so
             // listeners are wired after it.
-            SetSlotData(GameData.Slot.Machine.GetItem("MiniPoker"));
             isScense = false;
+            SetSlotData(GameData.Slot.Machine.GetItem("MiniPoker"));
             // Listeners are cleared first so a repeated OnStart does not make one click select a
             // bet twice.
             icon1k.onClick.RemoveAllListeners();

@@ -36,11 +36,6 @@ namespace BE
         public int id;
         public GameObject prefab;
         public SymbolType Type;
-
-        public string Name
-        {
-            get { return prefab != null ? prefab.name : id.ToString(); }
-        }
     }
 
     /// <summary>A pay line: the row it crosses on each reel, and its colour (hex RRGGBB).</summary>

@@ -190,6 +190,10 @@ namespace BE
       {
         uISGSplash.slotMgr = this;
       }
+      if (HisMgr != null)
+      {
+        HisMgr.slotMgr = this;
+      }
       // If nothing is assigned in the inspector, reuse any pool already in the scene, and create
       // one on this object only as a last resort.
       if (ObjectPool == null)
@@ -438,10 +442,6 @@ namespace BE
       {
         onPressSpin();
       }
-      // The request is sent 2 s after the reels start, inside ServerSpin, so the reels are already
-      // moving while the server answers.
-      StartCoroutine(ServerSpin(Slot.Line));//Chạy quay
-
       BEAudioManager.SoundPlay((int)AudioClip.Button);
       Slot.InSplashShow = false;
       DisableEffect();
@@ -453,11 +453,12 @@ namespace BE
         NormalEffect_MiniSlot.gameObject.SetActive(false);
       }
 
-      // Slot.Spin only animates the reels and checks the local state. The server request above is
-      // already scheduled whatever this returns.
+      // Slot.Spin animates the reels and checks the local state. Only a spin it accepts is sent,
+      // 2 s after the reels start (ServerSpin), so the reels are already moving while the server answers.
       SlotReturnCode iresult = Slot.Spin();
       if (iresult == SlotReturnCode.Ok)
       {
+        StartCoroutine(ServerSpin(Slot.Line));//Chạy quay
         ButtonEnable(false);
         UpdateUI();
         if (Slot.gameResult.InFreeSpin())

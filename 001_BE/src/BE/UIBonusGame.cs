@@ -183,10 +183,11 @@ namespace BE
         /// <summary>
         /// Returns both stages to unopened. Buttons are clickable, open and end markers hidden,
         /// covers shown, texts empty, and stage one visible. gameState and listIndexOpens are not
-        /// reset here.
+        /// reset here; the reward table is, so the next bonus loads its own mini game's table.
         /// </summary>
         public void ClearMiniGame()
         {
+            rewardObj = null;
             for (int i = 0; i < buttons_game1.Length; i++)
             {
                 int indexbutton = i;
@@ -411,7 +412,7 @@ namespace BE
 
         /// <summary>
         /// The reward table is loaded on the first call for the minigameID of that moment and
-        /// reused afterwards. States 0 and 1 read reward1 and state 3 reads reward2. Any other
+        /// reused until ClearMiniGame. States 0 and 1 read reward1 and state 3 reads reward2. Any other
         /// state returns 1, and a non-numeric entry makes int.Parse throw.
         /// </summary>
         int getPercent(int rewardIndex, int spinState)

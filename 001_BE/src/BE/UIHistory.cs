@@ -15,6 +15,7 @@ namespace BE
 
 
         int nPage;
+        public SlotGameMgr slotMgr;
         public List<UIHistoryItem> lstViews = new List<UIHistoryItem>();
         public List<PageNumberItem> lstPage = new List<PageNumberItem>();
 
@@ -100,6 +101,7 @@ namespace BE
 
         public void GetHistory()
         {
+            if (slotMgr != null) slotMgr.SSGetHistory(_page);
         }
 
         public void ShowHistory(List<SlotHistory> lstDatas, int index, int maxPage)

@@ -11,10 +11,5 @@ namespace BE
         {
             gameObject.SetActive(true);
         }
-
-        public void Hide()
-        {
-            gameObject.SetActive(false);
-        }
     }
 }

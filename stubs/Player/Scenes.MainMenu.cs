@@ -1,0 +1,203 @@
+// Stand-in for the MainMenu scene (the lobby) and the prefabs it loads by name (see Scenes.cs): header, game tiles,
+// mini-game host, jackpot board, chat, account popup (history, inbox, avatar tabs), event banner and message popup.
+// Other areas add their parts through MainMenu_<Part>(UIManager ui); the pages' panels are "<page>Panel".
+using System;
+using System.Collections.Generic;
+using GameData;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        static UIManager Scene_MainMenu()
+        {
+            var ui = Ui(("MainMenuPage", true, new[] { typeof(MainMenuPanel) }),
+                        ("MilestonePage", false, new Type[0]),
+                        ("SlotGameMenuPage", false, new Type[0]),
+                        ("GamePlayPage", false, new Type[0]),
+                        ("WaitResponsePage", false, new Type[0]),
+                        ("MessagePage", false, new Type[0]),
+                        ("PopupPage", false, new[] { typeof(PopupTabManager) }));
+            var root = ui.transform;
+            // The room router lives on across scenes (DontDestroyOnLoad): only the first MainMenu makes it.
+            if (BSingleton<UIGameMgr>.Instance == null) Obj("UIGameMgr", null, typeof(UIGameMgr));
+            Obj("MiniGameMgr", root, typeof(MiniGameMgr));
+            Obj("MailMgr", root, typeof(MailMgr));
+            var content = Obj("ContentMgr", root, typeof(ContentMgr)).GetComponent<ContentMgr>();
+            foreach (var key in new[] { "GameButton_Cell", "GameButton_Collumn", "GameButtonContanner" })
+                content.contents.Add(new ContentMgr.ContentAssistantItem { objectName = key, go = Resources.Load<GameObject>(key) });
+
+            var menu = Page(ui, "MainMenuPage");
+            // Game pages: the page buttons and the tile menu.
+            var cards = Obj("GameCardMenuPanel", menu, typeof(GameCardMenuPanel)).GetComponent<GameCardMenuPanel>();
+            var buttons = new List<MainPageButton>();
+            foreach (var page in new[] { GameButtonData.PageType.MainMenu, GameButtonData.PageType.MainRoom,
+                                         GameButtonData.PageType.MainMiniGame, GameButtonData.PageType.MainSlot })
+            {
+                var b = Obj("Page" + page, cards.transform, typeof(Button), typeof(MainPageButton)).GetComponent<MainPageButton>();
+                Obj("Label", b.transform, typeof(Text)).GetComponent<Text>().text = page.ToString();
+                b.showPage = page;
+                b.GetComponent<Button>().onClick.AddListener(b.ShowPage);
+                buttons.Add(b);
+            }
+            Set(cards, "pageButtons", buttons.ToArray());
+            Get<Transform>(cards, "ButtonTempList").gameObject.SetActive(false);
+
+            // Mini-game drop-down: its tiles are copies of the game tile.
+            var mini = Obj("MiniGameUI", menu, typeof(MiniGameUI)).GetComponent<MiniGameUI>();
+            Set(mini, "miniGameButton", Resources.Load<GameObject>("GameButton_Cell"));
+            Get<Toggle>(mini, "toglgtBtn").onValueChanged.AddListener(mini.OnPressMiniGameButton);
+
+            // Header buttons and helpers.
+            var header = Get<MainMenuPanel>(menu.GetComponent<MainMenuPanel>(), "MusicOnOFF") != null ? menu.GetComponent<MainMenuPanel>() : null;
+            Get<Toggle>(header, "MusicOnOFF").onValueChanged.AddListener(_ => header.MUSICONOFF());
+            Button(menu, "JackpotButton", typeof(JackpotButton), c => ((JackpotButton)c).OnClick());
+            var chat = (ChatButton)Button(menu, "ChatButton", typeof(ChatButton), c => ((ChatButton)c).ChatClick());
+            chat.fixChatId = 1;
+            Button(menu, "EventsButton", typeof(EventsButton), c => ((EventsButton)c).OnClick());
+            Button(menu, "hotLineUI", typeof(hotLineUI), c => ((hotLineUI)c).OnHotLineClick());
+            var scale = Obj("UIScaleOnPress", menu, typeof(UIScaleOnPress));
+            var more = Obj("MoreButtonUI", menu, typeof(MoreButtonUI)).GetComponent<MoreButtonUI>();
+            Get<Toggle>(more, "toglgtBtn").onValueChanged.AddListener(more.OnPressButton);
+            var permit = Obj("CashoutButton", menu, typeof(Button));
+            permit.AddComponent<PermitItem>().permitNames = new List<string> { "BankCashout" };
+            var dichvu = Obj("DichvuList", menu, typeof(DichvuList)).GetComponent<DichvuList>();
+            var dichvuTabs = new List<Toggle>();
+            foreach (var tab in new[] { DichvuList.TabEnum.Napthedt, DichvuList.TabEnum.Nganhang, DichvuList.TabEnum.Daily, DichvuList.TabEnum.Itunes })
+            {
+                var t = Obj("Tab" + tab, dichvu.transform, typeof(Toggle)).GetComponent<Toggle>();
+                t.onValueChanged.AddListener(on => { if (on) dichvu.OpenTab(tab); });
+                dichvuTabs.Add(t);
+            }
+            Set(dichvu, "toggles", dichvuTabs.ToArray());
+            // Account popup buttons (PopupTabButton wires its own Button).
+            foreach (var tab in new[] { PopupTabManager.TabEnum.History, PopupTabManager.TabEnum.Private, PopupTabManager.TabEnum.Store,
+                                        PopupTabManager.TabEnum.Inbox, PopupTabManager.TabEnum.Avatar })
+                Obj(tab + "Button", menu, typeof(Button), typeof(PopupTabButton)).GetComponent<PopupTabButton>().Tab = tab;
+
+            AccountPopup(ui);
+            return ui;
+        }
+
+        /// <summary>A child with a Button whose click calls the component's handler.</summary>
+        static Component Button(Transform parent, string name, Type type, Action<Component> click)
+        {
+            var go = Obj(name, parent, typeof(Button), type);
+            var c = go.GetComponent(type);
+            go.GetComponent<Button>().onClick.AddListener(() => click(c));
+            return c;
+        }
+
+        /// <summary>The account popup page: tab toggles, the history tab and the inbox tab (the other tabs are other areas').</summary>
+        static void AccountPopup(UIManager ui)
+        {
+            var popup = Page(ui, "PopupPage").GetComponent<PopupTabManager>();
+            var tabs = new List<Toggle>();
+            foreach (var tab in new[] { PopupTabManager.TabEnum.History, PopupTabManager.TabEnum.Private, PopupTabManager.TabEnum.Store, PopupTabManager.TabEnum.Inbox })
+            {
+                var go = Obj("Tab" + tab, popup.transform, typeof(Toggle), typeof(PopupTabButton));
+                go.GetComponent<PopupTabButton>().Tab = tab;
+                tabs.Add(go.GetComponent<Toggle>());
+            }
+            Set(popup, "toggles", tabs.ToArray());
+            var exit = Get<GameObject>(popup, "exitButton").AddComponent<Button>();
+            exit.onClick.AddListener(popup.ClosePopup);
+
+            // History: one toggle per history type, five page buttons; the rows come from "HistoryItem".
+            var history = Get<GameObject>(popup, "historyTabObject").AddComponent<HistoryMgr>();
+            history.buttons = new List<HistoryTabButton>();
+            foreach (var type in new[] { HistoryMgr.Htype.PlayGold, HistoryMgr.Htype.PlayCash, HistoryMgr.Htype.TopupGold, HistoryMgr.Htype.TopupCash, HistoryMgr.Htype.PayCash })
+            {
+                var b = Obj("History" + type, history.transform, typeof(Toggle), typeof(HistoryTabButton)).GetComponent<HistoryTabButton>();
+                // As in the prefab, the toggle is found on the object itself.
+                b.toggleButton = null;
+                b.type = type;
+                b.subTab = (PopupTabManager.SubTabEnum)(int)type;
+                Obj("Label", b.transform, typeof(Text)).GetComponent<Text>().text = type.ToString();
+                history.buttons.Add(b);
+            }
+            history.lstPage = PageButtons(history.transform);
+
+            // Inbox: mail rows from "MailItem", five page buttons, the claim button.
+            var inbox = Get<GameObject>(popup, "inboxTabObject").AddComponent<HopthuTab>();
+            inbox.prefabMailItem = Resources.Load<GameObject>("MailItem");
+            inbox.lstPage = PageButtons(inbox.transform);
+            Get<Button>(inbox, "btnNhan").onClick.AddListener(inbox.NhanItem);
+            Get<GameObject>(inbox, "mailDetail").SetActive(false);
+            foreach (var tab in new[] { "avatarTabObject", "historyTabObject", "privateTabObject", "storeTabObject", "inboxTabObject", "changePassObject" })
+                Get<GameObject>(popup, tab).SetActive(false);
+        }
+
+        static List<PageNumberItem> PageButtons(Transform parent)
+        {
+            var list = new List<PageNumberItem>();
+            for (int i = 1; i <= 5; i++)
+            {
+                var item = Obj("Page" + i, parent, typeof(Button), typeof(PageNumberItem)).GetComponent<PageNumberItem>();
+                item.ID = i;
+                item.GetComponent<Button>().onClick.AddListener(item.ButtonClick);
+                list.Add(item);
+            }
+            return list;
+        }
+
+        static GameObject Prefab_HistoryItem() => Obj("HistoryItem", null, typeof(RectTransform), typeof(HistoryListItemView));
+
+        static GameObject Prefab_MailItem() => Obj("MailItem", null, typeof(RectTransform), typeof(MailItemUI));
+
+        /// <summary>The chat window: input, text, scrollbar (send: `call ChatMgr.SendMsg`).</summary>
+        static GameObject Prefab_ChatUI() => Obj("ChatUI", null, typeof(RectTransform), typeof(ChatMgr));
+
+        /// <summary>The jackpot board (a mini game): three bet tabs over a scrolling list of JackpotPanelItem rows.</summary>
+        static GameObject Prefab_JackpotUIPanel()
+        {
+            var go = Obj("JackpotUIPanel", null, typeof(RectTransform), typeof(JackpotUIPanelMgr), typeof(MiniGameDrag));
+            Obj("RectView", go.transform, typeof(RectTransform));
+            var mgr = go.GetComponent<JackpotUIPanelMgr>();
+            var scroll = Obj("Scroll", go.transform, typeof(ScrollRect));
+            Set(mgr, "parrentContent", scroll.transform);
+            Set(mgr, "jackpotItemObject", Obj("JackpotItem", null, typeof(RectTransform), typeof(JackpotPanelItem)));
+            Get<GameObject>(mgr, "jackpotItemObject").transform.SetParent(go.transform);
+            Get<GameObject>(mgr, "jackpotItemObject").SetActive(false);
+            return go;
+        }
+
+        /// <summary>The event banner panel (Next/Back/OnClick are its buttons: `call ViewEventImage.Next`).</summary>
+        static GameObject Prefab_ViewEventImage() => Obj("ViewEventImage", null, typeof(RectTransform), typeof(UIPanel), typeof(ViewEventImage));
+
+        /// <summary>The in-game web page.</summary>
+        static GameObject Prefab_WebView() => Obj("WebView", null, typeof(RectTransform), typeof(UIPanel), typeof(CardWebView));
+
+        /// <summary>The panel of a page of the scene's UIManager.</summary>
+        public static Transform Page(UIManager ui, string page) => ui.pages.Find(p => p.name == page).panels[0].transform;
+
+        /// <summary>A game tile: image, names, info lines, open button (its click is `call GameButtonItem[<ImageUrl>].OpenGame`).</summary>
+        static GameObject Tile(string name)
+        {
+            var go = Obj(name, null, typeof(RectTransform), typeof(GameButtonItem));
+            var item = go.GetComponent<GameButtonItem>();
+            Get<GameObject>(item, "infoObj").SetActive(false);
+            Get<GameObject>(item, "downloading").SetActive(false);
+            Get<GameObject>(item, "please_download").SetActive(false);
+            return go;
+        }
+
+        static GameObject Prefab_GameButton_Cell() => Tile("GameButton_Cell");
+        static GameObject Prefab_GameButton_Collumn() => Tile("GameButton_Collumn");
+
+        static GameObject Prefab_GameButtonContanner()
+        {
+            var go = Obj("GameButtonContanner", null, typeof(RectTransform), typeof(CanvasGroup), typeof(GridLayoutGroup), typeof(GameButtonContanner));
+            go.GetComponent<GameButtonContanner>().gridGroup = go.GetComponent<GridLayoutGroup>();
+            return go;
+        }
+
+        static GameObject Prefab_MessagePopup()
+        {
+            var go = Obj("MessagePopup", null, typeof(RectTransform), typeof(UIPanel), typeof(MessagePopup));
+            return go;
+        }
+    }
+}
