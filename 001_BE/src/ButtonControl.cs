@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Finds its Image and Button on Awake; the enable and disable methods currently do nothing.
+/// Finds its Image and Button on Awake; enabling makes the button clickable at full colour,
+/// disabling greys it out and stops clicks.
 /// </summary>
 public class ButtonControl : MonoBehaviour {
     [SerializeField] Image imgButton;
@@ -19,9 +20,13 @@ public class ButtonControl : MonoBehaviour {
 
     public void EnableButton()
     {
+        button.interactable = true;
+        imgButton.color = colorEnable;
     }
 
     public void DisableButton()
     {
+        button.interactable = false;
+        imgButton.color = colorDisable;
     }
 }

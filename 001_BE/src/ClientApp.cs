@@ -341,6 +341,7 @@ public class ClientApp : KBEMain
             if (result)
             {
                 Event.fireIn(EventName.Avatar.Logout);
+                IsLogin = false;
             }
         }));
     }
@@ -456,7 +457,6 @@ public class ClientApp : KBEMain
                 // the server's value.
                 AvatarIconCreate = CreateCharacterPanelMgr.Instance.SelectedIcon;
             }
-            StartCoroutine(ChangeScene(ScenceName.MainMenu));
         }
     }
 

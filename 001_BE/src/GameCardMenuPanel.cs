@@ -212,7 +212,7 @@ public class GameCardMenuPanel : BSingleton<GameCardMenuPanel>
 				var lstLoad = new List<GameButtonItem> ();
 				for (int i = 0; i < lstBtns.Count; i++) {
 						var btn = lstBtns [i];
-						if (page == GameData.GameButtonData.PageType.NONE) {
+						if (page == GameData.GameButtonData.PageType.NONE || page == GameData.GameButtonData.PageType.MainMenu) {
 								lstLoad.Add (btn);
 						} else if (page == btn.buttonData.typeOfPage) {
 								lstLoad.Add (btn);
@@ -245,10 +245,10 @@ public class GameCardMenuPanel : BSingleton<GameCardMenuPanel>
 				obj.transform.SetParent (parentList);
 				obj.transform.localScale = Vector3.one;
 				con = obj.GetComponent<GameButtonContanner> ();
-				// Cells go two rows to a container, columns one.
+				// Cells go two rows to a container, other types one; a pooled container keeps no old count.
 				if (type == GameButtonData.ButtonType.Cell) {
 						con.SetRowCount (2, type);
-				} else if (type == GameButtonData.ButtonType.Collumn) {
+				} else {
 						con.SetRowCount (1, type);
 				}
 

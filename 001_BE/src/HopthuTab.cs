@@ -103,7 +103,7 @@ public class HopthuTab : SingletonMonoBehaviour<HopthuTab>
     }
     /// <summary>
     /// Rows are reused by position and new ones come from the pool only when more mail exists than
-    /// rows; extra rows are never removed.
+    /// rows; extra rows are hidden.
     /// </summary>
     public void UpdateList(int page, int maxPage)
     {
@@ -122,6 +122,7 @@ public class HopthuTab : SingletonMonoBehaviour<HopthuTab>
             int test = i;
             if (count <= lstMailItem.Count - 1)
             {
+                lstMailItem[count].gameObject.SetActive(true);
                 lstMailItem[count].SetMail(lst[test]);
                 // Clears the new flag only for reused rows; freshly created rows keep it.
                 lst[test].isNew = false;
@@ -134,6 +135,9 @@ public class HopthuTab : SingletonMonoBehaviour<HopthuTab>
             }
             count++;
         }
+        // Rows left over from a longer page are hidden.
+        for (int i = count; i < lstMailItem.Count; i++)
+            lstMailItem[i].gameObject.SetActive(false);
         ShowMailList(true);
     }
     public MailItemUI CreateMailItem()

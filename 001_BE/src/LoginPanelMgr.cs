@@ -130,6 +130,7 @@ public class LoginPanelMgr : BSingleton<LoginPanelMgr>
 			if(Createcallback != null){
 				Createcallback(errorCode);
 				ShowCreateAccountError(errorCode);
+				Createcallback = null;
 			}
 			else if(errorCode != 1)
 			{

@@ -18,6 +18,8 @@ public class MarketTab : BSingleton<MarketTab>
 
     Dictionary<string, GameObject> tabs = new Dictionary<string, GameObject>();
     string currentTab = null;
+    /// <summary>The page last asked for: it is shown once loaded, even if it reported ready while loading.</summary>
+    string wantedTab = null;
     string pendingTab = null;
     Action pendingOpened = null;
 
@@ -72,6 +74,7 @@ public class MarketTab : BSingleton<MarketTab>
             return;
         }
         isLoading = true;
+        wantedTab = prefab;
         pendingTab = prefab;
         pendingOpened = onOpened;
         GameObject page;
@@ -85,7 +88,7 @@ public class MarketTab : BSingleton<MarketTab>
             if (!go)
             {
                 Utils.Logger.LogError("MarketTab: no page", prefab);
-                if (pendingTab == prefab)
+                if (wantedTab == prefab && pendingTab == prefab)
                 {
                     EndLoading(false);
                 }
@@ -99,7 +102,7 @@ public class MarketTab : BSingleton<MarketTab>
             go.transform.localPosition = Vector3.zero;
             go.transform.localScale = Vector3.one;
             tabs[prefab] = go;
-            if (pendingTab == prefab)
+            if (wantedTab == prefab)
             {
                 ShowPage(prefab, go);
             }

@@ -208,6 +208,7 @@ public class MiniGameMgr : BSingleton<MiniGameMgr>
             {
                 Utils.Logger.LogDebug("OpenMiniGame", game_name, "go == null");
                 finish(false);
+                UIManager.CloseWaitPanel();
                 Loadings.Remove(dicKey);
             }
             else

@@ -21,10 +21,9 @@ using UnityEngine.UI;
         // Use this for initialization
         void Start()
         {
-            // Start shows the ID set in the inspector and clears the highlight, so a SetPage call
-            // before Start is redrawn with the same value.
+            // Start shows the ID set in the inspector, so a SetPage call before Start is redrawn
+            // with the same value; the highlight is left to the list, which may have set it already.
             Number.text = ID.ToString();
-            SetActived(false);
         }
         public void ButtonClick()
         {

@@ -84,10 +84,10 @@ public partial class PlayerManager : MonoBehaviour {
         moneyBienLon = BSingleton<UIGameProcess>.Instance.GameInfo.maxBet;
 
         if (ButtonDanhBienLon != null)
-            ButtonDanhBienLon.transform.GetComponentInChildren<Text>().text = Utilities.formatMoney(moneyBienLon);
+            ButtonDanhBienLon.transform.GetComponentInChildren<Text>(true).text = Utilities.formatMoney(moneyBienLon);
 
         if (ButtonDanhBienNho != null)
-            ButtonDanhBienNho.transform.GetComponentInChildren<Text>().text = Utilities.formatMoney(moneyBienNho);
+            ButtonDanhBienNho.transform.GetComponentInChildren<Text>(true).text = Utilities.formatMoney(moneyBienNho);
 
         this.playerInfos = infos;
         this.InputMoney = infos.InputMoney;
@@ -297,11 +297,6 @@ public partial class PlayerManager : MonoBehaviour {
                         ButtonDanhBienNho.gameObject.SetActive(false);
                         ButtonDanhBienLon.image.sprite = receivedBienSprite;
                         BSingleton<UIBacayManager>.Instance.BetToPlayer(playerID, (uint)moneyBienLon);
-
-                        BSingleton<UIBacayManager>.Instance.BetToPlayer(playerID, (uint)moneyBienLon);
-                        BSingleton<UIBacayManager>.Instance.BetToPlayer(playerID, (uint)moneyBienLon);
-                        BSingleton<UIBacayManager>.Instance.BetToPlayer(playerID, (uint)moneyBienLon);
-
                     });
                 }
 

@@ -598,8 +598,8 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 
 	public void SMOnBetClear(int playerid, byte toetype, int toplayerId, long orderId, long money, ushort error_code)
 	{
-		// A cleared bet refunds the shown amount to the toplayerId seat.
-		PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == toplayerId);
+		// A cleared bet refunds the shown amount to the bettor's seat, which SMOnBetTo debited.
+		PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == playerid);
 		if (playerManager != null)
 		{
 			playerManager.showPlusSubMoneyFromTotal(money);

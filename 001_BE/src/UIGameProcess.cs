@@ -43,14 +43,16 @@ public abstract class UIGameProcess : BSingleton<UIGameProcess>
     }
 
     /// <summary>
-    /// The order matters here. The id is set and registered before the page is shown and before
-    /// OnRoomEnter runs, so overrides already see the right serviceId and GameInfo.
+    /// The order matters here. The id is stored before OnRoomEnter runs, so overrides already see
+    /// the right serviceId and GameInfo; it is registered (replaying the queued events) only once
+    /// the seats exist.
     /// </summary>
     public void InitRoom(ushort serviceId, ushort roomNo, int mainHand, List<KBEngine.PLAYER_INFOS> infos)
     {
-        this.serviceId = serviceId;
+        _serviceId = serviceId;
         SingletonMonoBehaviour<UIManager>.Instance.ShowPage("GamePlayPage");
         OnRoomEnter(roomNo, mainHand, infos);
+        this.serviceId = serviceId;
     }
 
     void OnEnable()

@@ -154,15 +154,21 @@ public class UITLMNManager : BSingleton<UITLMNManager>
         }
         isEnterRoom = true;
         // Replays the handlers that were deferred before entry. Each one now passes its
-        // isEnterRoom check and runs normally.
-        if (waits_act.Count > 0)
-        {
-            foreach (var act in waits_act)
-            {
-                act.Invoke();
-            }
-        }
+        // isEnterRoom check and runs normally; one that queues itself again waits for the deal.
+        ReplayWaits();
+    }
+
+    /// <summary>
+    /// Runs the queued handlers once, in arrival order; any that queue again stay for the next replay.
+    /// </summary>
+    void ReplayWaits()
+    {
+        var acts = new List<System.Action>(waits_act);
         waits_act.Clear();
+        foreach (var act in acts)
+        {
+            act.Invoke();
+        }
     }
 
     public void SMOnGetHandList(List<int> lstplayerid)
@@ -305,6 +311,8 @@ public class UITLMNManager : BSingleton<UITLMNManager>
         Debug.LogWarningFormat("UITLMNManager ShowCardOnHand {0} ", cardInfos.Count);
         ShowMessage(GameData.LanguageData.GetContent(22005), 5);
         BSingleton<SplitCardMgr>.Instance.SplitCard(cardInfos, myPlayer);
+        // Plays that arrived before the seats held cards can be shown now.
+        ReplayWaits();
     }
 
     /// <summary>
@@ -559,7 +567,7 @@ public class UITLMNManager : BSingleton<UITLMNManager>
 
     /// <summary>
     /// If the player is unknown or has no cards yet, the play is queued again and waits for the
-    /// next replay in OnRoomEnter.
+    /// next replay, when the hands are dealt.
     /// </summary>
     public void SMOnSummonCombine(int playerID, CARD_COMBINE52 combine, bool bit0, bool bit1)
     {

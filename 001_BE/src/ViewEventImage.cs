@@ -154,7 +154,7 @@ public class ViewEventImage : BSingleton<ViewEventImage> {
             if (bref && texture != null)
             {
                 downloadSP = Sprite.Create(texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
-                imgShow.sprite = downloadSP;
+                imgShow.overrideSprite = downloadSP;
             }
         });
        

@@ -16,7 +16,7 @@ namespace KBEngine
     /// <summary>
     /// The socket is connected and read on a background thread (through the project's TCPSocket); each decoded
     /// message is queued and handled on the main thread in process(), which also runs the in-events. Out-events it
-    /// fires: onConnectStatus(bool), onLoginBaseapp(), onLoginFailed(ushort), onReloginBaseappSuccessfully(),
+    /// fires: onConnectStatus(bool), onLoginBaseapp(), onLoginFailed(ushort), onLoginBaseappFailed(ushort), onReloginBaseappSuccessfully(),
     /// onReloginBaseappFailed(ushort), onKicked(ushort), onDisableConnect().
     /// </summary>
     public class KBEngineApp
@@ -251,6 +251,10 @@ namespace KBEngine
                     serverdatas_ = (byte[])m[2] ?? new byte[0];
                     close();
                     Event.fireOut("onLoginFailed", (ushort)m[1]);
+                    break;
+                case "loginBaseappFailed":
+                    close();
+                    Event.fireOut("onLoginBaseappFailed", (ushort)m[1]);
                     break;
                 case "reloginOK":
                     Event.fireOut("onReloginBaseappSuccessfully");

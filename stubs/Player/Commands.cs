@@ -36,6 +36,8 @@ namespace Player
             switch (verb)
             {
                 case "wait": Runner.Run(double.Parse(rest, CultureInfo.InvariantCulture)); break;
+                // The pointer pressed at (x0, y0), dragged to (x1, y1) and released, a frame apart: "drag 500 300 100 300".
+                case "drag": Drag(Args.Parse(rest).Select(v => System.Convert.ToSingle(v, CultureInfo.InvariantCulture)).ToArray()); break;
                 case "screen": output.Write(Screen()); break;
                 case "call": Call(rest); break;
                 case "set": Set(rest); break;
@@ -46,7 +48,20 @@ namespace Player
                         host.Game.Push(parts.name, Args.Parse(parts.args).ToArray());
                         break;
                     }
-                default: throw new ArgumentException("unknown command " + verb + " (call, set, click, wait, screen, push)");
+                case "permit":
+                    {
+                        // The web stand-in's permissions for an account (sent at its next login), e.g. "permit player01 charge".
+                        var parts = Split(rest);
+                        (host.Accounts.Find(parts.name) ?? throw new ArgumentException("no account " + parts.name)).Permits.Add(parts.args.Trim());
+                        break;
+                    }
+                // The game server kicks the player ("kick 9") or the connection drops ("drop").
+                case "kick": host.Game.Kick(ushort.Parse(rest)); break;
+                case "drop": host.Game.Disconnect(); break;
+                case "basefail": host.Game.FailBaseapp(ushort.Parse(rest)); break;
+                // The user the Facebook sign-in answers with next, e.g. "fb 1234567890 token1".
+                case "fb": Facebook.Unity.FB.NextLoginUser = (Split(rest).name, Split(rest).args.Trim()); break;
+                default: throw new ArgumentException("unknown command " + verb + " (call, set, click, wait, screen, push, permit, kick, drop, basefail, fb)");
             }
         }
 
@@ -62,7 +77,8 @@ namespace Player
             int dot = path.LastIndexOf('.');
             if (dot < 0) throw new ArgumentException("expected <Component>.<member>");
             string typeName = path.Substring(0, dot);
-            // "Type[objectName]" picks the component on the object of that name (e.g. one game tile among many).
+            // "Type[objectName]" picks the component on the object of that name (e.g. one game tile among many),
+            // "Type[#n]" the n-th live one (from 0; active ones first, in hierarchy order), e.g. one of several list rows.
             string objectName = null;
             int bracket = typeName.IndexOf('[');
             if (bracket > 0 && typeName.EndsWith("]"))
@@ -72,9 +88,13 @@ namespace Player
             }
             var type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
                 .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.Name == typeName || t.FullName == typeName));
+            if (type == null && typeName.Contains('.'))
+                return (Member(typeName) as Component ?? throw new ArgumentException(typeName + " is not a component"), path.Substring(dot + 1));
             if (type == null) throw new ArgumentException("no component type " + typeName);
-            var found = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>().Where(c => c != null && (objectName == null || c.name == objectName))
-                .OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
+            int nth = objectName != null && objectName.StartsWith("#") ? int.Parse(objectName.Substring(1)) : 0;
+            var found = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>()
+                .Where(c => c != null && (objectName == null || objectName.StartsWith("#") || c.name == objectName))
+                .OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ElementAtOrDefault(nth);
             if (found == null) throw new ArgumentException("no live " + typeName);
             return (found, path.Substring(dot + 1));
         }
@@ -117,9 +137,37 @@ namespace Player
         {
             var (target, name) = Target(text.Trim());
             var value = target.GetType().GetField(name, All)?.GetValue(target) ?? target.GetType().GetProperty(name, All)?.GetValue(target);
-            if (value is Button button) button.onClick.Invoke();
-            else if (value is Component c && c.GetComponent<Button>() is Button b) b.onClick.Invoke();
+            var b = value as Button ?? (value as Component)?.GetComponent<Button>() ?? (value as GameObject)?.GetComponent<Button>();
+            // A pointer cannot press a button that is switched off or not interactable.
+            if (b != null && (!b.enabled || !b.interactable)) throw new ArgumentException(name + " is not clickable now");
+            if (b != null) b.onClick.Invoke();
             else throw new ArgumentException(name + " is not a button");
+        }
+
+        /// <summary>"Type.field[i]": a member's value, indexed when it is a list (e.g. TLMNMyPlayer.cards[2], a card in the hand).</summary>
+        static object Member(string path)
+        {
+            var (owner, name) = Target(path);
+            int index = -1, open = name.IndexOf('[');
+            if (open > 0)
+            {
+                index = int.Parse(name.Substring(open + 1, name.Length - open - 2), CultureInfo.InvariantCulture);
+                name = name.Substring(0, open);
+            }
+            var value = owner.GetType().GetField(name, All)?.GetValue(owner) ?? owner.GetType().GetProperty(name, All)?.GetValue(owner)
+                ?? throw new ArgumentException("no member " + name);
+            return index < 0 ? value : ((IList)value)[index];
+        }
+
+        static void Drag(float[] v)
+        {
+            Input.Press(new Vector3(v[0], v[1], 0));
+            UnityHost.Step();
+            Input.MoveTo(new Vector3(v[2], v[3], 0));
+            UnityHost.Step();
+            UnityHost.Step();
+            Input.Release();
+            UnityHost.Step();
         }
 
         /// <summary>Converts a typed command value to a parameter's type.</summary>
@@ -140,6 +188,9 @@ namespace Player
             }
             if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
                 return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            // A type made from one value of this kind (e.g. a card from its packed number 260u16).
+            var make = type.GetConstructor(new[] { value.GetType() });
+            if (make != null) return make.Invoke(new[] { value });
             return Newtonsoft.Json.JsonConvert.DeserializeObject(Newtonsoft.Json.JsonConvert.SerializeObject(value), type);
         }
 
@@ -165,6 +216,7 @@ namespace Player
                     case Toggle toggle: sb.AppendLine(path + (toggle.isOn ? " [x]" : " [ ]")); break;
                     case Button _: sb.AppendLine(path + " [button]"); break;
                     case Dropdown dropdown when dropdown.options.Count > dropdown.value: sb.AppendLine(path + " <" + dropdown.options[dropdown.value].text + ">"); break;
+                    case Image image when image.overrideSprite != null && !string.IsNullOrEmpty(image.overrideSprite.name): sb.AppendLine(path + " #" + image.overrideSprite.name); break;
                     case Text text when !string.IsNullOrEmpty(text.text) && t.GetComponentInParent<InputField>() == null: sb.AppendLine(path + ": " + text.text); break;
                 }
             }

@@ -14,6 +14,8 @@ namespace Player
         public static int Main(string[] args)
         {
             // --free-ports: the servers on free loopback ports (several Players at once).
+            // --asset-bundles: games come as downloadable bundles (LocalConfig.useAssetBunlde), as in a store build.
+            if (Array.IndexOf(args, "--asset-bundles") >= 0) LocalConfig.Ins.useAssetBunlde = true;
             var host = Runner.Boot(Array.IndexOf(args, "--free-ports") >= 0);
             Console.WriteLine("Player: web stand-in at " + host.BaseUrl + ", game server on port " + host.Game.Port);
             var lines = new BlockingCollection<string>();

@@ -22,7 +22,7 @@ namespace Player
                         ("PopupPage", false, new[] { typeof(PopupTabManager) }));
             var root = ui.transform;
             // The room router lives on across scenes (DontDestroyOnLoad): only the first MainMenu makes it.
-            if (BSingleton<UIGameMgr>.Instance == null) Obj("UIGameMgr", null, typeof(UIGameMgr));
+            if (BSingleton<UIGameMgr>.Instance == null) Obj("UIGameMgr", null, typeof(UIGameMgr), typeof(DragThresholdUtil));
             Obj("MiniGameMgr", root, typeof(MiniGameMgr));
             Obj("MailMgr", root, typeof(MailMgr));
             var content = Obj("ContentMgr", root, typeof(ContentMgr)).GetComponent<ContentMgr>();
@@ -51,14 +51,14 @@ namespace Player
             Get<Toggle>(mini, "toglgtBtn").onValueChanged.AddListener(mini.OnPressMiniGameButton);
 
             // Header buttons and helpers.
-            var header = Get<MainMenuPanel>(menu.GetComponent<MainMenuPanel>(), "MusicOnOFF") != null ? menu.GetComponent<MainMenuPanel>() : null;
+            var header = menu.GetComponent<MainMenuPanel>();
             Get<Toggle>(header, "MusicOnOFF").onValueChanged.AddListener(_ => header.MUSICONOFF());
             Button(menu, "JackpotButton", typeof(JackpotButton), c => ((JackpotButton)c).OnClick());
             var chat = (ChatButton)Button(menu, "ChatButton", typeof(ChatButton), c => ((ChatButton)c).ChatClick());
             chat.fixChatId = 1;
             Button(menu, "EventsButton", typeof(EventsButton), c => ((EventsButton)c).OnClick());
             Button(menu, "hotLineUI", typeof(hotLineUI), c => ((hotLineUI)c).OnHotLineClick());
-            var scale = Obj("UIScaleOnPress", menu, typeof(UIScaleOnPress));
+            Obj("UIScaleOnPress", menu, typeof(UIScaleOnPress));
             var more = Obj("MoreButtonUI", menu, typeof(MoreButtonUI)).GetComponent<MoreButtonUI>();
             Get<Toggle>(more, "toglgtBtn").onValueChanged.AddListener(more.OnPressButton);
             var permit = Obj("CashoutButton", menu, typeof(Button));
@@ -78,6 +78,8 @@ namespace Player
                 Obj(tab + "Button", menu, typeof(Button), typeof(PopupTabButton)).GetComponent<PopupTabButton>().Tab = tab;
 
             AccountPopup(ui);
+            // The in-game web page, shown by name (ClientApp.OpenURL).
+            Obj("WebView", ui.UImodules[2], typeof(UIPanel), typeof(CardWebView)).SetActive(false);
             return ui;
         }
 
@@ -125,9 +127,16 @@ namespace Player
             inbox.prefabMailItem = Resources.Load<GameObject>("MailItem");
             inbox.lstPage = PageButtons(inbox.transform);
             Get<Button>(inbox, "btnNhan").onClick.AddListener(inbox.NhanItem);
-            Get<GameObject>(inbox, "mailDetail").SetActive(false);
+            // The list (rows under the scroll view) and the detail: the mail's row, its text, the claim button, the captcha.
+            Get<GameObject>(inbox, "contentList").transform.SetParent(Get<GameObject>(inbox, "scrollView").transform);
+            var detail = Get<GameObject>(inbox, "mailDetail");
+            foreach (var part in new[] { "itemDetail", "txtDetail", "btnNhan", "captchaMgr" })
+                Get<Component>(inbox, part).transform.SetParent(detail.transform);
+            detail.SetActive(false);
             foreach (var tab in new[] { "avatarTabObject", "historyTabObject", "privateTabObject", "storeTabObject", "inboxTabObject", "changePassObject" })
                 Get<GameObject>(popup, tab).SetActive(false);
+            // As in a Unity scene, the popup wakes with the scene (its manager is found by others) and UIManager hides it.
+            popup.gameObject.SetActive(true);
         }
 
         static List<PageNumberItem> PageButtons(Transform parent)
@@ -137,38 +146,37 @@ namespace Player
             {
                 var item = Obj("Page" + i, parent, typeof(Button), typeof(PageNumberItem)).GetComponent<PageNumberItem>();
                 item.ID = i;
+                // The highlight of the current page.
+                item.Actived.sprite = Resources.Load<Sprite>("Buttons/page_active");
                 item.GetComponent<Button>().onClick.AddListener(item.ButtonClick);
                 list.Add(item);
             }
             return list;
         }
 
-        static GameObject Prefab_HistoryItem() => Obj("HistoryItem", null, typeof(RectTransform), typeof(HistoryListItemView));
+        static GameObject Prefab_HistoryItem() => Obj("HistoryItem", null, typeof(HistoryListItemView));
 
-        static GameObject Prefab_MailItem() => Obj("MailItem", null, typeof(RectTransform), typeof(MailItemUI));
+        static GameObject Prefab_MailItem() => Obj("MailItem", null, typeof(MailItemUI));
 
         /// <summary>The chat window: input, text, scrollbar (send: `call ChatMgr.SendMsg`).</summary>
-        static GameObject Prefab_ChatUI() => Obj("ChatUI", null, typeof(RectTransform), typeof(ChatMgr));
+        static GameObject Prefab_ChatUI() => Obj("ChatUI", null, typeof(ChatMgr));
 
         /// <summary>The jackpot board (a mini game): three bet tabs over a scrolling list of JackpotPanelItem rows.</summary>
         static GameObject Prefab_JackpotUIPanel()
         {
-            var go = Obj("JackpotUIPanel", null, typeof(RectTransform), typeof(JackpotUIPanelMgr), typeof(MiniGameDrag));
-            Obj("RectView", go.transform, typeof(RectTransform));
+            var go = Obj("JackpotUIPanel", null, typeof(JackpotUIPanelMgr), typeof(MiniGameDrag));
+            Obj("RectView", go.transform);
             var mgr = go.GetComponent<JackpotUIPanelMgr>();
             var scroll = Obj("Scroll", go.transform, typeof(ScrollRect));
             Set(mgr, "parrentContent", scroll.transform);
-            Set(mgr, "jackpotItemObject", Obj("JackpotItem", null, typeof(RectTransform), typeof(JackpotPanelItem)));
-            Get<GameObject>(mgr, "jackpotItemObject").transform.SetParent(go.transform);
-            Get<GameObject>(mgr, "jackpotItemObject").SetActive(false);
+            var row = Obj("JackpotItem", go.transform, typeof(JackpotPanelItem));
+            row.SetActive(false);
+            Set(mgr, "jackpotItemObject", row);
             return go;
         }
 
         /// <summary>The event banner panel (Next/Back/OnClick are its buttons: `call ViewEventImage.Next`).</summary>
-        static GameObject Prefab_ViewEventImage() => Obj("ViewEventImage", null, typeof(RectTransform), typeof(UIPanel), typeof(ViewEventImage));
-
-        /// <summary>The in-game web page.</summary>
-        static GameObject Prefab_WebView() => Obj("WebView", null, typeof(RectTransform), typeof(UIPanel), typeof(CardWebView));
+        static GameObject Prefab_ViewEventImage() => Obj("ViewEventImage", null, typeof(UIPanel), typeof(ViewEventImage), typeof(DragUIElement));
 
         /// <summary>The panel of a page of the scene's UIManager.</summary>
         public static Transform Page(UIManager ui, string page) => ui.pages.Find(p => p.name == page).panels[0].transform;
@@ -176,10 +184,13 @@ namespace Player
         /// <summary>A game tile: image, names, info lines, open button (its click is `call GameButtonItem[<ImageUrl>].OpenGame`).</summary>
         static GameObject Tile(string name)
         {
-            var go = Obj(name, null, typeof(RectTransform), typeof(GameButtonItem));
+            var go = Obj(name, null, typeof(GameButtonItem));
             var item = go.GetComponent<GameButtonItem>();
             Get<GameObject>(item, "infoObj").SetActive(false);
-            Get<GameObject>(item, "downloading").SetActive(false);
+            var downloading = Get<GameObject>(item, "downloading");
+            item.imgDownloading.transform.SetParent(downloading.transform);
+            Get<Text>(item, "loadPercent").transform.SetParent(downloading.transform);
+            downloading.SetActive(false);
             Get<GameObject>(item, "please_download").SetActive(false);
             return go;
         }
@@ -189,14 +200,14 @@ namespace Player
 
         static GameObject Prefab_GameButtonContanner()
         {
-            var go = Obj("GameButtonContanner", null, typeof(RectTransform), typeof(CanvasGroup), typeof(GridLayoutGroup), typeof(GameButtonContanner));
+            var go = Obj("GameButtonContanner", null, typeof(CanvasGroup), typeof(GridLayoutGroup), typeof(GameButtonContanner));
             go.GetComponent<GameButtonContanner>().gridGroup = go.GetComponent<GridLayoutGroup>();
             return go;
         }
 
         static GameObject Prefab_MessagePopup()
         {
-            var go = Obj("MessagePopup", null, typeof(RectTransform), typeof(UIPanel), typeof(MessagePopup));
+            var go = Obj("MessagePopup", null, typeof(UIPanel), typeof(MessagePopup));
             return go;
         }
     }

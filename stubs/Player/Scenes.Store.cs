@@ -46,11 +46,11 @@ namespace Player
             }
         }
 
-        static GameObject Prefab_BankTopup() => Obj("BankTopup", null, typeof(BankTopup));
+        static GameObject Prefab_BankTopup() => StorePrefab("BankTopup", typeof(BankTopup));
 
         static GameObject Prefab_BankCashout()
         {
-            var page = Obj("BankCashout", null, typeof(BankCashout));
+            var page = StorePrefab("BankCashout", typeof(BankCashout));
             var cashout = page.GetComponent<BankCashout>();
             // The bank picker and the branch field sit in the parts the page shows or hides.
             Get<Dropdown>(cashout, "drpBankCode").transform.SetParent(Get<GameObject>(cashout, "bankobj").transform);
@@ -58,14 +58,14 @@ namespace Player
             return page;
         }
 
-        static GameObject Prefab_VNCard() => Obj("VNCard", null, typeof(VNCard));
+        static GameObject Prefab_VNCard() => StorePrefab("VNCard", typeof(VNCard));
 
-        static GameObject Prefab_VNGetCard() => Obj("VNGetCard", null, typeof(VNGetCard));
+        static GameObject Prefab_VNGetCard() => StorePrefab("VNGetCard", typeof(VNGetCard));
 
         /// <summary>The SMS page with its package rows (as many as the config has SMS packages, and one spare).</summary>
         static GameObject Prefab_SmsCharge()
         {
-            var page = Obj("SmsCharge", null, typeof(SmsChargeUI));
+            var page = StorePrefab("SmsCharge", typeof(SmsChargeUI));
             for (int i = 0; i < 2; i++)
             {
                 var row = Obj("Row" + i, page.transform, typeof(smschargeItemUI)).GetComponent<smschargeItemUI>();
@@ -74,12 +74,24 @@ namespace Player
             return page;
         }
 
-        static GameObject Prefab_CardInfoItem() => Obj("CardInfoItem", null, typeof(CardInfoitem));
+        static GameObject Prefab_CardInfoItem() => StorePrefab("CardInfoItem", typeof(CardInfoitem));
 
-        static GameObject Prefab_CardInfoItem_Mini() => Obj("CardInfoItem_Mini", null, typeof(CardInfoitem));
+        static GameObject Prefab_CardInfoItem_Mini() => StorePrefab("CardInfoItem_Mini", typeof(CardInfoitem));
 
-        static GameObject Prefab_ViewCard() => Obj("ViewCard", null, typeof(UIPanel), typeof(ViewCardUI));
+        static GameObject Prefab_ViewCard() => StorePrefab("ViewCard", typeof(UIPanel), typeof(ViewCardUI));
 
-        static GameObject Prefab_ViewCardInfo() => Obj("ViewCardInfo", null, typeof(ViewCardInfoUI));
+        static GameObject Prefab_ViewCardInfo() => StorePrefab("ViewCardInfo", typeof(ViewCardInfoUI));
+
+        /// <summary>
+        /// A prefab root made inactive before its components, so their Awake/OnEnable run only in the copies the game
+        /// makes (an asset's copy starts active), never in the template.
+        /// </summary>
+        static GameObject StorePrefab(string name, params System.Type[] components)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            foreach (var t in components) go.AddComponent(t);
+            return go;
+        }
     }
 }

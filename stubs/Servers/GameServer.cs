@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -20,6 +21,8 @@ namespace Servers
     {
         public const long StartCash = 50000;
         public const long StartGold = 1000000;
+        /// <summary>onCreateAvatarResult's code for a character name another account has.</summary>
+        public const ushort NameTaken = 1;
 
         sealed class Client
         {
@@ -54,6 +57,8 @@ namespace Servers
         }
 
         public int Port { get; private set; }
+        /// <summary>Test hook: a non-zero code refuses every login with it (onLoginFailed), as a server refusal.</summary>
+        public ushort RefuseLogins { get; set; }
 
         /// <summary>Every base call received, in order (all entities, handled ones included); a snapshot.</summary>
         public List<(string method, object[] args)> Calls
@@ -110,6 +115,31 @@ namespace Servers
                 var c = player?.Client;
                 if (c == null) return false;
                 Send(c, "kick", code);
+                Hangup(c);
+                return true;
+            }
+        }
+
+        /// <summary>Ends that player's connection without a word, as a network loss (the client gets onDisableConnect).</summary>
+        public bool Disconnect()
+        {
+            lock (gate)
+            {
+                var c = player?.Client;
+                if (c == null) return false;
+                Hangup(c);
+                return true;
+            }
+        }
+
+        /// <summary>Tells that player's client its base-app login failed (onLoginBaseappFailed), then closes the connection.</summary>
+        public bool FailBaseapp(ushort code)
+        {
+            lock (gate)
+            {
+                var c = player?.Client;
+                if (c == null) return false;
+                Send(c, "loginBaseappFailed", code);
                 Hangup(c);
                 return true;
             }
@@ -187,9 +217,9 @@ namespace Servers
         void Login(Client c, string user, string token)
         {
             var acc = accounts.CheckToken(user, token) ? Resolve(user) : null;
-            if (acc == null)
+            if (acc == null || RefuseLogins != 0)
             {
-                Send(c, "loginFailed", Wire.ErrNamePassword, new byte[0]);
+                Send(c, "loginFailed", acc == null ? Wire.ErrNamePassword : RefuseLogins, new byte[0]);
                 Hangup(c);
                 return;
             }
@@ -228,6 +258,12 @@ namespace Servers
             {
                 if (method == "reqCreateAvatar" && args.Length >= 2)
                 {
+                    string name = Convert.ToString(args[0]);
+                    if (s.AvatarDbid == 0 && sessions.Values.Any(o => o.Avatar != null && string.Equals((string)o.Avatar["name"], name, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        Send(c, "callClient", s.AccountEntity, "onCreateAvatarResult", new List<object> { NameTaken });
+                        return;
+                    }
                     if (s.AvatarDbid == 0)
                     {
                         s.AvatarDbid = nextDbid++;

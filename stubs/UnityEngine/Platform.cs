@@ -60,13 +60,20 @@ namespace UnityEngine
     }
 
     // No pointer here: the Player drives the UI through typed commands.
+    // The pointer is the host's (mouse button 0): pressed, moved and released between frames; Down and Up hold during
+    // the frame after the change, as Unity reports them. No touches.
     public static class Input
     {
-        public static Vector3 mousePosition => Vector3.zero;
+        static bool held;
+        static int downFrame = -1, upFrame = -1;
+        public static Vector3 mousePosition { get; private set; }
         public static Touch[] touches => new Touch[0];
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        public static bool GetMouseButton(int button) => button == 0 && held;
+        public static bool GetMouseButtonDown(int button) => button == 0 && Time.frameCount == downFrame;
+        public static bool GetMouseButtonUp(int button) => button == 0 && Time.frameCount == upFrame;
+        public static void Press(Vector3 at) { mousePosition = at; held = true; downFrame = Time.frameCount + 1; }
+        public static void MoveTo(Vector3 at) => mousePosition = at;
+        public static void Release() { held = false; upFrame = Time.frameCount + 1; }
     }
 
     public static class Social

@@ -28,11 +28,42 @@ public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
             onFinished(true);
     }
 
-    /// <summary>Fetches the bundle of a game before it is opened; from Resources it is always there.</summary>
+    /// <summary>
+    /// Fetches the bundle of a game before it is opened (from Resources it is always there): progress runs over a
+    /// few frames, then every tile hears UI.UIUpdate.DownloadDone with the bundle's name.
+    /// </summary>
     public void DownloadAsset(string assetName, Action<bool> onFinished, Action<int, float> progress)
     {
-        if (progress != null)
-            progress(1, 1f);
+        if (!LocalConfig.Ins.useAssetBunlde)
+        {
+            if (progress != null)
+                progress(1, 1f);
+            if (onFinished != null)
+                onFinished(true);
+            return;
+        }
+        StartCoroutine(Download(assetName, onFinished, progress));
+    }
+
+    IEnumerator Download(string assetName, Action<bool> onFinished, Action<int, float> progress)
+    {
+        string realName;
+        string bundle = GameData.AssetbundleData.GetAssetBundleName(assetName, out realName);
+        if (string.IsNullOrEmpty(bundle))
+        {
+            Utils.Logger.LogError("DownloadAsset", assetName, "has no asset bundle");
+            if (onFinished != null)
+                onFinished(false);
+            yield break;
+        }
+        for (int step = 1; step <= 4; step++)
+        {
+            if (progress != null)
+                progress(0, step / 4f);
+            yield return null;
+        }
+        AssetBundles.AssetBundleManager.LoadAssetBundle(bundle);
+        KBEngine.Event.fireOut(KBEngine.EventName.UI.UIUpdate.DownloadDone, bundle);
         if (onFinished != null)
             onFinished(true);
     }

@@ -457,6 +457,7 @@ public class AvatarProxy : KBEngine.Entity
         Event.registerIn(EventName.Avatar.AddServiceInfoListenerReq, this, "AddServiceInfoListenerReq");
         Event.registerIn(EventName.Avatar.RemoveServiceInfoListenerReq, this, "RemoveServiceInfoListenerReq");
         Event.registerIn(EventName.Avatar.CancelLeaveRoom, this, "CancelLeaveRoom");
+        Event.registerIn(EventName.Avatar.say, this, "Say");
         Event.registerIn(EventName.Avatar.ChatReq, this, "ChatReq");
         Event.registerIn(EventName.Avatar.AddChatListenerReq, this, "AddChatListenerReq");
         Event.registerIn(EventName.Avatar.RemoveChatListenerReq, this, "RemoveChatListenerReq");

@@ -7,11 +7,11 @@ namespace KBEngine
 	public enum GameType : ushort
 	{
 		None = 0,
-		BACAY = 1,
-		XOCDIA = 2,
-		TLMN = 3,
-		TLMNSOLO = 4,
-		LIENG = 5,
+		TLMN = 1,
+		BACAY = 2,
+		XOCDIA = 6,
+		TLMNSOLO = 7,
+		LIENG = 8,
 		TAIXIU = 13,
 		SLOT = 18
 	}

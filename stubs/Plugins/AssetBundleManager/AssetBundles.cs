@@ -1,4 +1,6 @@
-// Stand-in for Unity's AssetBundleManager sample (namespace AssetBundles): platform folder name and the cache check.
+// Stand-in for Unity's AssetBundleManager sample (namespace AssetBundles): platform folder name, loading a bundle
+// into the cache (no bundle content exists here) and the cache check.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace AssetBundles
@@ -23,7 +25,18 @@ namespace AssetBundles
 
     public static class AssetBundleManager
     {
-        /// <summary>No bundle is ever downloaded here, so none is cached.</summary>
-        public static bool IsVersionCached(string assetBundleName) => false;
+        static readonly HashSet<string> cached = new HashSet<string>();
+
+        /// <summary>Fetches the bundle into the cache.</summary>
+        public static void LoadAssetBundle(string assetBundleName)
+        {
+            lock (cached) cached.Add(assetBundleName);
+        }
+
+        /// <summary>True once the bundle was loaded in this run.</summary>
+        public static bool IsVersionCached(string assetBundleName)
+        {
+            lock (cached) return cached.Contains(assetBundleName);
+        }
     }
 }

@@ -1,0 +1,460 @@
+// Lobby (issue 4): header, game pages and tiles, opening games, mini-game windows, jackpot board, chat, mail, history,
+// account popup, event banner and the menu's helpers, driven through the MainMenu scene with the Player's typed commands
+// (e.g. `call MainPageButton[PageMainRoom].ShowPage`, `call GameButtonItem[btn_tlmn].OpenGame`, `call JackpotButton.OnClick`,
+// `push OnGetJackpotInfo [401u16] [5000i32]`, `call ChatButton.ChatClick`, `call PopupTabButton[InboxButton].OnButtonClick`).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameData;
+using Player;
+using Servers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LobbyTests
+{
+    static ServerHost Enter(Action<ServerHost> before = null)
+    {
+        var host = Game.Boot();
+        before?.Invoke(host);
+        Game.Login(host);
+        return host;
+    }
+
+    static void Do(ServerHost host, params string[] lines)
+    {
+        var run = new Commands(host, TextWriter.Null);
+        foreach (var line in lines) run.Run(line);
+    }
+
+    static void Until(Func<bool> done, string what = null) =>
+        Assert.True(Runner.RunUntil(done, 20), (what ?? "condition") + "\n" + Commands.Screen());
+
+    static bool Called(ServerHost host, string method, params object[] args) =>
+        host.Game.Calls.Any(c => c.method == method && (args.Length == 0 || c.args.SequenceEqual(args)));
+
+    static string Text(Component c, string field) => Scenes.Get<Text>(c, field).text;
+
+    /// <summary>The menu's tiles now shown, by image name.</summary>
+    static List<string> Tiles()
+    {
+        var list = Scenes.Get<Transform>(GameCardMenuPanel.Instance, "parentList");
+        return list.GetComponentsInChildren<GameButtonItem>().Select(t => t.name).ToList();
+    }
+
+    static void Page(ServerHost host, string page)
+    {
+        Do(host, "call MainPageButton[Page" + page + "].ShowPage");
+        Until(() => !Scenes.Get<bool>(GameCardMenuPanel.Instance, "isShowingContainer"), "the page shown");
+    }
+
+    [Fact]
+    public void Header_shows_the_player_and_follows_money_changes()
+    {
+        var host = Enter();
+        try
+        {
+            var header = MainMenuPanel.Instance;
+            Assert.Equal("player01", Text(header, "playerNameText"));
+            Assert.Equal("1,000,000", Text(header, "moneyText"));
+            Assert.Equal("50,000", Text(header, "cashText"));
+            host.Game.SetProperty("gold", 1234567L);
+            host.Game.SetProperty("cash", 777L);
+            Until(() => Text(header, "moneyText") == "1,234,567" && Text(header, "cashText") == "777");
+
+            // While a mini game is open the header waits; closing it sends UpdateMoney.
+            Do(host, "call JackpotButton.OnClick");
+            Until(() => MiniGameMgr.Instance.isMiniGameOpen);
+            host.Game.SetProperty("gold", 5L);
+            Until(() => ClientApp.thePlayer.gold == 5);
+            Runner.Run(0.3);
+            Assert.Equal("1,234,567", Text(header, "moneyText"));
+            Do(host, "call JackpotButton.OnClick");
+            Until(() => Text(header, "moneyText") == "5");
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Pages_show_their_tiles_less_the_removed_game_types_and_switch_the_jackpot_listener()
+    {
+        // Game type 1 (slots) is switched off in the config.
+        var host = Enter(h => h.Web.Config["gameRemove"] = "1");
+        try
+        {
+            Until(() => Tiles().Count > 0, "tiles on the default page");
+            var shown = GameButtonData.dataMap.Values.Where(d => d.statusOfGame != GameButtonData.GameStatus.Disable && d.gameType != 1);
+            Assert.Equal(shown.Where(d => d.showPage >= 1 && d.showPage <= 3).Select(d => d.ImageUrl).OrderBy(n => n), Tiles().OrderBy(n => n));
+            Assert.DoesNotContain("btn_slot1", Tiles());
+            Assert.True(Called(host, "AddServiceInfoListenerReq", (ushort)18, -1));
+
+            Page(host, "MainMiniGame");
+            Assert.Equal(shown.Where(d => d.showPage == 2).Select(d => d.ImageUrl).OrderBy(n => n), Tiles().OrderBy(n => n));
+            Assert.True(Called(host, "RemoveServiceInfoListenerReq", (ushort)18, -1) && Called(host, "AddServiceInfoListenerReq", (ushort)18, -3));
+            // Back and forth: the pooled containers hold every tile again.
+            Page(host, "MainRoom");
+            Assert.Equal(shown.Where(d => d.showPage == 1).Select(d => d.ImageUrl).OrderBy(n => n), Tiles().OrderBy(n => n));
+            Page(host, "MainMiniGame");
+            Assert.Equal(shown.Where(d => d.showPage == 2).Select(d => d.ImageUrl).OrderBy(n => n), Tiles().OrderBy(n => n));
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Jackpots_go_on_the_slot_tiles_of_services_noticed_on_the_page()
+    {
+        var host = Enter();
+        try
+        {
+            Until(() => Tiles().Contains("btn_slot1"));
+            // 401 is noticed on the main page, 402 on none.
+            Do(host, "push OnGetJackpotInfo [401u16, 402u16] [123456i32, 999i32]");
+            var tile = UnityEngine.Object.FindObjectsOfType<GameButtonItem>().First(t => t.name == "btn_slot1");
+            Until(() => Text(tile, "textinfo1") == "123,456");
+            Assert.True(Scenes.Get<GameObject>(tile, "infoObj").activeSelf);
+            Assert.False(Scenes.Get<Text>(tile, "textinfo2").gameObject.activeSelf && Text(tile, "textinfo2") == "999");
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void A_tile_opens_its_game_by_type_and_a_game_without_a_machine_shows_the_popup()
+    {
+        var host = Enter();
+        try
+        {
+            Until(() => Tiles().Contains("btn_tlmn"));
+            Do(host, "call GameButtonItem[btn_tlmn].OpenGame");
+            Until(() => UIManager.Instance.GetCurrentPage() == "MilestonePage");
+            Assert.Equal(KBEngine.GameType.TLMN, UIGameMgr.Instance.gameType);
+
+            Page(host, "MainMiniGame");
+            Do(host, "call GameButtonItem[btn_minixocdia].OpenGame");
+            Until(() => Commands.Screen().Contains(LanguageData.GetContent(20009, "MiniXocDia")), "popup 20008/20009");
+            Do(host, "call MessagePopup.OnButtonOk");
+
+            Do(host, "call GameButtonItem[btn_minislots].OpenGame");
+            Until(() => GameObject.Find("MiniSlots(Clone)") != null && MiniGameMgr.Instance.isMiniGameOpen, "the mini game window");
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void A_game_not_yet_downloaded_downloads_first_then_opens()
+    {
+        var host = Game.Boot();
+        LocalConfig.Ins.useAssetBunlde = true;
+        try
+        {
+            Game.Login(host);
+            Page(host, "MainMiniGame");
+            var tile = UnityEngine.Object.FindObjectsOfType<GameButtonItem>().First(t => t.name == "btn_taixiu");
+            Assert.True(Scenes.Get<GameObject>(tile, "please_download").activeSelf);
+            Do(host, "call GameButtonItem[btn_taixiu].OpenGame");
+            Assert.True(Scenes.Get<GameObject>(tile, "downloading").activeSelf);
+            Until(() => Text(tile, "loadPercent") == "50%");
+            // DownloadDone puts the tile back to normal; the game opens on the next click.
+            Until(() => !Scenes.Get<GameObject>(tile, "please_download").activeSelf && !Scenes.Get<GameObject>(tile, "downloading").activeSelf);
+            Assert.True(AssetBundles.AssetBundleManager.IsVersionCached("taixiu"));
+            Assert.False(MiniGameMgr.Instance.isMiniGameOpen);
+        }
+        finally
+        {
+            LocalConfig.Ins.useAssetBunlde = false;
+            Game.Stop(host);
+        }
+    }
+
+    class Heard
+    {
+        public List<string> opened = new List<string>(), closed = new List<string>();
+        public void Opened(string name) => opened.Add(name);
+        public void Closed(string name) => closed.Add(name);
+    }
+
+    [Fact]
+    public void Mini_game_windows_open_under_the_mini_game_canvas_and_close_when_dragged_off_screen()
+    {
+        var host = Enter();
+        var heard = new Heard();
+        KBEngine.Event.registerOut(MiniGameMgr.OnMiniGameOpen, heard, "Opened");
+        KBEngine.Event.registerOut(MiniGameMgr.OnMiniGameClose, heard, "Closed");
+        try
+        {
+            Do(host, "call JackpotButton.OnClick");
+            Until(() => heard.opened.Contains("JackpotUIPanel"));
+            var window = JackpotUIPanelMgr.Instance.transform;
+            Assert.Equal(UIManager.Instance.GetCanvas(UIManager.UIModuleType.MiniGame), window.parent);
+            Assert.False(UIManager.Instance.FindPanel("WaitPanel").activeSelf);
+
+            Do(host, "call MiniGameDrag.OnBeginDrag {\"position\": {\"x\": 0f32, \"y\": 0f32}}",
+                     "call MiniGameDrag.OnDrag {\"position\": {\"x\": 1500f32, \"y\": 0f32}}",
+                     "call MiniGameDrag.OnEndDrag {\"position\": {\"x\": 1500f32, \"y\": 0f32}}");
+            Until(() => heard.closed.Contains("JackpotUIPanel"));
+            Assert.False(window.gameObject.activeSelf);
+            Assert.False(MiniGameMgr.Instance.isMiniGameOpen);
+
+            // A mini game that cannot be loaded reports failure and leaves no wait panel.
+            bool? result = null;
+            MiniGameMgr.Instance.OpenMiniGame("NoSuchGame", ok => result = ok);
+            Until(() => result == false);
+            Assert.False(UIManager.Instance.FindPanel("WaitPanel").activeSelf);
+        }
+        finally
+        {
+            KBEngine.Event.deregisterOut(MiniGameMgr.OnMiniGameOpen, heard, "Opened");
+            KBEngine.Event.deregisterOut(MiniGameMgr.OnMiniGameClose, heard, "Closed");
+            Game.Stop(host);
+        }
+    }
+
+    [Fact]
+    public void The_mini_game_list_unrolls_and_a_game_opened_from_it_rolls_it_up()
+    {
+        var host = Enter();
+        try
+        {
+            var ui = UnityEngine.Object.FindObjectOfType<MiniGameUI>();
+            var content = Scenes.Get<RectTransform>(ui, "ParentContent");
+            var minis = GameButtonData.GetList(GameButtonData.PageType.Minigame);
+            Assert.Equal(minis.Select(d => d.ImageUrl).OrderBy(n => n), content.GetComponentsInChildren<GameButtonItem>().Select(t => t.name).OrderBy(n => n));
+            Do(host, "set MiniGameUI.toglgtBtn true");
+            Until(() => Math.Abs(content.sizeDelta.y - 150 * minis.Count) < 0.01f, "the list open");
+            Do(host, "call GameButtonItem[mini_taixiu].OpenGame");
+            Assert.False(Scenes.Get<Toggle>(ui, "toglgtBtn").isOn);
+            Until(() => content.sizeDelta.y == 0, "the list closed");
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Jackpot_board_lists_the_services_of_its_board_grouped_by_bet()
+    {
+        var host = Enter();
+        try
+        {
+            // Services of slot 1 on the boards: 100 and 1000 on board 1, 1000 on board 2.
+            Slot.Service.dataMaps[9101] = new Slot.Service { id = 9101, slotID = 1, minBet = 100, noticeBoard = 1, noticePage = new List<int>() };
+            Slot.Service.dataMaps[9102] = new Slot.Service { id = 9102, slotID = 1, minBet = 1000, noticeBoard = 1, noticePage = new List<int>() };
+            Slot.Service.dataMaps[9201] = new Slot.Service { id = 9201, slotID = 1, minBet = 1000, noticeBoard = 2, noticePage = new List<int>() };
+            Do(host, "call JackpotButton.OnClick");
+            Until(() => Called(host, "AddServiceInfoListenerReq", (ushort)18, -(1 << 16)));
+            Do(host, "push OnGetJackpotInfo [9101u16, 9102u16, 9201u16, 9101u16] [100i32, 200i32, 300i32, 400i32]");
+            Func<List<string>> rows = () => JackpotUIPanelMgr.Instance.GetComponentsInChildren<JackpotPanelItem>().Select(r => r.textMoney.text).ToList();
+            Until(() => rows().SequenceEqual(new[] { "100" }), "board 1, bet 100");
+
+            Do(host, "call JackpotUIPanelMgr.On1000Click true");
+            Assert.True(Called(host, "RemoveServiceInfoListenerReq", (ushort)18, -(1 << 16)) && Called(host, "AddServiceInfoListenerReq", (ushort)18, -(2 << 16)));
+            Do(host, "push OnGetJackpotInfo [9101u16, 9102u16, 9201u16] [100i32, 200i32, 300i32]");
+            Until(() => rows().SequenceEqual(new[] { "300" }), "board 2, bet 1000");
+            Assert.Equal("slot1", JackpotUIPanelMgr.Instance.GetComponentInChildren<JackpotPanelItem>().textGameName.text);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Chat_loads_history_sends_and_receives_and_shows_server_notices()
+    {
+        var host = Enter();
+        try
+        {
+            Do(host, "call ChatButton.ChatClick");
+            Until(() => Called(host, "AddChatListenerReq", (ushort)1, 0u, 0u), "the chat listener");
+            Do(host, "push AddChatListenerResp 1u16 [{\"name\": \"GM\", \"msg\": \"Chao mung\", \"time\": 100u32, \"channelID\": 5u8}, {\"name\": \"ban1\", \"msg\": \"hello\", \"time\": 101u32, \"channelID\": 4u8}] 2u32 101u32 [] 0u32 0u32");
+            var chat = UnityEngine.Object.FindObjectOfType<ChatMgr>();
+            Until(() => chat.txtContent.text.Contains("[GM] Chao mung") && chat.txtContent.text.Contains("ban1: hello"));
+
+            Do(host, "set ChatMgr.inputMessage \"xin chao\"", "call ChatMgr.SendMsg", "set ChatMgr.inputMessage \"\"", "call ChatMgr.SendMsg");
+            Until(() => Called(host, "ChatReq", (byte)5, (ushort)1, "xin chao"));
+            Runner.Run(0.3);
+            Assert.Equal(1, host.Game.Calls.Count(c => c.method == "ChatReq"));
+
+            Do(host, "push OnChat 5u8 1u16 \"player01\" \"xin chao\" 200u32", "push OnChat 5u8 2u16 \"khac\" \"phong khac\" 201u32",
+                     "push OnChat 7u8 1u16 \"ban2\" \"the gioi\" 202u32");
+            Until(() => chat.txtContent.text.Contains("player01 (tôi): xin chao"));
+            Assert.DoesNotContain("phong khac", chat.txtContent.text);
+            Assert.DoesNotContain("the gioi", chat.txtContent.text);
+            Until(() => Text(MessageMgr.Instance, "textNotification") == "the gioi", "the world message as a notification");
+
+            Do(host, "call ChatMgr.SetWordChannel");
+            Assert.Contains("ban2: the gioi", chat.txtContent.text);
+            Assert.False(chat.inputMessage.interactable);
+
+            Do(host, "push ShowTextID 0u8 2303u32");
+            Until(() => Text(MessageMgr.Instance, "textNotification") == "Tài Xỉu", "ShowTextID");
+            Do(host, "call ChatButton.ChatClick");
+            Until(() => Called(host, "RemoveChatListenerReq", (ushort)1));
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    static string Mail(long id, string title, uint state, uint time) =>
+        "{\"mail_id\": " + id + "i64, \"from\": \"GM\", \"title\": \"" + title + "\", \"state\": " + state + "u32, \"type\": 0u8, \"time\": " + time + "u32}";
+
+    static List<string> MailRows() => UnityEngine.Object.FindObjectsOfType<MailItemUI>()
+        .Where(m => m.transform.parent.name == "contentList").Select(m => Scenes.Get<Text>(m, "txtTitle").text).ToList();
+
+    [Fact]
+    public void Inbox_lists_newest_mail_first_pages_and_claims_an_attachment_with_the_captcha()
+    {
+        var host = Enter();
+        try
+        {
+            Do(host, "call PopupTabButton[InboxButton].OnButtonClick");
+            Until(() => Called(host, "MailGetInfoReq", 1), "MailGetInfoReq");
+            Do(host, "push OnGetMailInfo [" + Mail(1, "Cu", 1, 1000) + ", " + Mail(2, "Qua", 2, 3000) + ", " + Mail(3, "An", 6, 4000) + ", " + Mail(4, "Giua", 0, 2000) + "] 1i32 2i32");
+            Until(() => MailRows().SequenceEqual(new[] { "Qua", "Giua", "Cu" }), "newest first, state 6 hidden");
+
+            Do(host, "call PageNumberItem[Page2].ButtonClick");
+            Until(() => Called(host, "MailGetInfoReq", 2));
+            Do(host, "push OnGetMailInfo [" + Mail(5, "Trang hai", 0, 500) + "] 2i32 2i32");
+            Until(() => MailRows().SequenceEqual(new[] { "Trang hai" }), "page 2 without the rows of page 1");
+
+            Do(host, "push OnGetMailInfo [" + Mail(2, "Qua", 2, 3000) + "] 1i32 2i32", "call MailItemUI[#0].OpenDetail");
+            Until(() => Called(host, "MailReadReq", 2L));
+            Do(host, "push MailReadResp {\"mail_id\": 2i64, \"from\": \"GM\", \"title\": \"Qua\", \"state\": 2u32, \"type\": 1u8, \"time\": 3000u32, \"name\": \"GM\", \"text\": \"Tang ban 5 luot quay\", \"timeout\": 0u32, \"attachment\": [5u32]} 0u16");
+            var inbox = HopthuTab.Instance;
+            Until(() => Text(inbox, "txtDetail") == "Tang ban 5 luot quay" && Called(host, "MailGetAttachInfoReq", 2L));
+            Assert.True(Scenes.Get<Button>(inbox, "btnNhan").gameObject.activeInHierarchy);
+
+            // No captcha typed: the mail error 209, nothing sent.
+            Do(host, "click HopthuTab.btnNhan");
+            Until(() => Commands.Screen().Contains(ErrorMaps.GetDesc("mail", 209)));
+            Do(host, "call MessagePopup.OnButtonOk");
+            Assert.False(Called(host, "MailRecvAttachReq"));
+
+            Do(host, "push MailGetAttachInfoResp 2i64 {\"id\": [1u32], \"held\": [5u32]} 77i64 0u16", "set CaptchaMgr.inputCapcha \"1234\"", "click HopthuTab.btnNhan");
+            Until(() => Called(host, "MailRecvAttachReq", 2L, "1234"));
+            Do(host, "push MailRecvAttachResp 2i64 1001u16");
+            Until(() => Commands.Screen().Contains(ErrorMaps.GetDesc("mail", 1001)));
+            Do(host, "call MessagePopup.OnButtonOk", "push MailRecvAttachResp 2i64 0u16");
+            Until(() => !Scenes.Get<Button>(inbox, "btnNhan").gameObject.activeSelf);
+            Assert.Equal(4u, MailMgr.Instance.lstMails.Single(m => m.mail_id == 2).state);
+
+            // An answer about mail no longer listed is dropped.
+            Do(host, "push MailGetAttachInfoResp 99i64 {\"id\": [], \"held\": []} 0i64 0u16");
+            Runner.Run(0.3);
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    static string History(long id, int money, long balance, byte extraType = 0, string extra = "") =>
+        "{\"transID\": " + id + "i64, \"serviceID\": 101u16, \"transTime\": 1700000000u32, \"transMoney\": " + money + "i32, \"money\": " + balance
+        + "i64, \"reason\": 1u16, \"desc\": \"Giao dich " + id + "\", \"extra_data_type\": " + extraType + "u8, \"extra_data\": \"" + extra + "\"}";
+
+    [Fact]
+    public void History_tab_asks_per_type_and_page_and_shows_rows_with_the_current_page_lit()
+    {
+        var host = Enter();
+        try
+        {
+            Do(host, "call PopupTabButton[HistoryButton].OnButtonClick");
+            Until(() => Called(host, "GetBankHistoryReq", (byte)1, (short)1), "the default tab, cash play");
+            Do(host, "push GetBankHistoryResp 1u8 [" + History(11, -5000, 45000) + ", " + History(12, 20000, 65000) + "] 1i32 3i32");
+            var rows = HistoryMgr.Instance.lstViews;
+            Until(() => rows.Count(r => r.gameObject.activeSelf) == 2);
+            var row = rows.First(r => r.magdText.text == "0000000B");
+            Assert.Equal("-5.000", row.phatsinhText.text);
+            Assert.Equal("45.000", row.soduText.text);
+            Assert.Equal("Giao dich 11", row.motaText.text);
+            Assert.True(row.iconRuby.gameObject.activeSelf);
+            Runner.Run(0.3);
+            var pages = HistoryMgr.Instance.lstPage;
+            Assert.Equal(new[] { true, true, true, false, false }, pages.Select(p => p.gameObject.activeSelf));
+            Assert.Equal(new[] { true, false, false }, pages.Take(3).Select(p => p.Actived.gameObject.activeSelf));
+
+            Do(host, "call PageNumberItem[Page3].ButtonClick");
+            Until(() => Called(host, "GetBankHistoryReq", (byte)1, (short)3));
+            Do(host, "push GetBankHistoryResp 1u8 [" + History(13, 100, 100, 1, "card") + "] 3i32 3i32");
+            Until(() => rows.Count(r => r.gameObject.activeSelf) == 1 && pages[2].Actived.gameObject.activeSelf && !pages[0].Actived.gameObject.activeSelf);
+            Assert.True(rows[0].btnInfo.gameObject.activeSelf);
+
+            // Another type starts at page 1; the same type again asks nothing.
+            Do(host, "set HistoryTabButton[HistoryTopupGold].toggleButton true");
+            Until(() => Called(host, "GetBankHistoryReq", (byte)2, (short)1));
+            int asked = host.Game.Calls.Count(c => c.method == "GetBankHistoryReq");
+            Do(host, "call HistoryTabButton[HistoryTopupGold].OnClick true");
+            Assert.Equal(asked, host.Game.Calls.Count(c => c.method == "GetBankHistoryReq"));
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Account_popup_opens_each_tab_and_closes_to_the_menu()
+    {
+        var host = Enter();
+        try
+        {
+            var popup = PopupTabManager.Instance;
+            Func<string, bool> shown = tab => Scenes.Get<GameObject>(popup, tab).activeSelf;
+            Do(host, "call PopupTabButton[InboxButton].OnButtonClick");
+            Until(() => UIManager.Instance.GetCurrentPage() == "PopupPage" && shown("inboxTabObject"));
+            Do(host, "set PopupTabButton[TabHistory].togleButton true");
+            Until(() => shown("historyTabObject") && !shown("inboxTabObject"));
+            Do(host, "set PopupTabButton[TabPrivate].togleButton true");
+            Until(() => shown("privateTabObject") && !shown("historyTabObject"));
+            Do(host, "click PopupTabManager.exitButton");
+            Until(() => UIManager.Instance.GetCurrentPage() == "MainMenuPage");
+            Do(host, "call PopupTabButton[AvatarButton].OnButtonClick");
+            Until(() => UIManager.Instance.GetCurrentPage() == "PopupPage" && shown("avatarTabObject") && !shown("privateTabObject"));
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Event_banner_opens_by_itself_steps_through_the_images_and_follows_their_links()
+    {
+        var host = Enter();
+        try
+        {
+            Until(() => ViewEventImage.Instance != null && ViewEventImage.Instance.isActiveAndEnabled, "the banner after 5 s");
+            var img = ViewEventImage.Instance.imgShow;
+            Assert.Equal("khaitruong1", img.overrideSprite.name);
+            Do(host, "call ViewEventImage.Next");
+            Assert.Equal("khaitruong2", img.overrideSprite.name);
+            Do(host, "call ViewEventImage.Back", "call ViewEventImage.OnClick");
+            Until(() => UIManager.Instance.FindPanel("WebView").activeSelf);
+            Assert.Equal("https://example.com/khai-truong", CardWebView.Instance.currentUrl);
+            Assert.False(ViewEventImage.Instance.gameObject.activeSelf);
+
+            // An image pushed on chat channel 8 shows over the configured one.
+            Do(host, "push OnChat 8u8 0u16 \"\" \"" + host.BaseUrl + "bgloading/event.png\" 0u32");
+            Until(() => ViewEventImage.Instance.isActiveAndEnabled && img.overrideSprite != null && img.overrideSprite.texture != null, "the pushed image");
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Menu_helpers_follow_the_game_config_and_the_account_permits()
+    {
+        var host = Enter(h => h.Web.GameConfig["Permits"]["BankCashout"] = false);
+        try
+        {
+            var hotLine = UnityEngine.Object.FindObjectOfType<hotLineUI>();
+            Assert.Equal("1900 0000", hotLine.textHotLine.text);
+            Do(host, "call hotLineUI.OnHotLineClick");
+            Until(() => hotLine.recthotLine.gameObject.activeSelf);
+            UnityHost.Step(11f);
+            Until(() => !hotLine.recthotLine.gameObject.activeSelf, "the hot line closing after 10 s");
+
+            Assert.Null(GameObject.Find("CashoutButton"));
+            Assert.NotNull(GameObject.Find("ChatButton"));
+
+            Do(host, "set MoreButtonUI.toglgtBtn true");
+            Assert.True(Scenes.Get<Transform>(UnityEngine.Object.FindObjectOfType<MoreButtonUI>(), "Panel").gameObject.activeSelf);
+            var dichvu = UnityEngine.Object.FindObjectOfType<DichvuList>();
+            Do(host, "call DichvuList.OpenDefault 1");
+            Assert.True(Scenes.Get<GameObject>(dichvu, "NganhangObject").activeSelf);
+            Assert.False(Scenes.Get<GameObject>(dichvu, "NaptheDtObject").activeSelf);
+        }
+        finally { Game.Stop(host); }
+    }
+}
