@@ -166,7 +166,7 @@ public class BankTopup : BSingleton<BankTopup> {
         // The package id doubles as the cp id.
         string cpid = lstPacks[index].packageId;
         string method = lstMethods[drpPaymendMethod.value].Method;
-        string bankcode = lstBanks[drpBankCode.value].bank_code;
+        string bankcode = lstBanks.Count > 0 ? lstBanks[drpBankCode.value].bank_code : string.Empty;
 
         if (!RendaLia.MIUtils.Validator.NameIsValid(inputName.text))
         {

@@ -48,12 +48,10 @@ public class MarketMgr
         KBEngine.Event.registerOut(EventName.UI.CHARGE.ChargeResp, this, "OnChargeResp");
     }
 
-    /// <summary>User permission a store tab needs (the one ChatMgr and ChatButton also ask for).</summary>
-    const string ChargePermit = "charge";
-
     /// <summary>
-    /// A store tab is offered only when the game config enables it by name and the user holds the
-    /// charge permission, as PermitItem checks; without a config or a user nothing is offered.
+    /// A store page is offered only when the game config enables it by name and the user's
+    /// permissions name it too, as PermitItem checks both; without a config or a user nothing is
+    /// offered.
     /// </summary>
     public bool isAllow(string tabName)
     {
@@ -61,7 +59,7 @@ public class MarketMgr
         {
             return false;
         }
-        return ClientApp.gameConfig.isAllow(tabName) && ClientApp.Misrv.user.isAllow(ChargePermit);
+        return ClientApp.gameConfig.isAllow(tabName) && ClientApp.Misrv.user.isAllow(tabName);
     }
 
     /// <summary>Asks the server for a captcha; the answer goes to OnCapchaCallback.</summary>

@@ -193,7 +193,8 @@ public partial class PlayerManager : MonoBehaviour {
 
     public void PushDownAll()
     {
-        FlipCard(myCardInfoList);
+        // A copy: FlipCard refills myCardInfoList from its argument.
+        FlipCard(new List<CardInfo>(myCardInfoList));
     }
 
     /// <summary>

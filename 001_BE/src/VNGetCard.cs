@@ -176,8 +176,7 @@ public class VNGetCard : BSingleton<VNGetCard>
 
     public void MuaThe()
     {
-        // Uses the price dropdown index straight into lstPacks, which assumes every package passed
-        // the provider's price filter.
+        // lstPacks holds the packages the price dropdown lists, in its order.
         var product = lstPacks[drpMenhGia.value];
         var cart = lstProviders[drpProvider.value];
         int soluong = 0;
@@ -274,6 +273,7 @@ public class VNGetCard : BSingleton<VNGetCard>
         drpMenhGia.ClearOptions();
         var provider = lstProviders[drpProvider.value];
         var lstPrice = new System.Collections.Generic.List<Dropdown.OptionData>();
+        lstPacks = ClientApp.gameConfig.GetPackages((byte)RendaLia.PackageType.GetCard, (byte)MarketMgr.Ins.MoneyType).FindAll(p => provider.IstopupPriceValids(p.VNDPrice.ToString()));
         foreach (var pack in lstPacks)
         {
             Utils.Logger.Debug("Check Price:", pack.VNDPrice);

@@ -47,8 +47,8 @@ public class betSliderManager : BSingleton<betSliderManager>
     }
     public void onChangeSliderBet()
     {
-        // Snaps to the nearest multiple of the step, e.g. 3400 with step 1000 becomes 3000.
-        currentValue = Mathf.Round(slider.value / UnitPerSlide) * UnitPerSlide;
+        // Snaps to the nearest step counted from the minimum, e.g. 3400 with min 500 and step 1000 becomes 3500.
+        currentValue = slider.minValue + Mathf.Round((slider.value - slider.minValue) / UnitPerSlide) * UnitPerSlide;
         // The all-in label shows only when the snapped value exactly equals the maximum.
         if (currentValue == allInt)
         {

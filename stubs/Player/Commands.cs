@@ -39,6 +39,8 @@ namespace Player
                 // The pointer pressed at (x0, y0), dragged to (x1, y1) and released, a frame apart: "drag 500 300 100 300".
                 case "drag": Drag(Args.Parse(rest).Select(v => System.Convert.ToSingle(v, CultureInfo.InvariantCulture)).ToArray()); break;
                 case "screen": output.Write(Screen()); break;
+                // The base calls the game server stand-in has recorded (the requests sent), oldest first.
+                case "calls": foreach (var c in host.Game.Calls) output.WriteLine("server got " + c.method + " " + string.Join(" ", c.args.Select(Show))); break;
                 case "call": Call(rest); break;
                 case "set": Set(rest); break;
                 case "click": Click(rest); break;
@@ -50,9 +52,10 @@ namespace Player
                     }
                 case "permit":
                     {
-                        // The web stand-in's permissions for an account (sent at its next login), e.g. "permit player01 charge".
+                        // Permissions the web stand-in gives an account (sent at its next login), e.g. "permit player01 VNCard BankTopup".
                         var parts = Split(rest);
-                        (host.Accounts.Find(parts.name) ?? throw new ArgumentException("no account " + parts.name)).Permits.Add(parts.args.Trim());
+                        (host.Accounts.Find(parts.name) ?? throw new ArgumentException("no account " + parts.name)).Permits
+                            .AddRange(parts.args.Split(' ', StringSplitOptions.RemoveEmptyEntries));
                         break;
                     }
                 // The game server kicks the player ("kick 9") or the connection drops ("drop").
@@ -60,8 +63,10 @@ namespace Player
                 case "drop": host.Game.Disconnect(); break;
                 case "basefail": host.Game.FailBaseapp(ushort.Parse(rest)); break;
                 // The user the Facebook sign-in answers with next, e.g. "fb 1234567890 token1".
+                // The game server changes a property of the player's avatar, e.g. "prop gold 2000000i64".
+                case "prop": host.Game.SetProperty(Split(rest).name, Args.Parse(Split(rest).args).FirstOrDefault()); break;
                 case "fb": Facebook.Unity.FB.NextLoginUser = (Split(rest).name, Split(rest).args.Trim()); break;
-                default: throw new ArgumentException("unknown command " + verb + " (call, set, click, wait, screen, push, permit, kick, drop, basefail, fb)");
+                default: throw new ArgumentException("unknown command " + verb + " (call, set, click, wait, drag, screen, calls, push, prop, permit, kick, drop, basefail, fb)");
             }
         }
 
@@ -76,7 +81,7 @@ namespace Player
         {
             int dot = path.LastIndexOf('.');
             if (dot < 0) throw new ArgumentException("expected <Component>.<member>");
-            string typeName = path.Substring(0, dot);
+            string typeName = path.Substring(0, dot), owner = typeName;
             // "Type[objectName]" picks the component on the object of that name (e.g. one game tile among many),
             // "Type[#n]" the n-th live one (from 0; active ones first, in hierarchy order), e.g. one of several list rows.
             string objectName = null;
@@ -88,8 +93,8 @@ namespace Player
             }
             var type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
                 .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.Name == typeName || t.FullName == typeName));
-            if (type == null && typeName.Contains('.'))
-                return (Member(typeName) as Component ?? throw new ArgumentException(typeName + " is not a component"), path.Substring(dot + 1));
+            if (type == null && owner.Contains('.'))
+                return (Member(owner) as Component ?? throw new ArgumentException(owner + " is not a component"), path.Substring(dot + 1));
             if (type == null) throw new ArgumentException("no component type " + typeName);
             int nth = objectName != null && objectName.StartsWith("#") ? int.Parse(objectName.Substring(1)) : 0;
             var found = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>()
@@ -158,6 +163,9 @@ namespace Player
                 ?? throw new ArgumentException("no member " + name);
             return index < 0 ? value : ((IList)value)[index];
         }
+
+        static string Show(object v) => v is IList list && !(v is string) ? "[" + string.Join(" ", list.Cast<object>().Select(Show)) + "]"
+            : System.Convert.ToString(v, CultureInfo.InvariantCulture) + (v == null ? "null" : "");
 
         static void Drag(float[] v)
         {

@@ -130,8 +130,8 @@ namespace Player
             var seat = (TLMNPlayer)go.GetComponent(kind);
             seat.XDistance = spacing;
             seat.XDirection = 1;
-            Set(seat, "plusSubPrefab", CardTemplate("PlusSub", typeof(Text)));
-            CardLabel(Get<GameObject>(seat, "objBoLuot"), "Bỏ lượt");
+            typeof(TLMNPlayer).GetField("plusSubPrefab", Field).SetValue(seat, CardTemplate("PlusSub", typeof(Text)));
+            CardLabel((GameObject)typeof(TLMNPlayer).GetField("objBoLuot", Field).GetValue(seat), "Bỏ lượt");
             CardLabel(seat.iconExitObject, "Rời bàn");
             seat.textNumberCard.transform.SetParent(Obj("NumberCard", go.transform).transform);
             return go;

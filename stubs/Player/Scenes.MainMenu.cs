@@ -26,7 +26,7 @@ namespace Player
             Obj("MiniGameMgr", root, typeof(MiniGameMgr));
             Obj("MailMgr", root, typeof(MailMgr));
             var content = Obj("ContentMgr", root, typeof(ContentMgr)).GetComponent<ContentMgr>();
-            foreach (var key in new[] { "GameButton_Cell", "GameButton_Collumn", "GameButtonContanner" })
+            foreach (var key in new[] { "GameButton_Cell", "GameButton_Collumn", "GameButtonContanner", "FriendUIDetail" })
                 content.contents.Add(new ContentMgr.ContentAssistantItem { objectName = key, go = Resources.Load<GameObject>(key) });
 
             var menu = Page(ui, "MainMenuPage");
@@ -57,7 +57,9 @@ namespace Player
             var chat = (ChatButton)Button(menu, "ChatButton", typeof(ChatButton), c => ((ChatButton)c).ChatClick());
             chat.fixChatId = 1;
             Button(menu, "EventsButton", typeof(EventsButton), c => ((EventsButton)c).OnClick());
-            Button(menu, "hotLineUI", typeof(hotLineUI), c => ((hotLineUI)c).OnHotLineClick());
+            var hotLine = (hotLineUI)Button(menu, "hotLineUI", typeof(hotLineUI), c => ((hotLineUI)c).OnHotLineClick());
+            // The number shows in the pop-out.
+            hotLine.textHotLine.transform.SetParent(hotLine.recthotLine);
             Obj("UIScaleOnPress", menu, typeof(UIScaleOnPress));
             var more = Obj("MoreButtonUI", menu, typeof(MoreButtonUI)).GetComponent<MoreButtonUI>();
             Get<Toggle>(more, "toglgtBtn").onValueChanged.AddListener(more.OnPressButton);
@@ -75,7 +77,14 @@ namespace Player
             // Account popup buttons (PopupTabButton wires its own Button).
             foreach (var tab in new[] { PopupTabManager.TabEnum.History, PopupTabManager.TabEnum.Private, PopupTabManager.TabEnum.Store,
                                         PopupTabManager.TabEnum.Inbox, PopupTabManager.TabEnum.Avatar })
-                Obj(tab + "Button", menu, typeof(Button), typeof(PopupTabButton)).GetComponent<PopupTabButton>().Tab = tab;
+            {
+                var b = Obj(tab + "Button", menu, typeof(Button), typeof(PopupTabButton)).GetComponent<PopupTabButton>();
+                b.Tab = tab;
+                b.subTab = PopupTabManager.SubTabEnum.None;
+            }
+
+            // Invite Facebook friends (its buttons are wired in its Start).
+            Obj("MoibanMgr", menu, typeof(MoibanMgr));
 
             AccountPopup(ui);
             // The in-game web page, shown by name (ClientApp.OpenURL).
@@ -97,10 +106,13 @@ namespace Player
         {
             var popup = Page(ui, "PopupPage").GetComponent<PopupTabManager>();
             var tabs = new List<Toggle>();
+            var tabGroup = popup.gameObject.AddComponent<ToggleGroup>();
             foreach (var tab in new[] { PopupTabManager.TabEnum.History, PopupTabManager.TabEnum.Private, PopupTabManager.TabEnum.Store, PopupTabManager.TabEnum.Inbox })
             {
                 var go = Obj("Tab" + tab, popup.transform, typeof(Toggle), typeof(PopupTabButton));
+                go.GetComponent<Toggle>().group = tabGroup;
                 go.GetComponent<PopupTabButton>().Tab = tab;
+                go.GetComponent<PopupTabButton>().subTab = PopupTabManager.SubTabEnum.None;
                 tabs.Add(go.GetComponent<Toggle>());
             }
             Set(popup, "toggles", tabs.ToArray());
@@ -110,11 +122,13 @@ namespace Player
             // History: one toggle per history type, five page buttons; the rows come from "HistoryItem".
             var history = Get<GameObject>(popup, "historyTabObject").AddComponent<HistoryMgr>();
             history.buttons = new List<HistoryTabButton>();
+            var typeGroup = history.gameObject.AddComponent<ToggleGroup>();
             foreach (var type in new[] { HistoryMgr.Htype.PlayGold, HistoryMgr.Htype.PlayCash, HistoryMgr.Htype.TopupGold, HistoryMgr.Htype.TopupCash, HistoryMgr.Htype.PayCash })
             {
                 var b = Obj("History" + type, history.transform, typeof(Toggle), typeof(HistoryTabButton)).GetComponent<HistoryTabButton>();
                 // As in the prefab, the toggle is found on the object itself.
                 b.toggleButton = null;
+                b.GetComponent<Toggle>().group = typeGroup;
                 b.type = type;
                 b.subTab = (PopupTabManager.SubTabEnum)(int)type;
                 Obj("Label", b.transform, typeof(Text)).GetComponent<Text>().text = type.ToString();
@@ -148,11 +162,16 @@ namespace Player
                 item.ID = i;
                 // The highlight of the current page.
                 item.Actived.sprite = Resources.Load<Sprite>("Buttons/page_active");
+                item.Actived.gameObject.SetActive(false);
+                // Shown once the list knows its page count.
+                item.gameObject.SetActive(false);
                 item.GetComponent<Button>().onClick.AddListener(item.ButtonClick);
                 list.Add(item);
             }
             return list;
         }
+
+        static GameObject Prefab_FriendUIDetail() => Obj("FriendUIDetail", null, typeof(FriendsUIView));
 
         static GameObject Prefab_HistoryItem() => Obj("HistoryItem", null, typeof(HistoryListItemView));
 
@@ -161,7 +180,8 @@ namespace Player
         /// <summary>The chat window: input, text, scrollbar (send: `call ChatMgr.SendMsg`).</summary>
         static GameObject Prefab_ChatUI() => Obj("ChatUI", null, typeof(ChatMgr));
 
-        /// <summary>The jackpot board (a mini game): three bet tabs over a scrolling list of JackpotPanelItem rows.</summary>
+        /// <summary>The jackpot board (a mini game): a scrolling list of JackpotPanelItem rows (its bet tabs:
+        /// `call JackpotUIPanelMgr.On1000Click true`), dragged by MiniGameDrag.</summary>
         static GameObject Prefab_JackpotUIPanel()
         {
             var go = Obj("JackpotUIPanel", null, typeof(JackpotUIPanelMgr), typeof(MiniGameDrag));
@@ -191,7 +211,9 @@ namespace Player
             item.imgDownloading.transform.SetParent(downloading.transform);
             Get<Text>(item, "loadPercent").transform.SetParent(downloading.transform);
             downloading.SetActive(false);
-            Get<GameObject>(item, "please_download").SetActive(false);
+            var please = Get<GameObject>(item, "please_download");
+            Obj("Label", please.transform, typeof(Text)).GetComponent<Text>().text = "Tải về";
+            please.SetActive(false);
             return go;
         }
 
@@ -205,10 +227,7 @@ namespace Player
             return go;
         }
 
-        static GameObject Prefab_MessagePopup()
-        {
-            var go = Obj("MessagePopup", null, typeof(UIPanel), typeof(MessagePopup));
-            return go;
-        }
+        /// <summary>The popup box (its buttons: `call MessagePopup.OnButtonOk` / OnButtonCancel / OnButtonClose).</summary>
+        static GameObject Prefab_MessagePopup() => Obj("MessagePopup", null, typeof(UIPanel), typeof(MessagePopup));
     }
 }

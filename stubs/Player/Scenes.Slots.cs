@@ -12,9 +12,10 @@ namespace Player
     {
         static UIManager Scene_slot1()
         {
-            var ui = Ui(("DefaultPage", true, new[] { typeof(SceneSlotGame) }),
+            // The machine stays live under its pages: the history page (PopupSlotPage) only covers it.
+            var ui = Ui(("DefaultPage", true, new Type[0]),
                         ("PopupSlotPage", false, new[] { typeof(UIHistory) }));
-            var mgr = ui.GetComponentInChildren<SceneSlotGame>(true);
+            var mgr = Obj("SceneSlotGame", ui.UImodules[0], typeof(SceneSlotGame)).GetComponent<SceneSlotGame>();
             SlotPanels(mgr);
             mgr.btnSpin.onClick.AddListener(mgr.OnButtonSpin);
             mgr.btnLines.onClick.AddListener(mgr.OnButtonLines);
@@ -42,7 +43,7 @@ namespace Player
             bonus.PanelResultMiniGame.SetActive(false);
 
             // The slot's own history page: 5 rows and 5 page buttons.
-            var history = ui.GetComponentInChildren<UIHistory>(true);
+            var history = ui.pages.Find(p => p.name == "PopupSlotPage").panels[0].GetComponent<UIHistory>();
             mgr.HisMgr.gameObject.SetActive(false);
             mgr.HisMgr = history;
             for (int i = 0; i < 5; i++)
@@ -76,7 +77,8 @@ namespace Player
             {
                 var box = Obj("Box" + i, stage, typeof(Button));
                 buttons[i] = box.GetComponent<Button>();
-                open[i] = Obj("Open", box.transform);
+                open[i] = Obj("Open", box.transform, typeof(Text));
+                open[i].GetComponent<Text>().text = "Open";
                 open[i].SetActive(false);
                 cover[i] = Obj("Cover", box.transform);
                 end[i] = Obj("End", box.transform, typeof(Text));

@@ -1,5 +1,6 @@
-// Stand-in for the store's part of the MainMenu scene (the account popup's Store tab and the WebView panel) and the
-// store prefabs the game loads by name: the pages MarketTab opens, the package tiles, the bought-card view (see Scenes.cs).
+// Stand-in for the store's and the lucky spin's parts of the MainMenu scene (the account popup's Store tab, the WebView
+// panel, the free-spin button) and the store prefabs the game loads by name: the pages MarketTab opens, the package
+// tiles, the bought-card view (see Scenes.cs).
 using KBEngine;
 using UnityEngine;
 using UnityEngine.UI;
@@ -32,6 +33,7 @@ namespace Player
             if (tabs == null) return;
             var store = Get<GameObject>(tabs, "storeTabObject");
             store.AddComponent<MarketTab>();
+            var group = store.AddComponent<ToggleGroup>();
             foreach (var (prefab, subTab, title) in StoreButtons)
             {
                 var button = Obj("Button" + prefab, store.transform, typeof(Toggle));
@@ -43,7 +45,15 @@ namespace Player
                 item.subTab = subTab;
                 item.MoneyType = CARDDEF.MONEY.NONE;
                 item.textTitle.text = title;
+                button.GetComponent<Toggle>().group = group;
             }
+        }
+
+        /// <summary>The lobby's free-spin button (the lucky spin's daily pool).</summary>
+        static void MainMenu_Roulette(UIManager ui)
+        {
+            var spin = Obj("FreeSpinButton", Page(ui, "MainMenuPage"), typeof(Button), typeof(FreeSpinButton));
+            spin.GetComponent<Button>().onClick.AddListener(spin.GetComponent<FreeSpinButton>().OnFreeSpin);
         }
 
         static GameObject Prefab_BankTopup() => StorePrefab("BankTopup", typeof(BankTopup));

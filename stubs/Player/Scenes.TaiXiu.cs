@@ -12,7 +12,7 @@ namespace Player
     public static partial class Scenes
     {
         /// <summary>An inactive root for a prefab template: its behaviours wake only in the game's copies.</summary>
-        static GameObject Template(string name, params Type[] components)
+        static GameObject TxTemplate(string name, params Type[] components)
         {
             var go = new GameObject(name);
             go.SetActive(false);
@@ -21,7 +21,7 @@ namespace Player
         }
 
         /// <summary>A child carrying a Text with the given label.</summary>
-        static Text Label(string name, Transform parent, string text)
+        static Text TxLabel(string name, Transform parent, string text)
         {
             var label = Obj(name, parent, typeof(Text)).GetComponent<Text>();
             label.text = text;
@@ -29,9 +29,9 @@ namespace Player
         }
 
         /// <summary>Gives a wired placeholder object a Text with the given label.</summary>
-        static void Labelled(GameObject go, string text) => (go.GetComponent<Text>() ?? go.AddComponent<Text>()).text = text;
+        static void TxLabelled(GameObject go, string text) => (go.GetComponent<Text>() ?? go.AddComponent<Text>()).text = text;
 
-        static T[] Children<T>(Transform parent, string prefix, int count) where T : Component
+        static T[] TxChildren<T>(Transform parent, string prefix, int count) where T : Component
         {
             var list = new T[count];
             for (int i = 0; i < count; i++)
@@ -43,7 +43,7 @@ namespace Player
 
         static GameObject Prefab_TaiXiu()
         {
-            var root = Template("TaiXiu", typeof(UITaiXiuProcess), typeof(UITaiXiuManager));
+            var root = TxTemplate("TaiXiu", typeof(UITaiXiuProcess), typeof(UITaiXiuManager), typeof(MiniGameDragTaiXiu));
             var tx = root.GetComponent<UITaiXiuManager>();
             Set(tx, "Dice3DPrefab", Resources.Load<GameObject>("TaiXiuDice3D"));
             Set(tx, "soiCauPrefab", Resources.Load<GameObject>("TaiXiuSoiCau"));
@@ -56,15 +56,15 @@ namespace Player
             // The score's countdown is shown inside a box the game hides and shows as a whole.
             var scoreBox = Obj("ScoreBox", root.transform);
             tx.timerTextScoring.transform.SetParent(scoreBox.transform);
-            Labelled(Get<GameObject>(tx, "taiTransform"), "TÀI");
-            Labelled(Get<GameObject>(tx, "xiuTransform"), "XỈU");
+            TxLabelled(Get<GameObject>(tx, "taiTransform"), "TÀI");
+            TxLabelled(Get<GameObject>(tx, "xiuTransform"), "XỈU");
             var notes = Obj("Notes", root.transform);
             for (int i = 0; i < 10; i++)
             {
                 var note = Obj("Note" + i, notes.transform, typeof(NoteLuotUIView)).GetComponent<NoteLuotUIView>();
-                Labelled(note.LuotTai, "T");
-                Labelled(note.LuotXiu, "X");
-                Labelled(note.border, "?");
+                TxLabelled(note.LuotTai, "T");
+                TxLabelled(note.LuotXiu, "X");
+                TxLabelled(note.border, "?");
                 note.gameObject.SetActive(false);
                 tx.lstNotes.Add(note);
             }
@@ -74,7 +74,7 @@ namespace Player
         /// <summary>The dice rig: a camera, its drag child holding DiceMgr and three DiceMaster dice.</summary>
         static GameObject Prefab_TaiXiuDice3D()
         {
-            var root = Template("Dice3D", typeof(Camera));
+            var root = TxTemplate("Dice3D", typeof(Camera));
             var drag = Obj("DiceDrag", root.transform, typeof(DiceMgr));
             var mgr = drag.GetComponent<DiceMgr>();
             var dice = new GameObject[3];
@@ -87,7 +87,7 @@ namespace Player
 
         static GameObject Prefab_TaiXiuSoiCau()
         {
-            var root = Template("TaiXiuSoiCau", typeof(SoicauMgr));
+            var root = TxTemplate("TaiXiuSoiCau", typeof(SoicauMgr));
             var sc = root.GetComponent<SoicauMgr>();
             // Rows of the per-die chart: die value v sits at y = 40 v.
             var rows = Obj("DiceRows", root.transform).transform;
@@ -117,43 +117,43 @@ namespace Player
 
         static GameObject Prefab_TaiXiuChiTietPhien()
         {
-            var root = Template("TaiXiuChiTietPhien", typeof(ChiTietPhienMgr));
+            var root = TxTemplate("TaiXiuChiTietPhien", typeof(ChiTietPhienMgr));
             var ct = root.GetComponent<ChiTietPhienMgr>();
-            Set(ct, "lstTai", Children<ChietTietPhienListUIView>(Obj("TaiRows", root.transform).transform, "Tai", 5));
-            Set(ct, "lstXiu", Children<ChietTietPhienListUIView>(Obj("XiuRows", root.transform).transform, "Xiu", 5));
+            Set(ct, "lstTai", TxChildren<ChietTietPhienListUIView>(Obj("TaiRows", root.transform).transform, "Tai", 5));
+            Set(ct, "lstXiu", TxChildren<ChietTietPhienListUIView>(Obj("XiuRows", root.transform).transform, "Xiu", 5));
             foreach (var (field, text) in new[] { ("btnRubby", "Ruby"), ("btnXu", "Xu") })
             {
                 var button = Get<Button>(ct, field);
                 button.gameObject.AddComponent<Image>();
-                Label("Text", button.transform, text);
+                TxLabel("Text", button.transform, text);
             }
             var mats = new List<Sprite>();
             for (int v = 1; v <= 6; v++) mats.Add(Resources.Load<Sprite>("TaiXiu/dice" + v));
             Set(ct, "mats", mats);
-            Labelled(Get<Transform>(ct, "taiTransform").gameObject, "TÀI");
-            Labelled(Get<Transform>(ct, "xiuTransform").gameObject, "XỈU");
-            ct.pages = new List<PageNumberItem>(Children<PageNumberItem>(Obj("Pages", root.transform).transform, "Page", 5));
+            TxLabelled(Get<Transform>(ct, "taiTransform").gameObject, "TÀI");
+            TxLabelled(Get<Transform>(ct, "xiuTransform").gameObject, "XỈU");
+            ct.pages = new List<PageNumberItem>(TxChildren<PageNumberItem>(Obj("Pages", root.transform).transform, "Page", 5));
             return root;
         }
 
         static GameObject Prefab_TaiXiuXepHang()
         {
-            var root = Template("TaiXiuXepHang", typeof(XepHangTaiXiuMgr));
-            Label("Title", root.transform, "Xếp hạng");
+            var root = TxTemplate("TaiXiuXepHang", typeof(XepHangTaiXiuMgr));
+            TxLabel("Title", root.transform, "Xếp hạng");
             return root;
         }
 
-        static GameObject Prefab_TaiXiuHuongDan() => ClosablePopup("TaiXiuHuongDan", "Hướng dẫn");
+        static GameObject Prefab_TaiXiuHuongDan() => TxClosablePopup("TaiXiuHuongDan", "Hướng dẫn");
 
-        static GameObject Prefab_TaiXiuInfo() => ClosablePopup("TaiXiuInfo", "Thông tin");
+        static GameObject Prefab_TaiXiuInfo() => TxClosablePopup("TaiXiuInfo", "Thông tin");
 
-        static GameObject ClosablePopup(string name, string title)
+        static GameObject TxClosablePopup(string name, string title)
         {
-            var root = Template(name, typeof(ClosePopup));
+            var root = TxTemplate(name, typeof(ClosePopup));
             var close = root.GetComponent<ClosePopup>();
             UnityEngine.Object.DestroyImmediate(Get<GameObject>(close, "go"));
             Set(close, "go", root);
-            Label("Title", root.transform, title);
+            TxLabel("Title", root.transform, title);
             return root;
         }
 
@@ -168,11 +168,11 @@ namespace Player
 
         static GameObject Prefab_HighLow()
         {
-            var root = Template("HighLow", typeof(UIHighLowManager));
+            var root = TxTemplate("HighLow", typeof(UIHighLowManager));
             var hl = root.GetComponent<UIHighLowManager>();
             var aces = Obj("Aces", root.transform).transform;
-            Set(hl, "A_ObjectFront", Children<Transform>(aces, "AceFront", 3).Select(t => t.gameObject).ToArray());
-            Set(hl, "A_ObjectAfter", Children<Transform>(aces, "AceBack", 3).Select(t => t.gameObject).ToArray());
+            Set(hl, "A_ObjectFront", TxChildren<Transform>(aces, "AceFront", 3).Select(t => t.gameObject).ToArray());
+            Set(hl, "A_ObjectAfter", TxChildren<Transform>(aces, "AceBack", 3).Select(t => t.gameObject).ToArray());
             var history = Get<Transform>(hl, "historyTrans");
             for (int i = 0; i < 8; i++)
                 Obj("Card" + i, history, typeof(Text), typeof(Image)).SetActive(false);
@@ -183,8 +183,8 @@ namespace Player
 
         static GameObject Prefab_BauCua()
         {
-            var root = Template("BauCua", typeof(UIBauCuaMgr));
-            Label("Title", root.transform, "Bầu Cua");
+            var root = TxTemplate("BauCua", typeof(UIBauCuaMgr));
+            TxLabel("Title", root.transform, "Bầu Cua");
             return root;
         }
 
@@ -208,9 +208,9 @@ namespace Player
             var ui = Ui(("GamePlayPage", true, new[] { typeof(UIChanLeManager), typeof(UIChanLeProcess) }));
             var table = ui.GetComponentInChildren<UIChanLeManager>(true);
             var places = Obj("Places", table.transform).transform;
-            Set(table, "playerPos", Children<Transform>(places, "Pos", 4));
+            Set(table, "playerPos", TxChildren<Transform>(places, "Pos", 4));
             var discs = Obj("Discs", table.transform).transform;
-            table.DiaImageList = Children<Image>(discs, "Disc", 4);
+            table.DiaImageList = TxChildren<Image>(discs, "Disc", 4);
             table.spriteDia = new[] { Resources.Load<Sprite>("ChanLe/dia_trang"), Resources.Load<Sprite>("ChanLe/dia_do") };
             // Messages show over the table, which stays up.
             var message = new UIManager.Page { name = "MessagePage" };

@@ -12,6 +12,8 @@
 //   call CreateCharacterPanelMgr.CreateCharacter "player01"
 //   wait 3
 // A later login: set LoginPanelMgr.username player01 / set LoginPanelMgr.password secret01 / call LoginPanelMgr.RendaLiaLogin.
+// Other sign-ins: call LoginPanelMgr.SocialLogin (device/Google); fb 1234567890 token1 + call LoginPanelMgr.LoginFacebook.
+// Server side: kick 9 / drop / basefail 11; a popup's OK is call MessagePopup.OnButtonOk.
 using System;
 using System.IO;
 using System.Linq;
@@ -271,7 +273,7 @@ public class AccountTests
             Assert.True(Shows(ErrorMaps.GetDesc("accountlogin", WebServer.WrongPassword)), Commands.Screen());
 
             run.Run("call UIManager.ShowPage Register");
-            code = Captcha(host);
+            code = Captcha(host, code);
             Register(run, "player01", "secret01", "secret01", code);
             Until(CreatePageShown, "registered");
             Assert.Equal(MIUtils.Md5.String("secret01"), host.Accounts.Find("player01").PasswordMd5);

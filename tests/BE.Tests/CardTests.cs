@@ -146,12 +146,14 @@ public class CardTests
 
             // Bet to the dealer with the slider, then the pot bet.
             run.Run("set betSliderManager.slider 100000");
+            // The bet is the slider's value snapped to its step, as the slider's text shows it.
+            long stake = (long)BSingleton<betSliderManager>.Instance.currentValue;
+            Assert.Contains("BetPagePanel/currentValueText: " + stake, Commands.Screen());
             run.Run("click UIBacayManager.DatCuocButton");
             run.Run("click UIBacayManager.gopGaButton1");
             Until(() => Count(host, "SMBetToReq") == 2, "the bets");
             var bets = host.Game.Calls.Where(c => c.method == "SMBetToReq").Select(c => c.args).ToList();
-            // The slider snaps to tenths of minBet..maxBet: 100.000 gives 2 x 49.500.
-            Assert.Equal(new object[] { (ushort)201, (byte)0, 8, 99000L }, bets[0]);
+            Assert.Equal(new object[] { (ushort)201, (byte)0, 8, stake }, bets[0]);
             Assert.Equal(new object[] { (ushort)201, (byte)1, 1, 5000L }, bets[1]);
 
             // A large side bet to p7 goes out once; p9's side bet to me is accepted with its order id.
@@ -200,6 +202,10 @@ public class CardTests
 
             run.Run("push OnBattleStop 201u16 1u16");
             Until(() => !Commands.Screen().Contains("scoreText: 5"), "the stop");
+
+            // Table talk reaches the server.
+            run.Run("call UIBaCayProcess.Say \"xin chao\"");
+            Until(() => Count(host, "say") == 1, "say");
 
             // Leave, cancel, leave again; the server's leave goes back to the lobby.
             run.Run("click UIBacayManager.menuButton");
@@ -301,7 +307,8 @@ public class CardTests
             // Results after the others' hands are turned up: the winner, a loser holding a 2 ("Thui"), an instant loss
             // (high byte 3) whose four threes (option QUAD_THREE) light up.
             run.Run("push SMOnFlipHand 101u16 7i32 [" + string.Join(", ", Hand.Skip(1)) + "]");
-            run.Run("push SMOnFlipHand 101u16 8i32 [" + Card(3, 1) + ", " + Card(3, 2) + ", " + Card(3, 3) + ", " + Card(3, 4) + ", " + Card(5, 1) + "]");
+            run.Run("push SMOnFlipHand 101u16 8i32 [" + Card(3, 1) + ", " + Card(3, 2) + ", " + Card(3, 3) + ", " + Card(3, 4) + ", "
+                + string.Join(", ", Enumerable.Range(5, 9).Select(n => Card(n, 1))) + "]");
             Until(Shows("Seat2/TLMNOtherPlayer(Clone)/tfParrentCard/Card(Clone) #5bich"), "the turned-up hands");
             run.Run("push OnScoreGame 101u16 {\"values\": [{\"playerId\": " + Me + "i32, \"score\": 0i32, \"srank\": 1i32, \"stype\": 0u16}, "
                 + "{\"playerId\": 7i32, \"score\": 12i32, \"srank\": 2i32, \"stype\": 0u16}, "
@@ -370,10 +377,59 @@ public class CardTests
             Assert.DoesNotContain("Seat1/BaCaySeat(Clone)/AnChuong", Commands.Screen());
             UnityHost.Step(1f);
             UnityHost.Step();
-            var seats = BSingleton<UIBacayManager>.Instance.GetComponentsInChildren<PlayerManager>();
+            var seats = UnityEngine.Object.FindObjectsOfType<PlayerManager>();
             float[] Lift(int id) => seats.First(s => s.playerID == id).cardArr.Select(c => c.transform.localPosition.y).ToArray();
             Assert.Equal(new[] { 7f, 7f, 47f }, Lift(7));
             Assert.Equal(new[] { 7f, 47f, 7f }, Lift(9));
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Tlmn_PlayBeforeTheDealWaitsForTheCards()
+    {
+        var host = Game.Boot();
+        try
+        {
+            var run = Pick(host, 1, 101);
+            Enter(run, 101, "TLMN", 0, Info(7, 1));
+            run.Run("push SMOnGetHandList 101u16 [" + Me + "i32, 7i32]");
+            // p7's play comes before the hands are dealt: it waits, and shows once p7 holds cards.
+            run.Run("push SMOnSummonCombine 101u16 7i32 {\"cbtype\": 1u8, \"cards\": [" + Card(9, 2) + "]} 0u32");
+            Runner.Run(0.3);
+            Assert.DoesNotContain("midTableTrans/Card(Clone)", Commands.Screen());
+            run.Run("push SMOnGetHandData 101u16 [" + string.Join(", ", Hand) + "]");
+            Until(Shows("midTableTrans/Card(Clone) #9tep"), "the waiting play");
+            Assert.Contains("Seat1/TLMNOtherPlayer(Clone)/NumberCard/textNumberCard: 12", Commands.Screen());
+            // The turn timer: when the player's 2 seconds run out the pass button and the cards lock.
+            run.Run("push SMOnNextTurn 101u16 7i32 " + Me + "i32 2u32");
+            Until(() => BSingleton<UITLMNManager>.Instance.myPlayer.cards[0].GetComponent<UnityEngine.UI.Button>().enabled, "the turn");
+            run.Run("click UITLMNManager.btnBoluot");
+            Until(() => Count(host, "SMSkipPhaseReq") == 1, "the pass");
+            UnityHost.Step(2.5f);
+            UnityHost.Step();
+            Assert.Throws<ArgumentException>(() => run.Run("click UITLMNManager.btnBoluot"));
+            Assert.Throws<ArgumentException>(() => run.Run("click TLMNMyPlayer.cards[0].btnCard"));
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Tlmn_ReconnectDealsBacksAndTheTable()
+    {
+        var host = Game.Boot();
+        try
+        {
+            var run = Pick(host, 1, 101);
+            Enter(run, 101, "TLMN", 0, Info(7, 1));
+            run.Run("push OnGetMatchData 101u16 {\"serviceID\": 101u16, \"hands\": [{\"playerId\": 7i32, \"phase\": 5u8, \"duration\": 15u32, "
+                + "\"hand_len\": 9i32, \"summon\": [[" + Card(4, 1) + ", " + Card(4, 3) + "]]}]}");
+            Until(Shows("Seat1/TLMNOtherPlayer(Clone)/NumberCard/textNumberCard: 9"), "the reconnected hand");
+            // The earlier play lies on the table face down; it is p7's turn, so the pass button is off.
+            Assert.Equal(2, Commands.Screen().Split('\n').Count(l => l.Contains("midTableTrans/Card(Clone) #matsau1")));
+            Assert.Throws<ArgumentException>(() => run.Run("click UITLMNManager.btnBoluot"));
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }

@@ -71,8 +71,10 @@ public static class Game
             var types = new HashSet<Type>();
             foreach (var type in assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
                 for (var t = type; t != null && t.Assembly == assembly; t = t.BaseType) types.Add(t);
+            // An empty collection is kept as an empty copy: the field's own object fills up later (a readonly one is
+            // then still the same object), and must still be emptied at each start.
             initial = types.SelectMany(t => t.GetFields(statics)).Where(f => !f.IsLiteral)
-                .Select(f => (f, f.GetValue(null))).ToList();
+                .Select(f => (f, f.GetValue(null) is ICollection c && c.Count == 0 && !(c is Array) ? Activator.CreateInstance(c.GetType()) : f.GetValue(null))).ToList();
         }
         foreach (var (field, value) in initial)
         {

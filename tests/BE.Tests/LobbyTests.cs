@@ -46,8 +46,16 @@ public class LobbyTests
 
     static void Page(ServerHost host, string page)
     {
+        Shown();
         Do(host, "call MainPageButton[Page" + page + "].ShowPage");
+        Shown();
+    }
+
+    /// <summary>Waits for the page's containers to have slid in (their moving copies are gone).</summary>
+    static void Shown()
+    {
         Until(() => !Scenes.Get<bool>(GameCardMenuPanel.Instance, "isShowingContainer"), "the page shown");
+        Runner.Run(0.4);
     }
 
     [Fact]
@@ -73,6 +81,10 @@ public class LobbyTests
             Assert.Equal("1,234,567", Text(header, "moneyText"));
             Do(host, "call JackpotButton.OnClick");
             Until(() => Text(header, "moneyText") == "5");
+
+            // A new avatar (ChangeProfileAvatarReq → profile_avatar) reaches the header through ChangeAvatar.
+            Do(host, "call ClientApp.ChangeProfileAvatar 3u32");
+            Until(() => header.avatarImage.sprite != null && header.avatarImage.sprite.name == "ava3", "the new avatar");
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
@@ -86,6 +98,7 @@ public class LobbyTests
         try
         {
             Until(() => Tiles().Count > 0, "tiles on the default page");
+            Shown();
             var shown = GameButtonData.dataMap.Values.Where(d => d.statusOfGame != GameButtonData.GameStatus.Disable && d.gameType != 1);
             Assert.Equal(shown.Where(d => d.showPage >= 1 && d.showPage <= 3).Select(d => d.ImageUrl).OrderBy(n => n), Tiles().OrderBy(n => n));
             Assert.DoesNotContain("btn_slot1", Tiles());
@@ -128,9 +141,12 @@ public class LobbyTests
         try
         {
             Until(() => Tiles().Contains("btn_tlmn"));
+            Shown();
             Do(host, "call GameButtonItem[btn_tlmn].OpenGame");
             Until(() => UIManager.Instance.GetCurrentPage() == "MilestonePage");
             Assert.Equal(KBEngine.GameType.TLMN, UIGameMgr.Instance.gameType);
+            Do(host, "call UIManager.ShowPage MainMenuPage");
+            Shown();
 
             Page(host, "MainMiniGame");
             Do(host, "call GameButtonItem[btn_minixocdia].OpenGame");
@@ -139,6 +155,10 @@ public class LobbyTests
 
             Do(host, "call GameButtonItem[btn_minislots].OpenGame");
             Until(() => GameObject.Find("MiniSlots(Clone)") != null && MiniGameMgr.Instance.isMiniGameOpen, "the mini game window");
+
+            Page(host, "MainSlot");
+            Do(host, "call GameButtonItem[btn_slot1].OpenGame");
+            Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "slot1", "the slot scene");
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
@@ -199,6 +219,15 @@ public class LobbyTests
             Assert.False(window.gameObject.activeSelf);
             Assert.False(MiniGameMgr.Instance.isMiniGameOpen);
 
+            // The Tai Xiu window has its own drag.
+            Page(host, "MainMiniGame");
+            Do(host, "call GameButtonItem[btn_taixiu].OpenGame");
+            Until(() => heard.opened.Contains("TaiXiu"));
+            Do(host, "call MiniGameDragTaiXiu.OnBeginDrag {\"position\": {\"x\": 0f32, \"y\": 0f32}}",
+                     "call MiniGameDragTaiXiu.OnDrag {\"position\": {\"x\": 0f32, \"y\": -900f32}}",
+                     "call MiniGameDragTaiXiu.OnEndDrag {\"position\": {\"x\": 0f32, \"y\": -900f32}}");
+            Until(() => heard.closed.Contains("TaiXiu"));
+
             // A mini game that cannot be loaded reports failure and leaves no wait panel.
             bool? result = null;
             MiniGameMgr.Instance.OpenMiniGame("NoSuchGame", ok => result = ok);
@@ -249,7 +278,7 @@ public class LobbyTests
             Until(() => rows().SequenceEqual(new[] { "100" }), "board 1, bet 100");
 
             Do(host, "call JackpotUIPanelMgr.On1000Click true");
-            Assert.True(Called(host, "RemoveServiceInfoListenerReq", (ushort)18, -(1 << 16)) && Called(host, "AddServiceInfoListenerReq", (ushort)18, -(2 << 16)));
+            Until(() => Called(host, "RemoveServiceInfoListenerReq", (ushort)18, -(1 << 16)) && Called(host, "AddServiceInfoListenerReq", (ushort)18, -(2 << 16)));
             Do(host, "push OnGetJackpotInfo [9101u16, 9102u16, 9201u16] [100i32, 200i32, 300i32]");
             Until(() => rows().SequenceEqual(new[] { "300" }), "board 2, bet 1000");
             Assert.Equal("slot1", JackpotUIPanelMgr.Instance.GetComponentInChildren<JackpotPanelItem>().textGameName.text);
@@ -285,8 +314,11 @@ public class LobbyTests
             Assert.Contains("ban2: the gioi", chat.txtContent.text);
             Assert.False(chat.inputMessage.interactable);
 
-            Do(host, "push ShowTextID 0u8 2303u32");
+            // Server notices queue up as notifications, five seconds each.
+            Do(host, "push ShowTextID 0u8 2303u32", "push ShowTextIDWithArgs 0u8 20031u32 [\"Vé\", 2i32]");
             Until(() => Text(MessageMgr.Instance, "textNotification") == "Tài Xỉu", "ShowTextID");
+            UnityHost.Step(5.5f);
+            Until(() => Text(MessageMgr.Instance, "textNotification") == "Bạn nhận được Vé x2.", "ShowTextIDWithArgs");
             Do(host, "call ChatButton.ChatClick");
             Until(() => Called(host, "RemoveChatListenerReq", (ushort)1));
             Assert.Empty(UnityHost.Exceptions);
@@ -316,7 +348,9 @@ public class LobbyTests
             Do(host, "push OnGetMailInfo [" + Mail(5, "Trang hai", 0, 500) + "] 2i32 2i32");
             Until(() => MailRows().SequenceEqual(new[] { "Trang hai" }), "page 2 without the rows of page 1");
 
-            Do(host, "push OnGetMailInfo [" + Mail(2, "Qua", 2, 3000) + "] 1i32 2i32", "call MailItemUI[#0].OpenDetail");
+            Do(host, "push OnGetMailInfo [" + Mail(2, "Qua", 2, 3000) + "] 1i32 2i32");
+            Until(() => MailRows().SequenceEqual(new[] { "Qua" }));
+            Do(host, "call MailItemUI[#0].OpenDetail");
             Until(() => Called(host, "MailReadReq", 2L));
             Do(host, "push MailReadResp {\"mail_id\": 2i64, \"from\": \"GM\", \"title\": \"Qua\", \"state\": 2u32, \"type\": 1u8, \"time\": 3000u32, \"name\": \"GM\", \"text\": \"Tang ban 5 luot quay\", \"timeout\": 0u32, \"attachment\": [5u32]} 0u16");
             var inbox = HopthuTab.Instance;
@@ -423,6 +457,13 @@ public class LobbyTests
             Until(() => UIManager.Instance.FindPanel("WebView").activeSelf);
             Assert.Equal("https://example.com/khai-truong", CardWebView.Instance.currentUrl);
             Assert.False(ViewEventImage.Instance.gameObject.activeSelf);
+            Do(host, "call EventsButton.OnClick");
+            Until(() => ViewEventImage.Instance.isActiveAndEnabled, "the banner again");
+            // Dragged off the screen, the banner panel closes.
+            Do(host, "call DragUIElement.OnBeginDrag {\"position\": {\"x\": 0f32, \"y\": 0f32}}",
+                     "call DragUIElement.OnDrag {\"position\": {\"x\": -1200f32, \"y\": 0f32}}",
+                     "call DragUIElement.OnEndDrag {\"position\": {\"x\": -1200f32, \"y\": 0f32}}");
+            Until(() => !ViewEventImage.Instance.gameObject.activeSelf, "the banner dragged away");
 
             // An image pushed on chat channel 8 shows over the configured one.
             Do(host, "push OnChat 8u8 0u16 \"\" \"" + host.BaseUrl + "bgloading/event.png\" 0u32");
@@ -441,19 +482,42 @@ public class LobbyTests
             var hotLine = UnityEngine.Object.FindObjectOfType<hotLineUI>();
             Assert.Equal("1900 0000", hotLine.textHotLine.text);
             Do(host, "call hotLineUI.OnHotLineClick");
-            Until(() => hotLine.recthotLine.gameObject.activeSelf);
+            Until(() => Commands.Screen().Contains("textHotLine: 1900 0000"));
             UnityHost.Step(11f);
-            Until(() => !hotLine.recthotLine.gameObject.activeSelf, "the hot line closing after 10 s");
+            Until(() => !Commands.Screen().Contains("textHotLine"), "the hot line closing after 10 s");
 
             Assert.Null(GameObject.Find("CashoutButton"));
             Assert.NotNull(GameObject.Find("ChatButton"));
 
             Do(host, "set MoreButtonUI.toglgtBtn true");
             Assert.True(Scenes.Get<Transform>(UnityEngine.Object.FindObjectOfType<MoreButtonUI>(), "Panel").gameObject.activeSelf);
+            Do(host, "call UIScaleOnPress.OnPress true");
+            var scaled = UnityEngine.Object.FindObjectOfType<UIScaleOnPress>().transform;
+            Until(() => Math.Abs(scaled.localScale.x - 0.9f) < 0.001f, "pressed scale");
             var dichvu = UnityEngine.Object.FindObjectOfType<DichvuList>();
             Do(host, "call DichvuList.OpenDefault 1");
             Assert.True(Scenes.Get<GameObject>(dichvu, "NganhangObject").activeSelf);
             Assert.False(Scenes.Get<GameObject>(dichvu, "NaptheDtObject").activeSelf);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Facebook_invite_lists_the_friends_and_sends_the_request_to_the_chosen_ones()
+    {
+        var host = Enter();
+        try
+        {
+            int sent = Facebook.Unity.FB.AppRequests.Count;
+            // The sign-in answers as this user (the SDK keeps a sign-in for the process, so only when none is kept).
+            if (!Facebook.Unity.FB.IsLoggedIn) Do(host, "fb 5550001 token1");
+            Do(host, "click MoibanMgr.btnLogin");
+            Until(() => UnityEngine.Object.FindObjectsOfType<FriendsUIView>().Length == 2, "the friend rows");
+            var rows = UnityEngine.Object.FindObjectsOfType<FriendsUIView>();
+            Assert.Equal(new[] { "Ban Hai", "Ban Mot" }, rows.Select(r => r.friendName.text).OrderBy(n => n));
+            Do(host, "set FriendsUIView[#1].friendSelect true", "click MoibanMgr.btnInvite");
+            Until(() => Facebook.Unity.FB.AppRequests.Count == sent + 1);
+            Assert.Equal(new[] { rows[1].FriendId }, Facebook.Unity.FB.AppRequests.Last());
         }
         finally { Game.Stop(host); }
     }

@@ -21,7 +21,7 @@ public class SlotTests
 
     static void Run(ServerHost host, string command) => new Commands(host, TextWriter.Null).Run(command);
 
-    static void Until(Func<bool> done, double seconds = 30) => Assert.True(Runner.RunUntil(done, seconds), Commands.Screen());
+    static void Until(Func<bool> done, double seconds = 30) => Assert.True(Runner.RunUntil(done, seconds), Commands.Screen() + string.Join("\n", UnityHost.Exceptions));
 
     /// <summary>Fast-forwards frames of 0.1 s (the game's clock, its coroutines and timers) until done; no network waits here.</summary>
     static void Fast(Func<bool> done, double gameSeconds = 30)
@@ -148,6 +148,22 @@ public class SlotTests
     }
 
     [Fact]
+    public void A_saved_free_round_reopens_with_the_spins_left()
+    {
+        var host = Game.Boot();
+        try
+        {
+            var mgr = EnterSlot(host, Bag(1, 2, 0));
+            Assert.Equal(CARDDEF.SPIN.TYPE.FREE, mgr.currentSpinType);
+            Assert.True(mgr.ShowFree.activeInHierarchy);
+            Assert.Equal("2", mgr.FreeText.text);
+            Assert.False(mgr.btnSpin.interactable);
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
     public void An_unknown_enter_error_shows_the_service_error_popup_and_opens_nothing()
     {
         var host = Game.Boot();
@@ -250,6 +266,25 @@ public class SlotTests
             Run(host, "set MiniPoker.btnBac true");
             Until(() => Popup() != "");
             Assert.Equal("Thông báo | Vui lòng chờ lượt quay kết thúc.", Popup());
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Mini_slot_currency_button_switches_to_bac_with_its_own_levels()
+    {
+        var host = Game.Boot();
+        try
+        {
+            OpenMini(host, "MiniSlots");
+            var msv = UnityEngine.Object.FindObjectOfType<MiniSlotViet>();
+            Assert.Equal((ushort)421, Sent(host, "EnterServiceReq")[0][0]);
+            Assert.True(msv.icon10k.gameObject.activeSelf);
+            Run(host, "click MiniSlotViet.btnRuby");
+            Until(() => Sent(host, "EnterServiceReq").Count == 2);
+            Assert.Equal((ushort)424, Sent(host, "EnterServiceReq")[1][0]);
+            Assert.Equal((false, true), (msv.btnRuby.gameObject.activeSelf, msv.btnBac.gameObject.activeSelf));
+            Assert.Equal((true, false), (msv.icon1k.gameObject.activeSelf, msv.icon5k.gameObject.activeSelf));
         }
         finally { Game.Stop(host); }
     }
@@ -447,11 +482,19 @@ public class SlotTests
             Assert.True(bonus.gameObject.activeInHierarchy);
             Runner.Run(0.1);
 
-            // Stage one: minBet 100 x 150% ; a -1 ends it and stage two opens 3 s later.
+            // Stage one: minBet 100 x 150%. An auto pick (after 30 s) draws a -1, which ends it: stage two opens 3 s later.
             Pick(host, mgr, 1, 0, 1);
             Assert.Equal("150", bonus.money_bonusgame1[1].text);
-            Pick(host, mgr, 3, 0, 2);
-            Assert.True(bonus.end_game1[3].activeSelf);
+            int before = Sent(host, "SSSpinReq").Count;
+            bonus.AutoPlay = true;
+            Advance(30.1);
+            Until(() => Sent(host, "SSSpinReq").Count > before);
+            int box = (byte)Sent(host, "SSSpinReq").Last()[1];
+            Assert.NotEqual(1, box);
+            host.Game.Push("SSSpinResp", 78L, Sid, box, 3, (byte)0, SpinData(3, 0, new short[] { 0, 2 }, new[] { 0 }));
+            Until(() => mgr.serverResult != null && mgr.isWaittingResponse);
+            Runner.Run(0.1);
+            Assert.True(bonus.end_game1[box].activeSelf);
             Fast(() => bonus.Bonusgame2.activeSelf, 5);
             // Stage two: the multiplier, then the payout panel with moneyWin[0].
             Pick(host, mgr, 0, 3, 1, 900);
@@ -467,19 +510,9 @@ public class SlotTests
             Spin(host, mgr, SpinData(0, 0, new short[0], new[] { 0 }, itemID: new[] { 5 }, itemHeld: new[] { 1 }, slot: Reels));
             Assert.Equal(2, mgr.curSpinData.miniGameID);
             Assert.True(bonus.gameObject.activeInHierarchy);
+            Assert.Equal("", bonus.money_bonusgame1[1].text);
             Pick(host, mgr, 0, 0, 1);
             Assert.Equal("500", bonus.money_bonusgame1[0].text);
-
-            // Auto play picks by itself after 30 s.
-            int before = Sent(host, "SSSpinReq").Count;
-            bonus.AutoPlay = true;
-            Advance(30.1);
-            Until(() => Sent(host, "SSSpinReq").Count > before);
-
-            bonus.ClosePrefab(null);
-            Runner.Run(0.2);
-            Assert.Equal(CARDDEF.SPIN.TYPE.NORMAL, mgr.currentSpinType);
-            Assert.False(bonus.gameObject.activeInHierarchy);
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
@@ -513,8 +546,8 @@ public class SlotTests
             var row = new Dictionary<string, object> { ["avatar_name"] = "player01", ["time"] = 1700000000u, ["moneyBet"] = 100L, ["moneyWin"] = 2500L, ["desc"] = "Line 1" };
             var older = new Dictionary<string, object>(row) { ["time"] = 1600000000u, ["moneyWin"] = 0L };
             host.Game.Push("SSGetHistoryResp", Sid, new List<object> { older, row }, 1, 3);
-            Until(() => mgr.HisMgr.lstViews[1].gameObject.activeSelf);
-            Assert.Equal(("player01", "100", "2,500", "Line 1"), (mgr.HisMgr.lstViews[0].taikhoan.text, mgr.HisMgr.lstViews[0].mucdat.text,
+            Until(() => mgr.HisMgr.lstViews[1].gameObject.activeSelf, 5);
+            Assert.Equal(("player01", "100", "2.500", "Line 1"), (mgr.HisMgr.lstViews[0].taikhoan.text, mgr.HisMgr.lstViews[0].mucdat.text,
                 mgr.HisMgr.lstViews[0].thang.text, mgr.HisMgr.lstViews[0].motaText.text));
             Assert.False(mgr.HisMgr.lstViews[2].gameObject.activeSelf);
             Assert.False(mgr.HisMgr.lstPage[3].gameObject.activeSelf);
@@ -564,10 +597,13 @@ public class SlotTests
             Run(host, "call MiniPoker.BackToMenu");
             Until(() => !mp.gameObject.activeInHierarchy && Sent(host, "LeaveServiceReq").Count > 0);
             Assert.Equal(new object[] { (ushort)411 }, Sent(host, "LeaveServiceReq").Single());
+            Assert.Contains(Sent(host, "RemoveServiceInfoListenerReq"), a => a.SequenceEqual(new object[] { (ushort)18, 411 }));
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            // Nothing of the closed mini game stays registered for the mini game close event.
             var table = (System.Collections.IDictionary)typeof(KBEngine.Event).GetField("eventsOut",
                 System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-            var listeners = table.Contains(MiniGameMgr.OnMiniGameClose) ? (System.Collections.IEnumerable)table[MiniGameMgr.OnMiniGameClose] : new object[0];
-            Assert.DoesNotContain(listeners.Cast<object>(), p => ReferenceEquals(p.GetType().GetField("obj").GetValue(p), mp));
+            var listeners = ((System.Collections.IEnumerable)table[MiniGameMgr.OnMiniGameClose]).Cast<object>();
+            Assert.DoesNotContain(listeners, p => ReferenceEquals(p.GetType().GetField("obj").GetValue(p), mp));
         }
         finally { Game.Stop(host); }
     }

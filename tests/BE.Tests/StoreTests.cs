@@ -1,6 +1,6 @@
 // Store: top-up by bank, card and SMS, cash-out, buying and viewing cards (issue 8).
-// The Player's typed commands, after a login of an account given the charge permission ("permit <account> charge"
-// before logging in):
+// The Player's typed commands, after a login of an account given the store pages' permissions (before logging in:
+// "permit store01 VNCard BankTopup SmsCharge VNGetCard BankCashout"):
 //   click PopupTabButton[StoreButton].targetButton          (the account popup's Store tab; card top-up opens first)
 //   call MarketTab.OpenTab Store_NapBac | Store_Daily | Store_MuaThe | Store_Cashout    (bank, SMS, buy cards, cash-out)
 //   bank:     set BankTopup.inputName "Nguyen Van A" / inputEmail / inputMobile / set CaptchaMgr.inputCapcha NNNN / call BankTopup.Nap
@@ -22,11 +22,13 @@ using Xunit;
 
 public class StoreTests
 {
-    /// <summary>Logs in "store01", with the charge permission on the web stand-in when allowed, and opens the Store tab.</summary>
+    static readonly string[] Pages = { "VNCard", "BankTopup", "SmsCharge", "VNGetCard", "BankCashout" };
+
+    /// <summary>Logs in "store01", given the store pages' permissions on the web stand-in when allowed, and opens the Store tab.</summary>
     static Commands Enter(ServerHost host, bool allowed = true)
     {
         var account = host.Accounts.Add("store01", "secret01");
-        if (allowed) account.Permits.Add("charge");
+        if (allowed) account.Permits.AddRange(Pages);
         Game.Login(host, "store01", "secret01");
         var run = new Commands(host, TextWriter.Null);
         run.Run("click PopupTabButton[StoreButton].targetButton");
@@ -47,6 +49,13 @@ public class StoreTests
     static void Shows(string text) => Assert.True(Runner.RunUntil(() => Commands.Screen().Contains(text), 10), text + "\n" + Commands.Screen());
 
     static string Lang(int id, params object[] args) => LanguageData.GetContent(id, args);
+
+    /// <summary>Presses the popup's OK and lets it finish hiding (a popup shown during its 0.1 s hide would be hidden too).</summary>
+    static void Ok(Commands run)
+    {
+        run.Run("call MessagePopup.OnButtonOk");
+        Runner.Run(0.3);
+    }
 
     /// <summary>The server's order answer for the last GetOrderIDReq.</summary>
     static void Order(ServerHost host, string orderId, string shortId = "S1")
@@ -176,9 +185,19 @@ public class StoreTests
                 if (code == 0) continue;
                 run.Run("call BankTopup.Nap");
                 Shows(Lang(code));
-                run.Run("call MessagePopup.OnButtonOk");
+                Ok(run);
             }
             Assert.Empty(Calls(host, "GetOrderIDReq"));
+
+            // VIMO uses no bank: the order goes out without a bank code.
+            run.Run("set CaptchaMgr.inputCapcha abcd");
+            run.Run("set BankTopup.drpPaymendMethod 1");
+            run.Run("call BankTopup.Nap");
+            Assert.True(Runner.RunUntil(() => Calls(host, "GetOrderIDReq").Count == 1, 10));
+            Order(host, "ORD1");
+            Assert.True(Runner.RunUntil(() => Billed(host) == 1, 10));
+            Assert.Contains("\"payment_method\":\"VIMO\",\"bank_code\":\"\"", host.Web.Billing.Requests.Last());
+            Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
     }
@@ -211,7 +230,7 @@ public class StoreTests
             Assert.Contains("\"api\":\"bankcashout\"", (string)buy[3]);
             host.Game.Push("OnBuyProductResp", "901", (byte)0, "", (ushort)0);
             Shows(Lang(20024));
-            run.Run("call MessagePopup.OnButtonOk");
+            Ok(run);
             // The wait's 5 s notice was cancelled by the answer.
             UnityHost.Step(6);
             Runner.Run(0.2);
@@ -275,7 +294,7 @@ public class StoreTests
             Order(host, "ORD1");
             Shows(Lang(2416));
             Assert.Contains("\"partner\":\"VTT\"", host.Web.Billing.Requests.Last());
-            run.Run("call MessagePopup.OnButtonOk");
+            Ok(run);
 
             host.Web.Billing.Paid = true;
             run.Run("call VNCard.NapThe");
@@ -314,7 +333,7 @@ public class StoreTests
                 run.Run("set CaptchaMgr.inputCapcha " + captcha);
                 run.Run("call VNCard.NapThe");
                 Shows(Lang(text));
-                run.Run("call MessagePopup.OnButtonOk");
+                Ok(run);
             }
             Assert.Empty(Calls(host, "GetOrderIDReq"));
         }
@@ -332,13 +351,13 @@ public class StoreTests
             run.Run("set VNGetCard.inputNumber 4");
             run.Run("call VNGetCard.MuaThe");
             Shows(Lang(2203, 0, 3));
-            run.Run("call MessagePopup.OnButtonOk");
+            Ok(run);
             run.Run("set VNGetCard.inputNumber 2");
             run.Run("call VNGetCard.OnSoLuongValueChange \"2\"");
             Assert.Contains("VNGetCard(Clone)/textTotal: 120000", Commands.Screen());
             run.Run("call VNGetCard.MuaThe");
             Shows(Lang(2416));
-            run.Run("call MessagePopup.OnButtonOk");
+            Ok(run);
 
             host.Web.Billing.Paid = true;
             run.Run("call VNGetCard.MuaThe");
@@ -353,6 +372,28 @@ public class StoreTests
             Assert.Contains("VNCard(Clone)/inputCode = \"2222222222222\"", Commands.Screen());
             Assert.Contains("VNCard(Clone)/drpProvider <Viettel>", Commands.Screen());
             Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void Buying_cards_lists_the_values_the_provider_takes_and_buys_the_one_picked()
+    {
+        var host = Game.Boot();
+        try
+        {
+            var run = Enter(host);
+            Open<VNGetCard>(run, "Store_MuaThe");
+            // Mobifone cards come in 100.000 only.
+            run.Run("set VNGetCard.drpProvider 1");
+            run.Run("call VNGetCard.OnLoaiTheChange 1");
+            Assert.Contains("VNGetCard(Clone)/drpMenhGia <100000>", Commands.Screen());
+            Assert.Contains("VNGetCard(Clone)/textTotal: 120000", Commands.Screen());
+            host.Web.Billing.Paid = true;
+            run.Run("call VNGetCard.MuaThe");
+            Assert.True(Runner.RunUntil(() => Calls(host, "BuyProductReq").Count == 1, 10));
+            Assert.Equal(new object[] { "getcard_100k", "302", 1 }, Calls(host, "BuyProductReq")[0].args.Take(3).ToArray());
+            Assert.Contains("\"partner\":\"VMS\",\"amount\":100000", host.Web.Billing.Requests.Last());
         }
         finally { Game.Stop(host); }
     }

@@ -59,7 +59,7 @@ public class TaiXiuTests
 
     static void Until(Func<bool> done, double seconds = 10) => Assert.True(Runner.RunUntil(done, seconds), Commands.Screen());
 
-    /// <summary>Runs frames that move the clock on by the given seconds in steps of 0.1 s.</summary>
+    /// <summary>Runs frames that move the clock on by the given seconds in steps of 0.1 s (a coroutine goes one wait per frame).</summary>
     static void Forward(double seconds)
     {
         for (double t = 0; t < seconds; t += 0.1) UnityHost.Step(0.1f);
@@ -441,7 +441,7 @@ public class TaiXiuTests
             var message = Scenes.Get<Text>(hl, "messageText");
             Assert.Equal("Click Play để chọn lá bài đầu tiên", message.text);
             Run(host, "call UIHighLowManager.OnPressPlay");
-            Forward(2.5);
+            Forward(3.5);
             Assert.Single(Cards(hl));
             Assert.False(Scenes.Get<GameObject>(hl, "buttonPlay").activeSelf);
             // Waiting for a guess: the idle timer counts down from 02:00.
@@ -452,7 +452,7 @@ public class TaiXiuTests
             foreach (var card in new ushort[] { 260, 257, 258, 259, 260, 260, 260, 260, 260 })
             {
                 Run(host, "call UIHighLowManager.ShowCard " + card + "u16");
-                Forward(2.3);
+                Forward(3.5);
             }
             Assert.Equal("Nổ hũ, Giàu to", message.text);
             Assert.All(Scenes.Get<GameObject[]>(hl, "A_ObjectFront"), a => Assert.True(a.activeSelf));
@@ -487,11 +487,11 @@ public class TaiXiuTests
             {
                 UnityEngine.Random.InitState(seed);
                 Run(host, "call UIHighLowManager.OnPressPlay");
-                Forward(2.3);
+                Forward(3.5);
                 var first = Cards(hl)[0];
                 bool up = first.cardnumber != 1;
                 Run(host, "call UIHighLowManager." + (up ? "OnPressUpButton" : "OnPRessDownButton"));
-                Forward(2.3);
+                Forward(3.5);
                 var next = Cards(hl)[1];
                 int a = first.cardnumber == 1 ? 14 : first.cardnumber, b = next.cardnumber == 1 ? 14 : next.cardnumber;
                 bool loses = up ? b < a : b > a;
@@ -519,6 +519,29 @@ public class TaiXiuTests
             Run(host, "call UIBauCuaMgr.CloseMiniGame");
             Until(() => !Commands.Screen().Contains("BauCua(Clone)"));
             Assert.False(BSingleton<MiniGameMgr>.Instance.isMiniGameOpen);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void The_Ba_Cay_bet_slider_snaps_to_steps_counted_from_the_room_minimum()
+    {
+        var host = Game.Boot();
+        try
+        {
+            Game.Login(host);
+            Run(host, "call GameButtonItem[btn_bacay].OpenGame");
+            Run(host, "call UIGameMgr.EnterService 201");
+            Push(host, "EnterServiceResp", (ushort)201, (ushort)0);
+            Push(host, "EnterRoomResp", (ushort)201, (ushort)1, 0, new List<object> { Seat(ClientApp.thePlayer.playerId, "me", 0, 50000) });
+            Until(() => BSingleton<betSliderManager>.Instance != null && BSingleton<betSliderManager>.Instance.slider.maxValue > 0, 20);
+            var bet = BSingleton<betSliderManager>.Instance;
+            float min = bet.slider.minValue, step = (int)((bet.slider.maxValue - min) / 10);
+            Assert.True(min > 0);
+            Run(host, "set betSliderManager.slider " + (min + 0.4f * step).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal(min, bet.currentValue);
+            Run(host, "set betSliderManager.slider " + (min + 2.6f * step).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal(min + 3 * step, bet.currentValue);
         }
         finally { Game.Stop(host); }
     }

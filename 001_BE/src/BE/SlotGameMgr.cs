@@ -1421,7 +1421,8 @@ namespace BE
           this.btnSpin.interactable = false;
           this.toggleAutoSpin.interactable = false;
           if (ShowFree != null) ShowFree.SetActive(true);
-          int spinning = this.curSpinData.spinState;
+          // A round reopened from the saved bag (forceOpen) has no item spin data: the bag holds the spins left.
+          int spinning = this.curSpinData != null ? this.curSpinData.spinState : this.slotBag.spinState;
           if (this.itemBags.ContainsKey(this.currentItemId))
           {
             // Remaining free spins are the item's own spins plus those of every still-held copy.

@@ -29,8 +29,8 @@ public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
     }
 
     /// <summary>
-    /// Fetches the bundle of a game before it is opened (from Resources it is always there): progress runs over a
-    /// few frames, then every tile hears UI.UIUpdate.DownloadDone with the bundle's name.
+    /// Fetches the bundle of a game before it is opened (from Resources it is always there): progress runs over about
+    /// a second, then every tile hears UI.UIUpdate.DownloadDone with the bundle's name.
     /// </summary>
     public void DownloadAsset(string assetName, Action<bool> onFinished, Action<int, float> progress)
     {
@@ -60,7 +60,7 @@ public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
         {
             if (progress != null)
                 progress(0, step / 4f);
-            yield return null;
+            yield return new WaitForSeconds(0.25f);
         }
         AssetBundles.AssetBundleManager.LoadAssetBundle(bundle);
         KBEngine.Event.fireOut(KBEngine.EventName.UI.UIUpdate.DownloadDone, bundle);

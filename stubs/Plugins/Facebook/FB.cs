@@ -77,14 +77,45 @@ namespace Facebook.Unity
             Answer(callback, result);
         }
 
-        /// <summary>The Graph API is not reachable here: every query answers with an error and no data.</summary>
-        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null) =>
-            Answer(callback, new Result { Error = "Graph API not available: " + query });
+        /// <summary>Host hook: the signed-in user's friends the Graph API lists as invitable (id, name, picture address).</summary>
+        public static List<(string Id, string Name, string Picture)> InvitableFriends { get; } = new List<(string, string, string)>
+        {
+            ("1001", "Ban Mot", "http://127.0.0.1:9/1001.png"),
+            ("1002", "Ban Hai", "http://127.0.0.1:9/1002.png"),
+        };
 
-        /// <summary>The request dialog is not shown here: it answers cancelled.</summary>
+        /// <summary>Host hook: the recipients of every app request sent, in order.</summary>
+        public static List<string[]> AppRequests { get; } = new List<string[]>();
+
+        /// <summary>
+        /// The Graph API answers "/{user}/invitable_friends" from <see cref="InvitableFriends"/>; any other query answers
+        /// with an error and no data.
+        /// </summary>
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
+        {
+            if (!query.EndsWith("/invitable_friends"))
+            {
+                Answer(callback, new Result { Error = "Graph API not available: " + query });
+                return;
+            }
+            var data = new List<object>();
+            foreach (var f in InvitableFriends)
+                data.Add(new Dictionary<string, object>
+                {
+                    ["id"] = f.Id, ["name"] = f.Name,
+                    ["picture"] = new Dictionary<string, object> { ["data"] = new Dictionary<string, object> { ["url"] = f.Picture } },
+                });
+            Answer(callback, Result.Of(new Dictionary<string, object> { ["data"] = data }));
+        }
+
+        /// <summary>The request dialog is not shown here: the request goes to the given friends at once.</summary>
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to,
-            string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null) =>
-            Answer(callback, Result.Of(new Dictionary<string, object> { ["cancelled"] = true }, cancelled: true));
+            string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            var recipients = new List<string>(to ?? Array.Empty<string>());
+            AppRequests.Add(recipients.ToArray());
+            Answer(callback, Result.Of(new Dictionary<string, object> { ["request"] = AppRequests.Count.ToString(), ["to"] = new List<object>(recipients) }));
+        }
 
         static void Answer<T>(FacebookDelegate<T> callback, T result) where T : IResult
         {
