@@ -54,9 +54,10 @@ public class MarketTab : BSingleton<MarketTab>
     }
 
     /// <summary>
-    /// Shows the page named prefab (only a page the store gate allows), loading it the first time. If it is already shown it is shown
-    /// again only when the currency changed, so it reloads its packages. onOpened runs once the page
-    /// reports it is ready (OnOpenTabFinish) or after OpenTimeout.
+    /// Shows the page named prefab (only a page the store gate allows), loading it the first time.
+    /// If it is already shown it is shown again only when the currency changed, so it reloads its
+    /// packages. onOpened runs once the page reports it is ready (OnOpenTabFinish) or after
+    /// OpenTimeout.
     /// </summary>
     public void OpenTab(string prefab, bool moneyChanged, Action onOpened)
     {

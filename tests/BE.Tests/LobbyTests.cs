@@ -15,12 +15,32 @@ using Xunit;
 
 public class LobbyTests
 {
+    // Exceptions thrown by the handlers of server calls and events (the KBEngine stand-in logs them as errors).
+    static readonly List<string> handlerErrors = new List<string>();
+
+    static LobbyTests()
+    {
+        var sink = UnityHost.LogSink;
+        UnityHost.LogSink = (type, message) =>
+        {
+            if (message.Contains(" threw ")) lock (handlerErrors) handlerErrors.Add(message);
+            sink(type, message);
+        };
+    }
+
     static ServerHost Enter(Action<ServerHost> before = null)
     {
         var host = Game.Boot();
         before?.Invoke(host);
         Game.Login(host);
+        lock (handlerErrors) handlerErrors.Clear();
         return host;
+    }
+
+    static void NoErrors()
+    {
+        Assert.Empty(UnityHost.Exceptions);
+        lock (handlerErrors) Assert.Empty(handlerErrors);
     }
 
     static void Do(ServerHost host, params string[] lines)
@@ -85,7 +105,7 @@ public class LobbyTests
             // A new avatar (ChangeProfileAvatarReq → profile_avatar) reaches the header through ChangeAvatar.
             Do(host, "call ClientApp.ChangeProfileAvatar 3u32");
             Until(() => header.avatarImage.sprite != null && header.avatarImage.sprite.name == "ava3", "the new avatar");
-            Assert.Empty(UnityHost.Exceptions);
+            NoErrors();
         }
         finally { Game.Stop(host); }
     }
@@ -112,7 +132,7 @@ public class LobbyTests
             Assert.Equal(shown.Where(d => d.showPage == 1).Select(d => d.ImageUrl).OrderBy(n => n), Tiles().OrderBy(n => n));
             Page(host, "MainMiniGame");
             Assert.Equal(shown.Where(d => d.showPage == 2).Select(d => d.ImageUrl).OrderBy(n => n), Tiles().OrderBy(n => n));
-            Assert.Empty(UnityHost.Exceptions);
+            NoErrors();
         }
         finally { Game.Stop(host); }
     }
@@ -159,7 +179,7 @@ public class LobbyTests
             Page(host, "MainSlot");
             Do(host, "call GameButtonItem[btn_slot1].OpenGame");
             Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "slot1", "the slot scene");
-            Assert.Empty(UnityHost.Exceptions);
+            NoErrors();
         }
         finally { Game.Stop(host); }
     }
@@ -321,7 +341,7 @@ public class LobbyTests
             Until(() => Text(MessageMgr.Instance, "textNotification") == "Bạn nhận được Vé x2.", "ShowTextIDWithArgs");
             Do(host, "call ChatButton.ChatClick");
             Until(() => Called(host, "RemoveChatListenerReq", (ushort)1));
-            Assert.Empty(UnityHost.Exceptions);
+            NoErrors();
         }
         finally { Game.Stop(host); }
     }
@@ -374,7 +394,7 @@ public class LobbyTests
             // An answer about mail no longer listed is dropped.
             Do(host, "push MailGetAttachInfoResp 99i64 {\"id\": [], \"held\": []} 0i64 0u16");
             Runner.Run(0.3);
-            Assert.Empty(UnityHost.Exceptions);
+            NoErrors();
         }
         finally { Game.Stop(host); }
     }
@@ -468,7 +488,7 @@ public class LobbyTests
             // An image pushed on chat channel 8 shows over the configured one.
             Do(host, "push OnChat 8u8 0u16 \"\" \"" + host.BaseUrl + "bgloading/event.png\" 0u32");
             Until(() => ViewEventImage.Instance.isActiveAndEnabled && img.overrideSprite != null && img.overrideSprite.texture != null, "the pushed image");
-            Assert.Empty(UnityHost.Exceptions);
+            NoErrors();
         }
         finally { Game.Stop(host); }
     }

@@ -39,6 +39,8 @@ public class RouletteTests
     /// <summary>Enters the game and answers the spin bag request with the given bags.</summary>
     static void EnterWithBag(ServerHost host, params Dictionary<string, object>[] bags)
     {
+        // No event banner: opening by itself 5 s after login, it would close the account popup.
+        host.Web.GameConfig["Events"] = new JArray();
         Game.Login(host);
         Assert.True(Runner.RunUntil(() => Calls(host, "GetEventRouletteSpinBagReq").Count == 1, 10));
         Assert.Equal(new object[] { (ushort)0 }, Calls(host, "GetEventRouletteSpinBagReq")[0].args);

@@ -27,6 +27,8 @@ public class StoreTests
     /// <summary>Logs in "store01", given the store pages' permissions on the web stand-in when allowed, and opens the Store tab.</summary>
     static Commands Enter(ServerHost host, bool allowed = true)
     {
+        // No event banner: opening by itself 5 s after login, it would close the account popup.
+        host.Web.GameConfig["Events"] = new Newtonsoft.Json.Linq.JArray();
         var account = host.Accounts.Add("store01", "secret01");
         if (allowed) account.Permits.AddRange(Pages);
         Game.Login(host, "store01", "secret01");
@@ -252,7 +254,8 @@ public class StoreTests
             var page = Open<BankCashout>(run, "Store_Cashout");
             run.Run("call BankCashout.CashOut");
             Assert.Equal(Lang(2410), page.textMsg.text);
-            foreach (var (amount, text) in new[] { ("99000", 2406), ("260000", 2407), ("150500", 2408) })
+            // 240000 x 1.2 = 288000 fits the cash, but not with the 15000 fee.
+            foreach (var (amount, text) in new[] { ("99000", 2406), ("260000", 2407), ("240000", 2407), ("150500", 2408) })
             {
                 run.Run("set BankCashout.inputPrice " + amount);
                 run.Run("call BankCashout.OnPriceEndEdit \"\"");
