@@ -61,10 +61,11 @@ namespace Player
                 // The game server kicks the player ("kick 9") or the connection drops ("drop").
                 case "kick": host.Game.Kick(ushort.Parse(rest)); break;
                 case "drop": host.Game.Disconnect(); break;
+                // The base app refuses the player's session with that code, so the game logs in again ("basefail 11").
                 case "basefail": host.Game.FailBaseapp(ushort.Parse(rest)); break;
-                // The user the Facebook sign-in answers with next, e.g. "fb 1234567890 token1".
                 // The game server changes a property of the player's avatar, e.g. "prop gold 2000000i64".
                 case "prop": host.Game.SetProperty(Split(rest).name, Args.Parse(Split(rest).args).FirstOrDefault()); break;
+                // The user the Facebook sign-in answers with next, e.g. "fb 1234567890 token1".
                 case "fb": Facebook.Unity.FB.NextLoginUser = (Split(rest).name, Split(rest).args.Trim()); break;
                 default: throw new ArgumentException("unknown command " + verb + " (call, set, click, wait, drag, screen, calls, push, prop, permit, kick, drop, basefail, fb)");
             }
