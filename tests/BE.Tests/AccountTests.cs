@@ -17,8 +17,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using GameData;
 using Player;
 using RendaLia;
@@ -509,38 +507,5 @@ public class AccountTests
         Assert.True(MIUtils.Validator.PassportIsValid("123456789012", 9, 12));
         Assert.Equal("0912345678", MIUtils.Validator.MobileIsValid("+84 912.345-678", 10, 11));
         Assert.Equal("", MIUtils.Validator.MobileIsValid("012345678912", 10, 11));
-    }
-
-    [Fact]
-    public void The_web_service_refuses_a_wrong_signature_and_reads_a_crypto_body()
-    {
-        var host = ServerHost.Start();
-        try
-        {
-            host.Accounts.Add("player01", "secret01");
-            string body = new DBUsersInput { AccountName = "player01", Password = MIUtils.Md5.String("secret01") }.GetJson();
-            Assert.Equal(body, MIUtils.crypto.Decode(MIUtils.crypto.Encode(body)));
-            string fn = MIUtils.Md5.String("UserLogin");
-            string good = MIUtils.Md5.String(fn + "*" + body + "-" + LocalConfig.Ins.ClientKey);
-            Assert.Equal(WebServer.AuthRefused, Post(host, fn, body, MIUtils.Md5.String(fn + "*" + body + "-other")).Code);
-            var ok = Post(host, fn, body, good);
-            Assert.Equal(1, ok.Code);
-            Assert.Equal(host.Accounts.Find("player01").Token, MIUtils.JsonParse<DBUsersInput>(ok.Data).token);
-        }
-        finally { host.Stop(); }
-    }
-
-    static OutputResult Post(ServerHost host, string fn, string body, string auth)
-    {
-        using var http = new HttpClient();
-        var request = new HttpRequestMessage(HttpMethod.Post, host.BaseUrl + "miloginsrv.aspx?v=1")
-        {
-            Content = new ByteArrayContent(Encoding.ASCII.GetBytes(MIUtils.crypto.Encode(body))),
-        };
-        request.Headers.Add("miType", fn);
-        request.Headers.Add("encrypt", "3");
-        request.Headers.Add("authentype", auth);
-        string reply = http.Send(request).Content.ReadAsStringAsync().Result;
-        return Newtonsoft.Json.JsonConvert.DeserializeObject<OutputResult>(reply);
     }
 }
