@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
-using System.Text;
 using KBEngine;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -179,29 +177,13 @@ public class MarketMgr
         [JsonIgnore]
         public string sign
         {
-            get
-            {
-                string json = JsonConvert.SerializeObject(this);
-                using (MD5 md5 = MD5.Create())
-                {
-                    byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(json));
-                    StringBuilder sb = new StringBuilder();
-                    foreach (byte b in hash)
-                    {
-                        sb.Append(b.ToString("x2"));
-                    }
-                    return sb.ToString();
-                }
-            }
+            get { return RendaLia.MIUtils.Md5.String(JsonConvert.SerializeObject(this)); }
         }
     }
 
     /// <summary>What billing answers; tabs derive their own fields.</summary>
     public class DataOutput
     {
-        public DataOutput()
-        {
-        }
     }
 
     /// <summary>

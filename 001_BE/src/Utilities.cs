@@ -23,7 +23,7 @@ public static class Utilities
     /// <summary>Dots between thousands, as money is written in Vietnamese: 1234567 gives "1.234.567".</summary>
     public static string formatMoney(long money)
     {
-        return money.ToString("#,##0", CultureInfo.InvariantCulture).Replace(',', '.');
+        return money.formatMoney_default().Replace(',', '.');
     }
 
     /// <summary>Commas between thousands: 1234567 gives "1,234,567".</summary>

@@ -15,14 +15,6 @@ namespace KBEngine
             }
         }
 
-        public static void INFO_MSG(object s)
-        {
-            if (debugLevel <= DEBUGLEVEL.INFO)
-            {
-                Debug.Log("KBE::INFO " + s);
-            }
-        }
-
         public static void WARNING_MSG(object s)
         {
             if (debugLevel <= DEBUGLEVEL.WARNING)

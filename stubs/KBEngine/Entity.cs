@@ -10,10 +10,6 @@ namespace KBEngine
 
         readonly Dictionary<string, object> defined = new Dictionary<string, object>();
 
-        public Entity()
-        {
-        }
-
         /// <summary>Runs once the entity and its properties have arrived from the server.</summary>
         public virtual void __init__()
         {

@@ -108,38 +108,22 @@ namespace Servers
         }
 
         /// <summary>Kicks that player's client (it gets onKicked(code)), then closes its connection.</summary>
-        public bool Kick(ushort code)
-        {
-            lock (gate)
-            {
-                var c = player?.Client;
-                if (c == null) return false;
-                Send(c, "kick", code);
-                Hangup(c);
-                return true;
-            }
-        }
+        public bool Kick(ushort code) => EndPlayer("kick", code);
 
         /// <summary>Ends that player's connection without a word, as a network loss (the client gets onDisableConnect).</summary>
-        public bool Disconnect()
-        {
-            lock (gate)
-            {
-                var c = player?.Client;
-                if (c == null) return false;
-                Hangup(c);
-                return true;
-            }
-        }
+        public bool Disconnect() => EndPlayer(null);
 
         /// <summary>Tells that player's client its base-app login failed (onLoginBaseappFailed), then closes the connection.</summary>
-        public bool FailBaseapp(ushort code)
+        public bool FailBaseapp(ushort code) => EndPlayer("loginBaseappFailed", code);
+
+        /// <summary>Sends the player's client the message (when given), then closes its connection; false without a client.</summary>
+        bool EndPlayer(string message, params object[] args)
         {
             lock (gate)
             {
                 var c = player?.Client;
                 if (c == null) return false;
-                Send(c, "loginBaseappFailed", code);
+                if (message != null) Send(c, message, args);
                 Hangup(c);
                 return true;
             }

@@ -14,10 +14,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
     }
 
     public class ScriptableObject : Object
@@ -40,16 +38,14 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    // Keeps the encoded image; its size comes from the PNG or JPEG header.
+    // Its size comes from the PNG or JPEG header.
     public class Texture2D : Texture
     {
-        public byte[] encoded { get; private set; }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
         public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length == 0) return false;
-            encoded = data;
             if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
             {
                 width = BigEndian(data, 16, 4); height = BigEndian(data, 20, 4);
@@ -76,10 +72,8 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, objName = texture != null ? texture.name : "" };
+            new Sprite { texture = texture, objName = texture != null ? texture.name : "" };
     }
 
     public static class Resources
@@ -133,31 +127,24 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static AsyncOperation UnloadUnusedAssets() => AsyncOperation.Done();
     }
 
     // Downloads a URL on a worker thread; a coroutine can yield it until done.
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<byte[]> download;
-        public string url { get; }
         public WWW(string url)
         {
-            this.url = url;
             download = http.GetByteArrayAsync(url);
         }
         public override bool keepWaiting => !isDone;
         public bool isDone => download.IsCompleted;
-        public string error => download.IsFaulted ? download.Exception.GetBaseException().Message : download.IsCanceled ? "canceled" : null;
         public byte[] bytes => download.IsCompletedSuccessfully ? download.Result : new byte[0];
-        public string text => Encoding.UTF8.GetString(bytes);
         public Texture2D texture
         {
             get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; }
         }
-        public void Dispose() { }
     }
 
     // ---- components that draw or animate nothing ----
@@ -189,7 +176,6 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public string lastPlayed { get; private set; }
-        public bool isPlaying => false;
         public bool Play() { lastPlayed = ""; return true; }
         public bool Play(string animation) { lastPlayed = animation; return true; }
         public void Stop() { }
@@ -230,5 +216,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5, OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10 }
+    public enum BlendMode { SrcAlpha = 5, OneMinusSrcAlpha = 10 }
 }

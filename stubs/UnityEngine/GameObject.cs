@@ -13,12 +13,7 @@ namespace UnityEngine
         internal string tagField = "Untagged";
         Transform transformField;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool register)
         {
             objName = name;
@@ -40,9 +35,7 @@ namespace UnityEngine
         }
 
         public Transform transform => transformField;
-        public GameObject gameObject => this;
         public string tag { get => tagField; set => tagField = value; }
-        public int layer { get; set; }
         public bool CompareTag(string t) => tagField == t;
 
         public bool activeSelf => activeSelfField;
@@ -110,10 +103,8 @@ namespace UnityEngine
                 Debug.LogError("AddComponent: cannot add " + type);
                 return null;
             }
-            if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null) return null;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var need in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (need != null && !need.IsAbstract && GetComponent(need) == null) AddComponent(need);
+                if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var comp = (Component)Activator.CreateInstance(type, true);
             Attach(comp);
             Wiring.Wire(comp);
@@ -135,14 +126,9 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
-        public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) =>
-            InChildren(type, includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 
         IEnumerable<Component> InChildren(Type type, bool includeInactive)
         {
@@ -183,8 +169,6 @@ namespace UnityEngine
         }
         public static GameObject FindGameObjectWithTag(string tag) =>
             UnityHost.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tagField == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            UnityHost.SceneObjects().Where(g => g.activeInHierarchy && g.tagField == tag).ToArray();
 
         // ---- destroy ----
         internal void DestroyTree()

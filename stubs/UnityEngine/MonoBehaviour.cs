@@ -11,18 +11,12 @@ namespace UnityEngine
         internal GameObject gameObjectField;
         public GameObject gameObject => gameObjectField;
         public Transform transform => gameObjectField?.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public bool CompareTag(string t) => gameObject.CompareTag(t);
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>(false);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => gameObject.GetComponentsInChildren(includeInactive, result);
         public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -99,15 +93,9 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => UnityHost.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopCoroutine(IEnumerator routine) => UnityHost.StopCoroutines(this, routine);
         public void StopAllCoroutines() => UnityHost.StopCoroutines(this, null);
 
-        public void Invoke(string methodName, float time) => UnityHost.AddInvoke(this, methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => UnityHost.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => UnityHost.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => UnityHost.CancelInvokes(this, methodName);
-        public bool IsInvoking() => UnityHost.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => UnityHost.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -142,25 +130,15 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly double until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
-
     // ---- attributes the game's classes carry ----
     public sealed class SerializeField : Attribute { }
     public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }

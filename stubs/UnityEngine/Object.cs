@@ -36,11 +36,10 @@ namespace UnityEngine
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
 
         // ---- destroy ----
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
             if (!Alive(obj)) return;
-            UnityHost.ScheduleDestroy(obj, Time.time + Math.Max(0f, t));
+            UnityHost.ScheduleDestroy(obj, Time.time);
         }
         public static void DestroyImmediate(Object obj) => DestroyNow(obj);
 
@@ -80,13 +79,9 @@ namespace UnityEngine
 
         // ---- instantiate ----
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
@@ -126,7 +121,7 @@ namespace UnityEngine
         static GameObject Shell(GameObject src, Dictionary<object, object> map, List<(Component, Component)> pairs)
         {
             var g = new GameObject(src.objName, false);
-            g.tagField = src.tagField; g.layer = src.layer; g.activeSelfField = src.activeSelfField;
+            g.tagField = src.tagField; g.activeSelfField = src.activeSelfField;
             map[src] = g;
             var st = src.transform; var dt = g.transform;
             map[st] = dt;

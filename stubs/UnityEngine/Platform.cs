@@ -1,6 +1,5 @@
 // Stand-in for Unity's platform services (Unity engine): Application, Screen, SystemInfo, Input, Social, Android bridge (a desktop player).
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -8,29 +7,25 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { OSXEditor = 0, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
         public static bool isPlaying => true;
         public static string version => UnityHost.Version;
         public static string persistentDataPath => UnityHost.PersistentDataPath;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
-        public static readonly List<string> OpenedURLs = new List<string>();
-        public static void OpenURL(string url) { lock (OpenedURLs) OpenedURLs.Add(url); }
+        public static void OpenURL(string url) { }
         public static void Quit() => UnityHost.QuitRequested = true;
     }
 
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
@@ -38,7 +33,7 @@ namespace UnityEngine
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
         public static float dpi => 160f;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; }
     }
 
     public static class SystemInfo
@@ -47,12 +42,10 @@ namespace UnityEngine
         // Stable per machine and user: a hash of both names.
         public static string deviceUniqueIdentifier => id ??= Convert.ToHexString(
             SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).ToLowerInvariant();
-        public static string deviceModel => "PC";
-        public static string deviceName => Environment.MachineName;
         public static string operatingSystem => RuntimeInformation.OSDescription;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Ended, Canceled }
     public struct Touch
     {
         public Vector2 position { get; set; }
@@ -84,7 +77,6 @@ namespace UnityEngine
             public string userName => "";
             public string id => "";
             public bool underage => false;
-            public bool authenticated => false;
             // No platform sign-in here: the answer is always "not signed in".
             public void Authenticate(Action<bool> callback) => UnityHost.Post(() => callback?.Invoke(false));
         }
@@ -96,11 +88,8 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { }
         static T Answer<T>() => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default;
         public T Call<T>(string methodName, params object[] args) => Answer<T>();
-        public void Call(string methodName, params object[] args) { }
-        public T Get<T>(string fieldName) => Answer<T>();
         public T GetStatic<T>(string fieldName) => Answer<T>();
         public T CallStatic<T>(string methodName, params object[] args) => Answer<T>();
-        public void CallStatic(string methodName, params object[] args) { }
         public void Dispose() { }
     }
     public class AndroidJavaClass : AndroidJavaObject
@@ -116,7 +105,6 @@ namespace UnityEngine.SocialPlatforms
         string userName { get; }
         string id { get; }
         bool underage { get; }
-        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 }

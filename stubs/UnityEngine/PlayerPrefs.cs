@@ -46,11 +46,8 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static bool HasKey(string key) { lock (gate) return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (gate) { Values.Remove(key); Save(); } }
-        public static void DeleteAll() { lock (gate) { Values.Clear(); Save(); } }
 
         public static void Save()
         {

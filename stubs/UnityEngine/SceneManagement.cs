@@ -10,28 +10,18 @@ namespace UnityEngine
         readonly int startFrame;
         public bool isDone { get; private set; }
         public float progress { get; private set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
 
-        // A pending operation: on a later frame it reaches progress 0.9, then runs activate once activation is allowed.
+        // A pending operation: on a later frame it runs activate and completes.
         internal AsyncOperation(Action activate)
         {
             this.activate = activate;
             startFrame = Time.frameCount;
             UnityHost.AddOperation(this);
         }
-        internal static AsyncOperation Done()
-        {
-            var op = new AsyncOperation(null);
-            op.Finish();
-            return op;
-        }
 
         internal void Tick()
         {
             if (isDone || Time.frameCount <= startFrame) return;
-            progress = 0.9f;
-            if (!allowSceneActivation) return;
             activate?.Invoke();
             Finish();
         }
@@ -41,7 +31,6 @@ namespace UnityEngine
             UnityHost.RemoveOperation(this);
             isDone = true;
             progress = 1f;
-            completed?.Invoke(this);
         }
     }
 }
@@ -50,16 +39,13 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        internal Scene(string name, bool loaded) { this.name = name; isLoaded = loaded; }
+        internal Scene(string name) { this.name = name; }
         public string name { get; }
-        public bool isLoaded { get; }
-        public int buildIndex => -1;
-        public bool IsValid() => !string.IsNullOrEmpty(name);
     }
 
     public static class SceneManager
     {
-        internal static Scene active = new Scene("", false);
+        internal static Scene active = new Scene("");
         public static Scene GetActiveScene() => active;
 
         // Inside a frame the load happens at the frame's end, as Unity loads on the next frame; outside a frame at once.
@@ -75,7 +61,7 @@ namespace UnityEngine.SceneManagement
         {
             foreach (var go in UnityHost.SceneObjects().ToArray())
                 if ((object)go.transform.parentField == null && !go.dontDestroy) Object.DestroyNow(go);
-            active = new Scene(sceneName, true);
+            active = new Scene(sceneName);
             UnityHost.SceneBuilder?.Invoke(sceneName);
         }
     }

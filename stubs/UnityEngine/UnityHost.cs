@@ -58,8 +58,6 @@ namespace UnityEngine
             double now = RealSeconds;
             float dt = (float)(now - lastReal);
             lastReal = now;
-            Time.unscaledDeltaTime = dt;
-            Time.unscaledTime += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.frameCount++;
@@ -112,14 +110,13 @@ namespace UnityEngine
             prefabs.Clear();
             lock (Exceptions) Exceptions.Clear();
             clock = Stopwatch.StartNew(); virtualSeconds = 0; lastReal = 0;
-            Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
+            Time.time = Time.deltaTime = 0f;
             Time.timeScale = 1f; Time.frameCount = 0;
             QuitRequested = false;
             pendingScene = null;
             PlayerPrefs.Forget();
             Resources.Forget();
-            lock (Application.OpenedURLs) Application.OpenedURLs.Clear();
-            SceneManager.active = new Scene("", false);
+            SceneManager.active = new Scene("");
         }
 
         static void DestroyAll()
@@ -225,9 +222,6 @@ namespace UnityEngine
 
         internal static void CancelInvokes(MonoBehaviour owner, string method) =>
             invokes.RemoveAll(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method));
 
         static void RunInvokes()
         {

@@ -16,7 +16,6 @@ namespace BE
             VALUE,
         }
 
-        IncType incType;
         string format;
         double min, max;
         double current, target;
@@ -26,7 +25,6 @@ namespace BE
 
         public BENumber(IncType incType, string format, double min, double max, double value)
         {
-            this.incType = incType;
             this.format = format;
             this.min = min;
             this.max = max;

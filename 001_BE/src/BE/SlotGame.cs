@@ -30,12 +30,10 @@ namespace BE
         {
             this.id = id;
             this.prefab = prefab;
-            Type = type;
         }
 
         public int id;
         public GameObject prefab;
-        public SymbolType Type;
     }
 
     /// <summary>A pay line: the row it crosses on each reel, and its colour (hex RRGGBB).</summary>
@@ -44,11 +42,9 @@ namespace BE
         public Line(int[] pos, string color)
         {
             this.pos = pos;
-            this.color = color;
         }
 
         public int[] pos;
-        public string color;
         /// <summary>Shown while the line is a winning line (made by SlotGame.MarkerCreate).</summary>
         public GameObject marker;
     }
@@ -59,7 +55,6 @@ namespace BE
         public Reel(SlotGame slot, int index, int rows)
         {
             this.slot = slot;
-            Index = index;
             Cells = new List<int>();
             for (int i = 0; i < rows; i++) Cells.Add(0);
             GameObject go = new GameObject("Reel" + index);
@@ -70,19 +65,11 @@ namespace BE
         readonly SlotGame slot;
         readonly Transform root;
         readonly List<GameObject> shown = new List<GameObject>();
-        public int Index { get; private set; }
         public List<int> Cells { get; private set; }
-        public bool Spinning { get; private set; }
-
-        public void Spin()
-        {
-            Spinning = true;
-        }
 
         /// <summary>Stops at once on the symbols already shown.</summary>
         public void Stop()
         {
-            Spinning = false;
         }
 
         /// <summary>Stops on the given symbols (indexes into Symbols), top to bottom.</summary>
@@ -92,7 +79,6 @@ namespace BE
             {
                 Cells[i] = symbols[i];
             }
-            Spinning = false;
             Show();
         }
 
@@ -167,9 +153,7 @@ namespace BE
         public const int SPLASH_WIN = 0;
         public const int SPLASH_HUGEWIN = 1;
         public const int SPLASH_JACKPOT = 2;
-        public const int SPLASH_FREESPIN_START = 3;
-        public const int SPLASH_FREESPIN_END = 4;
-        const int SplashKinds = 5;
+        const int SplashKinds = 3;
 
         public SlotGameMgr slotMgr;
         public int ReelCount = 5;
@@ -263,7 +247,6 @@ namespace BE
             }
             DisableEffect();
             gameResult.Wins.Clear();
-            foreach (Reel reel in Reels) reel.Spin();
             InSpin = true;
             SetState(State.Spinning);
             return SlotReturnCode.Ok;
@@ -433,7 +416,6 @@ namespace BE
             if (resultCells.Count > 0)
             {
                 BuildReels(resultCells.Count, resultCells[0].Count);
-                foreach (Reel reel in Reels) reel.Spin();
             }
         }
 

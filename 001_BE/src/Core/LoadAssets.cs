@@ -22,10 +22,7 @@ public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
     /// <summary>Fetches bundles ahead of use; from Resources there is nothing to fetch.</summary>
     public void PreDownload(string[] assetNames, Action<bool> onFinished, Action<int, float> progress)
     {
-        if (progress != null)
-            progress(1, 1f);
-        if (onFinished != null)
-            onFinished(true);
+        Finish(onFinished, true, progress);
     }
 
     /// <summary>
@@ -36,10 +33,7 @@ public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
     {
         if (!LocalConfig.Ins.useAssetBunlde)
         {
-            if (progress != null)
-                progress(1, 1f);
-            if (onFinished != null)
-                onFinished(true);
+            Finish(onFinished, true, progress);
             return;
         }
         StartCoroutine(Download(assetName, onFinished, progress));
@@ -85,19 +79,13 @@ public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
                 progress(0, operation.progress);
             yield return null;
         }
-        if (progress != null)
-            progress(1, 1f);
-        if (onFinished != null)
-            onFinished(true);
+        Finish(onFinished, true, progress);
     }
 
     public void LoadSprite(string spriteName, Action<Sprite> onFinished, Action<int, float> progress = null)
     {
         Sprite sprite = string.IsNullOrEmpty(spriteName) ? null : Resources.Load<Sprite>(spriteName);
-        if (progress != null)
-            progress(1, 1f);
-        if (onFinished != null)
-            onFinished(sprite);
+        Finish(onFinished, sprite, progress);
     }
 
     public void LoadResouce<T>(string assetName, Action<T> onFinished, Action<int, float> progress = null) where T : UnityEngine.Object
@@ -105,10 +93,16 @@ public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
         T asset = Resources.Load<T>(assetName);
         if (asset == null)
             Utils.Logger.LogError("LoadResouce", assetName, "not found");
+        Finish(onFinished, asset, progress);
+    }
+
+    /// <summary>Reports the last stage done, then hands the result on.</summary>
+    static void Finish<T>(Action<T> onFinished, T result, Action<int, float> progress)
+    {
         if (progress != null)
             progress(1, 1f);
         if (onFinished != null)
-            onFinished(asset);
+            onFinished(result);
     }
 
     /// <summary>Loads the prefab and hands back a new copy of it, or null when there is none.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 
 namespace RendaLia
@@ -89,7 +88,7 @@ namespace RendaLia
 
         public string ShowPrice
         {
-            get { return VNDPrice.ToString("N0", CultureInfo.InvariantCulture).Replace(",", ".") + " VNĐ"; }
+            get { return Utilities.formatMoney(VNDPrice) + " VNĐ"; }
         }
 
         public string BonusShow

@@ -231,7 +231,7 @@ namespace RendaLia
 
         public static string JsonSerialize(object value)
         {
-            return JsonConvert.SerializeObject(value);
+            return value.JsonGet();
         }
 
         /// <summary>A server dictionary (from the game server wire) turned into T by field name.</summary>

@@ -12,7 +12,6 @@ namespace Utils
         [Flags]
         public enum LogLevel
         {
-            NONE = 0,
             DEBUG = 1,
             INFO = 2,
             WARNING = 4,

@@ -134,18 +134,11 @@ namespace Utils
         public static void Tick() { queue.Tick(); }
     }
 
-    /// <summary>Timers counted in ticks: each Tick call advances the clock by one.</summary>
+    /// <summary>Timers counted in frames; the game sets none, so the per-frame Tick has nothing to run.</summary>
     public static class FrameTimerHeap
     {
-        static ulong frames;
-        static readonly TimerQueue queue = new TimerQueue(() => frames);
-
-        public static uint AddTimer(uint start, int interval, Action handler) { return queue.Add(start, interval, handler); }
-        public static void DelTimer(uint timerId) { queue.Del(timerId); }
         public static void Tick()
         {
-            frames++;
-            queue.Tick();
         }
     }
 }

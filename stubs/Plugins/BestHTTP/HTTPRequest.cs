@@ -2,16 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
 namespace BestHTTP
 {
-    public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
-
-    public enum HTTPRequestStates { Initial, Processing, Finished, Error, TimedOut }
+    public enum HTTPMethods { Get, Post }
 
     public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 
@@ -27,8 +24,6 @@ namespace BestHTTP
         public HTTPMethods MethodType { get; set; } = HTTPMethods.Get;
         public byte[] RawData { get; set; }
         public OnRequestFinishedDelegate Callback { get; set; }
-        public HTTPRequestStates State { get; private set; } = HTTPRequestStates.Initial;
-        public Exception Exception { get; private set; }
 
         /// <summary>Replaces every value of the header.</summary>
         public void SetHeader(string name, string value)
@@ -41,11 +36,10 @@ namespace BestHTTP
 
         /// <summary>
         /// Sends in the background; Callback runs on the main thread with the response (any status code), or with
-        /// null when the connection fails or times out (60 s) (State and Exception tell which).
+        /// null when the connection fails or times out (60 s).
         /// </summary>
         public HTTPRequest Send()
         {
-            State = HTTPRequestStates.Processing;
             Task.Run(async () =>
             {
                 HTTPResponse response = null;
@@ -55,18 +49,10 @@ namespace BestHTTP
                     using var message = Build();
                     using var answer = await client.SendAsync(message, cts.Token).ConfigureAwait(false);
                     var data = await answer.Content.ReadAsByteArrayAsync(cts.Token).ConfigureAwait(false);
-                    response = new HTTPResponse((int)answer.StatusCode, answer.ReasonPhrase, data);
-                    State = HTTPRequestStates.Finished;
+                    response = new HTTPResponse((int)answer.StatusCode, data);
                 }
-                catch (OperationCanceledException e)
+                catch (Exception)
                 {
-                    Exception = e;
-                    State = HTTPRequestStates.TimedOut;
-                }
-                catch (Exception e)
-                {
-                    Exception = e;
-                    State = HTTPRequestStates.Error;
                 }
                 UnityHost.Post(() => Callback?.Invoke(this, response));
             });
@@ -86,17 +72,14 @@ namespace BestHTTP
 
     public sealed class HTTPResponse
     {
-        internal HTTPResponse(int statusCode, string message, byte[] data)
+        internal HTTPResponse(int statusCode, byte[] data)
         {
             StatusCode = statusCode;
-            Message = message;
             Data = data;
         }
 
         public int StatusCode { get; }
-        public string Message { get; }
         public byte[] Data { get; }
-        public string DataAsText => Data == null ? null : Encoding.UTF8.GetString(Data);
         public bool IsSuccess => StatusCode >= 200 && StatusCode < 300;
     }
 }

@@ -16,7 +16,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, OutQuad, OutBounce, OutElastic }
+    public enum Ease { Linear, OutQuad, OutBounce, OutElastic }
 
     public enum RotateMode { Fast }
 

@@ -10,9 +10,9 @@ namespace Facebook.Unity
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
-    public enum OGActionType { SEND, ASKFOR, TURN }
+    public enum OGActionType { SEND }
 
     public interface IResult
     {

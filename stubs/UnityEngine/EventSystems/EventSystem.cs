@@ -43,32 +43,17 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
-    }
-
     /// <summary>What a pointer event carries; the host fills it when it plays a click or a drag.</summary>
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
-        {
-        }
-
         public Vector2 position { get; set; }
         public Camera pressEventCamera { get; set; }
     }
 
-    public interface IEventSystemHandler { }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
 
     /// <summary>Receives pointer events; subclasses override the ones they handle.</summary>
-    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler
     {
         public virtual void OnPointerClick(PointerEventData eventData) { }
         public virtual void OnBeginDrag(PointerEventData eventData) { }

@@ -51,11 +51,7 @@ namespace UnityEngine.UI
     {
     }
 
-    public class Shadow : UIBehaviour
-    {
-    }
-
-    public class Outline : Shadow
+    public class Outline : UIBehaviour
     {
     }
 }

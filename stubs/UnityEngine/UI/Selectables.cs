@@ -64,7 +64,7 @@ namespace UnityEngine.UI
 
         /// <summary>
         /// Setting a new value fires onValueChanged. In a group, turning one on turns the others off, and the last
-        /// one on stays on unless the group allows switching off.
+        /// one on stays on.
         /// </summary>
         public bool isOn
         {
@@ -73,7 +73,7 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                if (m_Group && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
+                if (m_Group && (m_IsOn || !m_Group.AnyTogglesOn()))
                 {
                     m_IsOn = true;
                     m_Group.NotifyToggleOn(this);
@@ -86,8 +86,6 @@ namespace UnityEngine.UI
     /// <summary>The active toggles whose group is this one; at most one of them stays on.</summary>
     public class ToggleGroup : UIBehaviour
     {
-        public bool allowSwitchOff { get; set; }
-
         Toggle[] Members() => Array.FindAll(FindObjectsOfType<Toggle>(), t => t.group == this);
 
         internal void NotifyToggleOn(Toggle toggle)
