@@ -57,6 +57,21 @@ public static class Game
         if (!Runner.RunUntil(done, 40)) throw new TimeoutException("Game.Login: no " + what + "\n" + Commands.Screen());
     }
 
+    /// <summary>The base calls of that name the game server stand-in received.</summary>
+    public static List<(string method, object[] args)> Calls(ServerHost host, string method) => host.Game.Calls.Where(c => c.method == method).ToList();
+
+    /// <summary>Runs frames until the screen shows the text (10 s at most).</summary>
+    public static void Shows(string text) => Xunit.Assert.True(Runner.RunUntil(() => Commands.Screen().Contains(text), 10), text + "\n" + Commands.Screen());
+
+    public static string Lang(int id, params object[] args) => GameData.LanguageData.GetContent(id, args);
+
+    /// <summary>Presses the popup's OK and lets it finish hiding (a popup shown during its 0.1 s hide would be hidden too).</summary>
+    public static void Ok(Commands run)
+    {
+        run.Run("call MessagePopup.OnButtonOk");
+        Runner.Run(0.3);
+    }
+
     static List<(FieldInfo field, object value)> initial;
 
     /// <summary>

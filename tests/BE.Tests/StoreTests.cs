@@ -19,6 +19,7 @@ using Player;
 using Servers;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class StoreTests
 {
@@ -44,19 +45,6 @@ public class StoreTests
         run.Run("call MarketTab.OpenTab " + subTab);
         Assert.True(Runner.RunUntil(() => !MarketTab.Instance.isLoading && UnityEngine.Object.FindObjectOfType<T>() != null, 10), Commands.Screen());
         return UnityEngine.Object.FindObjectOfType<T>();
-    }
-
-    static List<(string method, object[] args)> Calls(ServerHost host, string method) => host.Game.Calls.Where(c => c.method == method).ToList();
-
-    static void Shows(string text) => Assert.True(Runner.RunUntil(() => Commands.Screen().Contains(text), 10), text + "\n" + Commands.Screen());
-
-    static string Lang(int id, params object[] args) => LanguageData.GetContent(id, args);
-
-    /// <summary>Presses the popup's OK and lets it finish hiding (a popup shown during its 0.1 s hide would be hidden too).</summary>
-    static void Ok(Commands run)
-    {
-        run.Run("call MessagePopup.OnButtonOk");
-        Runner.Run(0.3);
     }
 
     /// <summary>The server's order answer for the last GetOrderIDReq.</summary>
