@@ -366,15 +366,15 @@ public class TaiXiuTests
             Push(host, "GetTXMatchDetailResp", (ushort)302, 999L, new List<object> { row("an", 300000, 0) },
                 new List<object> { row("binh", 450000, 882000), row("chi", 1000, 1960) }, 1, 3);
             var ct = ChiTietPhienMgr.Instance;
-            Until(() => Scenes.Get<Text>(ct, "TongDatTai").text == "450.000");
+            var tai = Scenes.Get<ChietTietPhienListUIView[]>(ct, "lstTai");
+            // Both answers must be in: the totals come with the info, the rows with the detail.
+            Until(() => Scenes.Get<Text>(ct, "TongDatTai").text == "450.000" && Scenes.Get<Text>(tai[1], "TenNguoiDat").text == "chi");
             Assert.Equal("999", Scenes.Get<Text>(ct, "txtPhien").text);
             Assert.Equal("15", Scenes.Get<Text>(ct, "txtScore").text);
             Assert.Equal("dice6", Scenes.Get<Image>(ct, "imgdice1").sprite.name);
             Assert.Equal("882.000", Scenes.Get<Text>(ct, "TongHoanTai").text);
             Assert.Equal("300.000", Scenes.Get<Text>(ct, "TongDatXiu").text);
-            var tai = Scenes.Get<ChietTietPhienListUIView[]>(ct, "lstTai");
             Assert.Equal(new[] { true, true, false }, tai.Take(3).Select(r => r.gameObject.activeSelf));
-            Assert.Equal("chi", Scenes.Get<Text>(tai[1], "TenNguoiDat").text);
             Assert.Equal(3, ct.pages.Count(p => p.gameObject.activeSelf));
             Assert.True(ct.pages[0].Actived.gameObject.activeSelf);
 
