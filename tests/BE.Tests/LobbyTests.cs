@@ -383,7 +383,10 @@ public class LobbyTests
             Do(host, "call MessagePopup.OnButtonOk");
             Assert.False(Called(host, "MailRecvAttachReq"));
 
-            Do(host, "push MailGetAttachInfoResp 2i64 {\"id\": [1u32], \"held\": [5u32]} 77i64 0u16", "set CaptchaMgr.inputCapcha \"1234\"", "click HopthuTab.btnNhan");
+            // The captcha picture clears the input when it comes, so the code is typed after it.
+            Do(host, "push MailGetAttachInfoResp 2i64 {\"id\": [1u32], \"held\": [5u32]} 77i64 0u16");
+            Until(() => inbox.captchaMgr.imageSmall.overrideSprite != null, "the captcha picture");
+            Do(host, "set CaptchaMgr.inputCapcha \"1234\"", "click HopthuTab.btnNhan");
             Until(() => Called(host, "MailRecvAttachReq", 2L, "1234"));
             Do(host, "push MailRecvAttachResp 2i64 1001u16");
             Until(() => Commands.Screen().Contains(ErrorMaps.GetDesc("mail", 1001)));

@@ -102,6 +102,8 @@ public class RouletteTests
             Assert.True(Runner.RunUntil(() => Calls(host, "MailGetAttachInfoReq").Count > 0, 10));
             // Item 5 held 1: spin data 1, one spin of pool 1.
             host.Game.Push("MailGetAttachInfoResp", 2L, new Dictionary<string, object> { ["id"] = new List<object> { 5u }, ["held"] = new List<object> { 1u } }, 77L, (ushort)0);
+            // The captcha picture clears the input when it comes, so the code is typed after it.
+            Assert.True(Runner.RunUntil(() => HopthuTab.Instance.captchaMgr.imageSmall.overrideSprite != null, 10));
             run.Run("set CaptchaMgr.inputCapcha \"1234\"");
             run.Run("click HopthuTab.btnNhan");
             Assert.True(Runner.RunUntil(() => Calls(host, "MailRecvAttachReq").Count > 0, 10));

@@ -83,9 +83,8 @@ public class StoreTests
             Assert.True(buttons.Single(b => b.prefabName == "BankCashout").gameObject.activeSelf);
             // The buy-card sub-tab falls back to the first allowed page.
             run.Run("call MarketTab.OpenTab Store_MuaThe");
-            Runner.Run(0.3);
+            Assert.True(Runner.RunUntil(() => UnityEngine.Object.FindObjectOfType<VNCard>() != null, 10), Commands.Screen());
             Assert.Null(UnityEngine.Object.FindObjectOfType<VNGetCard>());
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VNCard>());
         }
         finally { Game.Stop(host); }
     }
