@@ -46,6 +46,9 @@ namespace UnityEngine
         /// <summary>Queues an action to run on the frame loop's thread at the start of the next Step (thread-safe).</summary>
         public static void Post(Action action) { if (action != null) mainQueue.Enqueue(action); }
 
+        /// <summary>Counts Resets: background work started before one drops its late answer, as a closed app gets none.</summary>
+        public static int Epoch { get; private set; }
+
         /// <summary>Runs one frame with the real clock's elapsed time since the previous frame.</summary>
         public static void Step() => Frame(null);
 
@@ -105,6 +108,7 @@ namespace UnityEngine
         public static void Reset()
         {
             DestroyAll();
+            Epoch++;
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); operations.Clear();
             while (mainQueue.TryDequeue(out _)) { }
             prefabs.Clear();

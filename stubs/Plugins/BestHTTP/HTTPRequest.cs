@@ -36,10 +36,11 @@ namespace BestHTTP
 
         /// <summary>
         /// Sends in the background; Callback runs on the main thread with the response (any status code), or with
-        /// null when the connection fails or times out (60 s).
+        /// null when the connection fails or times out (60 s); not at all after a UnityHost.Reset.
         /// </summary>
         public HTTPRequest Send()
         {
+            int epoch = UnityHost.Epoch;
             Task.Run(async () =>
             {
                 HTTPResponse response = null;
@@ -54,7 +55,7 @@ namespace BestHTTP
                 catch (Exception)
                 {
                 }
-                UnityHost.Post(() => Callback?.Invoke(this, response));
+                UnityHost.Post(() => { if (epoch == UnityHost.Epoch) Callback?.Invoke(this, response); });
             });
             return this;
         }
