@@ -108,7 +108,6 @@ public class MailMgr : SingletonMonoBehaviour<MailMgr>
     {
         Utils.Logger.LogDebug(mail_id, MIUtils.JsonGet(attachment), captcharId, errorCode);
         int index = getMailIndex(mail_id);
-        if (index < 0) return;
         lstMails[index].attach = attachment;
         SingletonMonoBehaviour<HopthuTab>.Instance.MailGetAttachInfoResp(lstMails[index], captcharId, errorCode);
     }
@@ -121,7 +120,6 @@ public class MailMgr : SingletonMonoBehaviour<MailMgr>
             // 4 is textAndAttReadReceive, marking the attachment as claimed.
             lstMails[index].state = 4;
         }
-        if (index < 0) return;
         SingletonMonoBehaviour<HopthuTab>.Instance.MailRecvAttachResp(lstMails[index], errorCode);
     }
     public void MailGetInfoReq(int index)

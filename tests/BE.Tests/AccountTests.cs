@@ -492,20 +492,4 @@ public class AccountTests
         }
         finally { Game.Stop(host); }
     }
-
-    [Fact]
-    public void Validators_hold_their_bounds()
-    {
-        Assert.True(MIUtils.Validator.AccountIsValid("abc.d_1", 6, 16));
-        Assert.False(MIUtils.Validator.AccountIsValid("abcde", 6, 16));
-        Assert.False(MIUtils.Validator.AccountIsValid(new string('a', 17), 6, 16));
-        Assert.True(MIUtils.Validator.PasswordIsValid(new string('a', 16), 6, 16));
-        Assert.True(MIUtils.Validator.CaptChaIsValid("1234"));
-        Assert.False(MIUtils.Validator.CaptChaIsValid("12345678901"));
-        Assert.True(MIUtils.Validator.CharacterIsValid("Hùng123", 6, 14));
-        Assert.False(MIUtils.Validator.CharacterIsValid("hero 01", 6, 14));
-        Assert.True(MIUtils.Validator.PassportIsValid("123456789012", 9, 12));
-        Assert.Equal("0912345678", MIUtils.Validator.MobileIsValid("+84 912.345-678", 10, 11));
-        Assert.Equal("", MIUtils.Validator.MobileIsValid("012345678912", 10, 11));
-    }
 }

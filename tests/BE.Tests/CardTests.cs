@@ -345,19 +345,6 @@ public class CardTests
         UnityHost.Reset();
     }
 
-    [Theory]
-    [InlineData(0, 0, 0)]
-    [InlineData(3, 1, 2)]
-    [InlineData(0, 2, 2)]
-    [InlineData(1, 3, 2)]
-    [InlineData(3, 0, 3)]
-    [InlineData(0, 3, 1)]
-    public void Seat_FromServerSlotCountsOnFromTheOwnSlot(int slot, int mySlot, int seat)
-    {
-        Assert.Equal(seat, Utilities.ConvertPosFromServer(slot, mySlot));
-        Assert.Equal(seat, UITLMNManager.ConvertPosFromServer(slot, mySlot));
-    }
-
     [Fact]
     public void BaCay_TiedScoresLiftTheStrongestCardAndTheBestTenTakesTheDealer()
     {

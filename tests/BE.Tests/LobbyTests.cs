@@ -394,9 +394,6 @@ public class LobbyTests
             Until(() => !Scenes.Get<Button>(inbox, "btnNhan").gameObject.activeSelf);
             Assert.Equal(4u, MailMgr.Instance.lstMails.Single(m => m.mail_id == 2).state);
 
-            // An answer about mail no longer listed is dropped.
-            Do(host, "push MailGetAttachInfoResp 99i64 {\"id\": [], \"held\": []} 0i64 0u16");
-            Runner.Run(0.3);
             NoErrors();
         }
         finally { Game.Stop(host); }

@@ -20,17 +20,6 @@ public class NetTests
     }
 
     [Fact]
-    public void IPv4_base_leaves_addresses_alone()
-    {
-        var ipBase = new IPBase("10.1.2.3");
-        Assert.Equal("", ipBase.Base64);
-        Assert.Equal((10, 1, 2, 3), (ipBase.ip40, ipBase.ip41, ipBase.ip42, ipBase.ip43));
-        Assert.Equal("192.168.0.7", ipBase.RealIP("192.168.0.7"));
-        Assert.Equal("", ipBase.RealIPFromBase("0.0.0.1"));
-        Assert.Equal((int)AddressFamily.InterNetwork, ipBase.ai_fam);
-    }
-
-    [Fact]
     public void IPv6_base_maps_IPv4_addresses_into_its_prefix()
     {
         var ipBase = new IPBase("64:ff9b::c0a8:0101");

@@ -32,23 +32,21 @@ public class RouletteTests
         Game.Login(host);
         Assert.True(Runner.RunUntil(() => Calls(host, "GetEventRouletteSpinBagReq").Count == 1, 10));
         Assert.Equal(new object[] { (ushort)0 }, Calls(host, "GetEventRouletteSpinBagReq")[0].args);
-        host.Game.Push("GetEventRouletteSpinBagResp", (ushort)0, bags.Cast<object>().ToList(), (ushort)0);
-        Assert.True(Runner.RunUntil(() => bags.All(b => RouletteMgr.Instance.GetCount((int)b["pool_id"]) == (int)b["count"]), 10));
+        PushBag(host, bags);
     }
 
-    [Fact]
-    public void Entering_the_game_asks_the_spin_bag_and_keeps_the_spins_per_pool()
+    static int marker = 100;
+
+    /// <summary>
+    /// Pushes the spin bag answer, then a jackpot for the lobby's slot tile: the game handles pushes in order, so once
+    /// the tile shows that jackpot the bag is in.
+    /// </summary>
+    static void PushBag(ServerHost host, params Dictionary<string, object>[] bags)
     {
-        var host = Game.Boot();
-        try
-        {
-            host.Web.GameData["d_roulettespindata.pool"]["2"] = JObject.Parse("{\"id\": 2, \"pool_type\": 0}");
-            EnterWithBag(host, Bag(1, 2), Bag(2, 5));
-            Assert.Equal(5, RouletteMgr.Instance.GetCount(2));
-            Assert.Equal(0, RouletteMgr.Instance.GetCount(3));
-            Assert.Empty(UnityHost.Exceptions);
-        }
-        finally { Game.Stop(host); }
+        host.Game.Push("GetEventRouletteSpinBagResp", (ushort)0, bags.Cast<object>().ToList(), (ushort)0);
+        int jackpot = ++marker;
+        host.Game.Push("OnGetJackpotInfo", new List<object> { (ushort)401 }, new List<object> { jackpot });
+        Assert.True(Runner.RunUntil(() => Commands.Screen().Contains("textinfo1: " + jackpot), 10), Commands.Screen());
     }
 
     [Fact]
@@ -62,7 +60,6 @@ public class RouletteTests
             run.Run("call FreeSpinButton.OnFreeSpin");
             Assert.True(Runner.RunUntil(() => Calls(host, "RouletteSpinReq").Count == 1, 10));
             Assert.Equal(new object[] { (ushort)501 }, Calls(host, "RouletteSpinReq")[0].args);
-            Assert.Equal(1, RouletteMgr.Instance.GetCount(1));
             host.Game.Push("RouletteSpinResp", (ushort)501, new List<object> { Reward(1, 3) }, (ushort)0);
             Shows(Lang(20031, Lang(2421), 3));
             Ok(run);
@@ -109,11 +106,10 @@ public class RouletteTests
             Assert.True(Runner.RunUntil(() => Calls(host, "MailRecvAttachReq").Count > 0, 10));
             host.Game.Push("MailRecvAttachResp", 2L, (ushort)0);
             Shows(Lang(20020));
-            Assert.Equal(1, RouletteMgr.Instance.GetCount(1));
 
             Ok(run);
             Assert.True(Runner.RunUntil(() => Calls(host, "RouletteSpinReq").Count == 1, 10));
-            Assert.Equal(0, RouletteMgr.Instance.GetCount(1));
+            Assert.Equal(new object[] { (ushort)501 }, Calls(host, "RouletteSpinReq")[0].args);
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
@@ -130,29 +126,32 @@ public class RouletteTests
             host.Web.GameData["d_roulette.roulette"]["2"] = JObject.Parse("{\"id\": 2, \"name\": \"Vong 2\", \"machine\": [1], \"pool_id\": 2}");
             host.Web.GameData["d_serviceconfig.roulette"]["502"] = JObject.Parse("{\"id\": 502, \"minBet\": 0, \"gameid\": 5, \"enable\": 1, \"maxBet\": 0, \"unit\": 0, \"roule_id\": 2}");
             EnterWithBag(host, Bag(1, 0), Bag(2, 2));
-            Assert.Equal(2, RouletteMgr.Instance.DefaultPool());
-
-            RouletteMgr.Instance.OpenPoolDefault();
+            var run = new Commands(host, TextWriter.Null);
+            run.Run("call FreeSpinButton.OnFreeSpin");
             // A second tap while the answer is on its way sends nothing.
-            RouletteMgr.Instance.OpenPoolDefault();
+            run.Run("call FreeSpinButton.OnFreeSpin");
             Assert.True(Runner.RunUntil(() => Calls(host, "RouletteSpinReq").Count == 1, 10));
             Runner.Run(0.3);
             Assert.Single(Calls(host, "RouletteSpinReq"));
             Assert.Equal((ushort)502, Calls(host, "RouletteSpinReq")[0].args[0]);
-            Assert.Equal(1, RouletteMgr.Instance.GetCount(2));
 
             host.Game.Push("RouletteSpinResp", (ushort)502, new List<object>(), (ushort)5);
             Shows(ErrorMaps.GetDesc("roulettespin", 5));
-            Assert.Equal(2, RouletteMgr.Instance.GetCount(2));
-            // An answer for a spin not asked for changes nothing.
+            Ok(run);
+            // An answer for a spin not asked for shows nothing.
             host.Game.Push("RouletteSpinResp", (ushort)502, new List<object> { Reward(1, 1) }, (ushort)0);
             Runner.Run(0.3);
-            Assert.Equal(2, RouletteMgr.Instance.GetCount(2));
+            Assert.DoesNotContain(Lang(20031, Lang(2421), 1), Commands.Screen());
+            // The refused spin was given back: pool 2 still has both.
+            run.Run("call FreeSpinButton.OnFreeSpin");
+            Assert.True(Runner.RunUntil(() => Calls(host, "RouletteSpinReq").Count == 2, 10));
+            Assert.Equal((ushort)502, Calls(host, "RouletteSpinReq")[1].args[0]);
 
             // Without spins anywhere the default is the first daily pool, which says it has none.
-            host.Game.Push("GetEventRouletteSpinBagResp", (ushort)0, new List<object> { Bag(2, 0) }, (ushort)0);
-            Assert.True(Runner.RunUntil(() => RouletteMgr.Instance.GetCount(2) == 0, 10));
-            Assert.Equal(1, RouletteMgr.Instance.DefaultPool());
+            PushBag(host, Bag(2, 0));
+            run.Run("call FreeSpinButton.OnFreeSpin");
+            Shows(Lang(20030));
+            Assert.Equal(2, Calls(host, "RouletteSpinReq").Count);
         }
         finally { Game.Stop(host); }
     }

@@ -124,11 +124,10 @@ public class StoreTests
         try
         {
             var run = Enter(host);
-            Open<BankTopup>(run, "Store_NapBac");
+            var captcha = Open<BankTopup>(run, "Store_NapBac").captchaMgr;
             Assert.True(Runner.RunUntil(() => Calls(host, "OpenUIChargeReq").Count > 0, 10));
             host.Game.Push("OpenUIChargeResp", 7L, (ushort)0);
-            var captcha = UnityEngine.Object.FindObjectOfType<CaptchaMgr>();
-            Assert.True(Runner.RunUntil(() => captcha.imageSmall.overrideSprite != null, 10));
+            Assert.True(Runner.RunUntil(() => captcha.imageSmall.overrideSprite != null, 20), Commands.Screen());
             run.Run("set BankTopup.inputName \"Nguyen Van A\"");
             run.Run("set BankTopup.inputEmail \"a@example.vn\"");
             run.Run("set BankTopup.inputMobile \"0912 345 678\"");

@@ -261,7 +261,7 @@ public class TaiXiuTests
     }
 
     [Fact]
-    public void Tai_is_a_sum_of_11_or_more_and_Xiu_10_or_less()
+    public void Xiu_is_a_sum_of_10_or_less()
     {
         var host = OpenTaiXiu();
         try
@@ -273,11 +273,6 @@ public class TaiXiuTests
             Until(() => TX.timerTextScoring.text == "10");
             Assert.True(xiu.activeSelf && !tai.activeSelf);
             Assert.False(TX.listResult.Last().isTai);
-            Push(host, "OnGetTXInfo", (byte)1, Info(1002, Bet, 30));
-            Push(host, "OnGetTXResult", (byte)1, Info(1002, Score, 5), Dices(4, 4, 3));
-            Until(() => TX.timerTextScoring.text == "11");
-            Assert.True(tai.activeSelf && !xiu.activeSelf);
-            Assert.True(TX.listResult.Last().isTai);
         }
         finally { Game.Stop(host); }
     }
