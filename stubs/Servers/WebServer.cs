@@ -31,13 +31,15 @@ namespace Servers
         readonly string clientKey;
         readonly ConcurrentDictionary<string, string> captchas = new ConcurrentDictionary<string, string>();
         readonly Random random = new Random();
+        readonly string dataDir;
         HttpListener listener;
 
-        /// <summary>dataDir holds config.json, common.json, gamedata.json and gameconfig.json (plain forms); see ServerHost.</summary>
+        /// <summary>dataDir holds config.json, common.json, gamedata.json and gameconfig.json (plain forms) and bundles/; see ServerHost.</summary>
         public WebServer(AccountStore accounts, string clientKey, string dataDir)
         {
             this.accounts = accounts;
             this.clientKey = clientKey;
+            this.dataDir = dataDir;
             Config = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "config.json")));
             Common = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "common.json")));
             GameData = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "gamedata.json")));
@@ -103,12 +105,31 @@ namespace Servers
                 else if (path == GameDataPath()) Send(ctx, 200, "application/json", Utf8(ServedGameData()));
                 else if (path == "generatecaptcha.aspx") Captcha(ctx);
                 else if (path == "checkout") Send(ctx, 200, "text/html", Utf8("<html><body>checkout</body></html>"));
+                else if (path.StartsWith(AssetBundles.Utility.GetPlatformName().ToLowerInvariant() + "/")) Bundle(ctx, path);
                 else Send(ctx, 404, "text/plain", Utf8("not found"));
             }
             catch (Exception e)
             {
                 try { Send(ctx, 500, "text/plain", Utf8(e.Message)); } catch (Exception) { }
             }
+        }
+
+        /// <summary>An asset bundle: its placeholder file data/bundles/&lt;name&gt;, sent in four parts a quarter second apart as over a slow link.</summary>
+        void Bundle(HttpListenerContext ctx, string path)
+        {
+            Console.WriteLine("web: bundle " + path);
+            string file = Path.Combine(dataDir, "bundles", Path.GetFileName(path));
+            if (!File.Exists(file)) { Send(ctx, 404, "text/plain", Utf8("not found")); return; }
+            byte[] body = File.ReadAllBytes(file);
+            ctx.Response.ContentType = "application/octet-stream";
+            ctx.Response.ContentLength64 = body.Length;
+            for (int i = 0; i < 4; i++)
+            {
+                System.Threading.Thread.Sleep(250);
+                ctx.Response.OutputStream.Write(body, i * body.Length / 4, (i + 1) * body.Length / 4 - i * body.Length / 4);
+                ctx.Response.OutputStream.Flush();
+            }
+            ctx.Response.Close();
         }
 
         string ServedConfig()

@@ -129,17 +129,38 @@ namespace UnityEngine
         }
     }
 
-    // Downloads a URL on a worker thread; a coroutine can yield it until done.
+    // Downloads a URL on a worker thread, counting the bytes as they come; a coroutine can yield it until done.
     public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<byte[]> download;
+        volatile float fraction;
         public WWW(string url)
         {
-            download = http.GetByteArrayAsync(url);
+            download = Download(url);
+        }
+        async Task<byte[]> Download(string url)
+        {
+            using var answer = await http.GetAsync(url, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false);
+            answer.EnsureSuccessStatusCode();
+            long length = answer.Content.Headers.ContentLength ?? 0;
+            using var stream = await answer.Content.ReadAsStreamAsync().ConfigureAwait(false);
+            var data = new MemoryStream();
+            var buffer = new byte[8192];
+            int n;
+            while ((n = await stream.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false)) > 0)
+            {
+                data.Write(buffer, 0, n);
+                if (length > 0) fraction = (float)data.Length / length;
+            }
+            return data.ToArray();
         }
         public override bool keepWaiting => !isDone;
         public bool isDone => download.IsCompleted;
+        /// <summary>The share of the body received so far (0 while the length is unknown), 1 once done.</summary>
+        public float progress => isDone ? 1f : fraction;
+        /// <summary>Why the download failed (e.g. an HTTP error status), or null.</summary>
+        public string error => download.IsFaulted ? download.Exception.GetBaseException().Message : null;
         public byte[] bytes => download.IsCompletedSuccessfully ? download.Result : new byte[0];
         public Texture2D texture
         {

@@ -192,16 +192,39 @@ public class LobbyTests
         try
         {
             Game.Login(host);
-            Page(host, "MainMiniGame");
-            var tile = UnityEngine.Object.FindObjectsOfType<GameButtonItem>().First(t => t.name == "btn_taixiu");
+            var tile = UnityEngine.Object.FindObjectsOfType<GameButtonItem>().First(t => t.name == "btn_tlmn");
             Assert.True(Scenes.Get<GameObject>(tile, "please_download").activeSelf);
-            Do(host, "call GameButtonItem[btn_taixiu].OpenGame");
+            Do(host, "call GameButtonItem[btn_tlmn].OpenGame");
             Assert.True(Scenes.Get<GameObject>(tile, "downloading").activeSelf);
-            Until(() => Text(tile, "loadPercent") == "50%");
+            // The web stand-in sends the bundle in four parts, so the tile shows a share on the way.
+            Until(() => int.TryParse(Text(tile, "loadPercent").TrimEnd('%'), out int p) && p > 0 && p < 100);
             // DownloadDone puts the tile back to normal; the game opens on the next click.
             Until(() => !Scenes.Get<GameObject>(tile, "please_download").activeSelf && !Scenes.Get<GameObject>(tile, "downloading").activeSelf);
-            Assert.True(AssetBundles.AssetBundleManager.IsVersionCached("taixiu"));
-            Assert.False(MiniGameMgr.Instance.isMiniGameOpen);
+            Assert.True(AssetBundles.AssetBundleManager.IsVersionCached("tlmn"));
+            Assert.NotEqual("MilestonePage", UIManager.Instance.GetCurrentPage());
+            Do(host, "call GameButtonItem[btn_tlmn].OpenGame");
+            Until(() => UIManager.Instance.GetCurrentPage() == "MilestonePage");
+        }
+        finally
+        {
+            LocalConfig.Ins.useAssetBunlde = false;
+            Game.Stop(host);
+        }
+    }
+
+    [Fact]
+    public void A_failed_download_leaves_the_tile_on_download()
+    {
+        var host = Game.Boot();
+        LocalConfig.Ins.useAssetBunlde = true;
+        try
+        {
+            Game.Login(host);
+            var tile = UnityEngine.Object.FindObjectsOfType<GameButtonItem>().First(t => t.name == "btn_tlmn");
+            host.Web.Stop();
+            Do(host, "call GameButtonItem[btn_tlmn].OpenGame");
+            Until(() => Scenes.Get<GameObject>(tile, "please_download").activeSelf && !Scenes.Get<GameObject>(tile, "downloading").activeSelf);
+            Assert.False(AssetBundles.AssetBundleManager.IsVersionCached("tlmn"));
         }
         finally
         {

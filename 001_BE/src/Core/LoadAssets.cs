@@ -19,15 +19,20 @@ public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
             onFinished();
     }
 
-    /// <summary>Fetches bundles ahead of use; from Resources there is nothing to fetch.</summary>
+    /// <summary>Fetches the named bundles ahead of use; from Resources there is nothing to fetch.</summary>
     public void PreDownload(string[] assetNames, Action<bool> onFinished, Action<int, float> progress)
     {
-        Finish(onFinished, true, progress);
+        if (!LocalConfig.Ins.useAssetBunlde)
+        {
+            Finish(onFinished, true, progress);
+            return;
+        }
+        StartCoroutine(Fetch(assetNames, onFinished, progress));
     }
 
     /// <summary>
-    /// Fetches the bundle of a game before it is opened (from Resources it is always there): progress runs over about
-    /// a second, then every tile hears UI.UIUpdate.DownloadDone with the bundle's name.
+    /// Fetches the bundle of a game before it is opened (from Resources it is always there): progress follows the
+    /// transfer, then every tile hears UI.UIUpdate.DownloadDone with the bundle's name.
     /// </summary>
     public void DownloadAsset(string assetName, Action<bool> onFinished, Action<int, float> progress)
     {
@@ -50,14 +55,34 @@ public class LoadAssets : SingletonMonoBehaviour<LoadAssets>
                 onFinished(false);
             yield break;
         }
-        for (int step = 1; step <= 4; step++)
+        yield return Fetch(new[] { bundle }, onFinished, progress);
+    }
+
+    /// <summary>
+    /// Fetches each bundle in turn from the resource server's folder for the platform, marks it cached and fires
+    /// UI.UIUpdate.DownloadDone; calls back false at the first failed fetch.
+    /// </summary>
+    IEnumerator Fetch(string[] bundles, Action<bool> onFinished, Action<int, float> progress)
+    {
+        foreach (string bundle in bundles)
         {
-            if (progress != null)
-                progress(0, step / 4f);
-            yield return new WaitForSeconds(0.25f);
+            WWW www = new WWW(string.Format("{0}{1}/{2}", SystemConfig.Ins.ResourceUrl, AssetBundles.Utility.GetPlatformName(), bundle));
+            while (!www.isDone)
+            {
+                if (progress != null)
+                    progress(0, www.progress);
+                yield return null;
+            }
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Utils.Logger.LogError("DownloadAsset", bundle, www.error);
+                if (onFinished != null)
+                    onFinished(false);
+                yield break;
+            }
+            AssetBundles.AssetBundleManager.LoadAssetBundle(bundle);
+            KBEngine.Event.fireOut(KBEngine.EventName.UI.UIUpdate.DownloadDone, bundle);
         }
-        AssetBundles.AssetBundleManager.LoadAssetBundle(bundle);
-        KBEngine.Event.fireOut(KBEngine.EventName.UI.UIUpdate.DownloadDone, bundle);
         if (onFinished != null)
             onFinished(true);
     }
