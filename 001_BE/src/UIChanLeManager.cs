@@ -144,14 +144,14 @@ public class UIChanLeManager : BSingleton<UIChanLeManager>
     }
 
     /// <summary>
-    /// Every bet is shown on seat 0, which is expected to be the local player, and the chip value
-    /// is taken off that seat's total at once.
+    /// Every bet is shown on the local player's seat, and the chip value is taken off that seat's
+    /// total at once.
     /// </summary>
     void ClickBienButton(Button buttonSlot, int slotID)
     {
         currentBetedSlotID = slotID;
-        PlayerChanLeManagerList[0].FlyMoney(buttonSlot.transform);
-        PlayerChanLeManagerList[0].showPlusSubMoneyFromTotal(-currentSelectedBetMoney);
+        this.PlayerChanLeManagerList.Find(x => x.playerID == myPlayerId).FlyMoney(buttonSlot.transform);
+        this.PlayerChanLeManagerList.Find(x => x.playerID == myPlayerId).showPlusSubMoneyFromTotal(-currentSelectedBetMoney);
     }
 
     void onSelectChipButton(Button buttonChip, int money)
@@ -455,12 +455,22 @@ public class UIChanLeManager : BSingleton<UIChanLeManager>
 
     #endregion
 
-    /// <summary>
-    /// Fakes a move from room 1 to room 0, which goes straight back to the main menu.
-    /// </summary>
     public void LeaveRoom()
     {
-        this.onChangeRoom(1, 0);
+        if (isServerResponse)
+        {
+            // Each press toggles between registering to leave and cancelling that registration.
+            isRegisterLeaveRoom = !isRegisterLeaveRoom;
+            if (isRegisterLeaveRoom)
+            {
+                process.LeaveService();
+            }
+            else
+            {
+                process.CancelLeaveRoom();
+            }
+            isServerResponse = false;
+        }
     }
 
 }

@@ -15,7 +15,8 @@
 //   call GameButtonItem[mini_baucua].OpenGame / call UIBauCuaMgr.CloseMiniGame
 //   call GameButtonItem[btn_chanle].OpenGame / call UIGameMgr.EnterService 601 / push EnterServiceResp 601u16 0u16 /
 //   push EnterRoomResp 601u16 1u16 0i32 [{"playerId": 100001i32, "name": "taixiu01", "slot": 0i32, "money": 50000i64, "profile_avatar": 1i32}]
-//   click UIChanLeManager.chipCuocSelected10k / click UIChanLeManager.slotButtonChan / push LeaveServiceResp 601u16 0i32 0u8 0u16
+//   click UIChanLeManager.chipCuocSelected10k / click UIChanLeManager.slotButtonChan / click UIChanLeManager.exitGameTypeButton /
+//   push LeaveServiceResp 601u16 0i32 0u8 0u16
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -561,7 +562,7 @@ public class TaiXiuTests
             Run(host, "call UIGameMgr.EnterService 601");
             Until(() => Called(host, "EnterServiceReq", (ushort)601, 0L, 0L, 0));
             Push(host, "EnterServiceResp", (ushort)601, (ushort)0);
-            Push(host, "EnterRoomResp", (ushort)601, (ushort)1, 0, new List<object> { Seat(me, "me", 2, 50000), Seat(me + 1, "lan", 0, 80000) });
+            Push(host, "EnterRoomResp", (ushort)601, (ushort)1, 0, new List<object> { Seat(me + 1, "lan", 0, 80000), Seat(me, "me", 2, 50000) });
             Until(() => SceneManager.GetActiveScene().name == "ChanLeScene" && UIChanLeManager.Instance != null
                 && UIChanLeManager.Instance.PlayerChanLeManagerList.Count == 2, 20);
             var table = UIChanLeManager.Instance;
@@ -572,7 +573,9 @@ public class TaiXiuTests
 
             Run(host, "click UIChanLeManager.chipCuocSelected10k");
             Run(host, "click UIChanLeManager.slotButtonChan");
-            Assert.Equal("40.000", table.PlayerChanLeManagerList[0].totalMoneyText.text);
+            // The bet comes off the own seat, not the room list's first one.
+            Assert.Equal("40.000", pos[0].GetComponentInChildren<PlayerChanLeManager>().totalMoneyText.text);
+            Assert.Equal("80.000", pos[2].GetComponentInChildren<PlayerChanLeManager>().totalMoneyText.text);
 
             Push(host, "OnPlayerEnterRoom", (ushort)601, (ushort)1, Seat(me + 2, "minh", 3, 70000));
             Until(() => table.PlayerChanLeManagerList.Count == 3);
@@ -599,6 +602,8 @@ public class TaiXiuTests
             Assert.Equal("Mobat", table.animMobat.lastPlayed);
             Assert.All(table.DiaImageList, d => Assert.Contains(d.sprite, table.spriteDia));
 
+            Run(host, "click UIChanLeManager.exitGameTypeButton");
+            Until(() => Called(host, "LeaveServiceReq", (ushort)601));
             Push(host, "LeaveServiceResp", (ushort)601, 0, (byte)0, (ushort)0);
             Until(() => SceneManager.GetActiveScene().name == "MainMenu" && UIManager.Instance != null, 20);
             Assert.Empty(UnityHost.Exceptions);
