@@ -202,10 +202,6 @@ public sealed class UIBaCayProcess : UIGameProcess
         Debug.LogWarningFormat("OnGetMatchData  ");
         BSingleton<UIBacayManager>.Instance.onGetMatchData(matchdata);
     }
-    public override void SMOnActionFaild(ushort serviceId, CARDDEF.ACTION actionId, CARDDEF.ERROR_CODE errorCode)
-    {
-        BSingleton<UIGameMgr>.Instance.ShowMessage(30000 + (int)errorCode);
-    }
     public override void OnScoreGame(List<SCORE_DATA> lstscores)
     {
         Debug.LogWarningFormat("onScoreGame  {0} ", lstscores.Count);

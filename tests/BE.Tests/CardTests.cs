@@ -196,10 +196,6 @@ public class CardTests
             Until(Shows("Seat2/BaCaySeat(Clone)/totalMoneyText: 95.000"), "the dealer's loss");
             Assert.Contains("Seat1/BaCaySeat(Clone)/totalMoneyText: 100.000", Commands.Screen());
 
-            // A refused action is shown.
-            run.Run("push OnActionFaild 201u16 3u16 11u16");
-            Until(Shows("textMessage: Bài đánh không hợp lệ."), "the failure");
-
             run.Run("push OnBattleStop 201u16 1u16");
             Until(() => !Commands.Screen().Contains("scoreText: 5"), "the stop");
 
