@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -45,13 +46,19 @@ public abstract class UIGameProcess : BSingleton<UIGameProcess>
     /// <summary>
     /// The order matters here. The id is stored before OnRoomEnter runs, so overrides already see
     /// the right serviceId and GameInfo; it is registered (replaying the queued events) only once
-    /// the seats exist.
+    /// the seats exist, a frame later, when the scene has started and shown its default page.
     /// </summary>
     public void InitRoom(ushort serviceId, ushort roomNo, int mainHand, List<KBEngine.PLAYER_INFOS> infos)
     {
         _serviceId = serviceId;
         SingletonMonoBehaviour<UIManager>.Instance.ShowPage("GamePlayPage");
         OnRoomEnter(roomNo, mainHand, infos);
+        StartCoroutine(Register(serviceId));
+    }
+
+    IEnumerator Register(ushort serviceId)
+    {
+        yield return null;
         this.serviceId = serviceId;
     }
 

@@ -92,7 +92,10 @@ public class CardTests
             run.Run("push EnterRoomResp 201u16 1u16 0i32 [" + Info(Me, 2) + "]");
             run.Run("push OnPlayerEnterRoom 201u16 1u16 " + Info(7, 3));
             run.Run("push SMOnSyncMain 201u16 7i32");
+            run.Run("push SMOnSyncPhase 201u16 " + Me + "i32 2u8 12u32");
             Until(() => SceneManager.GetActiveScene().name == "BaCayScene" && BSingleton<UIGameMgr>.Instance.processRunning.ContainsKey(201), "BaCayScene");
+            // The bet phase's page stays over the scene's default page.
+            Until(Shows("BetPagePanel/DatCuocButton"), "the bet page");
             screen = Commands.Screen();
             Assert.Contains("Seat0/BaCaySeat(Clone)/nameText: p" + Me, screen);
             Assert.Contains("Seat1/BaCaySeat(Clone)/nameText: p7", screen);
