@@ -144,8 +144,8 @@ namespace Player
             var (target, name) = Target(text.Trim());
             var value = target.GetType().GetField(name, All)?.GetValue(target) ?? target.GetType().GetProperty(name, All)?.GetValue(target);
             var b = value as Button ?? (value as Component)?.GetComponent<Button>() ?? (value as GameObject)?.GetComponent<Button>();
-            // A pointer cannot press a button that is switched off or not interactable.
-            if (b != null && (!b.enabled || !b.interactable)) throw new ArgumentException(name + " is not clickable now");
+            // A pointer cannot press a button that is hidden, switched off or not interactable.
+            if (b != null && (!b.gameObject.activeInHierarchy || !b.enabled || !b.interactable)) throw new ArgumentException(name + " is not clickable now");
             if (b != null) b.onClick.Invoke();
             else throw new ArgumentException(name + " is not a button");
         }

@@ -147,14 +147,19 @@ public class CardTests
             Assert.Contains("Seat1/BaCaySeat(Clone)/ButtonDanhBienNho/Label: 5.000", screen);
             Assert.DoesNotContain("Seat2/BaCaySeat(Clone)/ButtonDanhBienNho", screen);
 
-            // Bet to the dealer with the slider, then the pot bet.
+            // Bet to the dealer with the slider; the pot bet's page shows only to the dealer.
             run.Run("set betSliderManager.slider 100000");
             // The bet is the slider's value snapped to its step, as the slider's text shows it.
             long stake = (long)BSingleton<betSliderManager>.Instance.currentValue;
             Assert.Contains("BetPagePanel/currentValueText: " + stake, Commands.Screen());
             run.Run("click UIBacayManager.DatCuocButton");
+            Assert.Throws<ArgumentException>(() => run.Run("click UIBacayManager.gopGaButton1"));
+            run.Run("push SMOnSyncMain 201u16 " + Me + "i32");
+            run.Run("push SMOnSyncPhase 201u16 " + Me + "i32 2u8 15u32");
+            Until(Shows("DanhGaPagePanel/gopGaButton1"), "the pot bet page");
             run.Run("click UIBacayManager.gopGaButton1");
             Until(() => Count(host, "SMBetToReq") == 2, "the bets");
+            run.Run("push SMOnSyncMain 201u16 8i32");
             var bets = host.Game.Calls.Where(c => c.method == "SMBetToReq").Select(c => c.args).ToList();
             Assert.Equal(new object[] { (ushort)201, (byte)0, 8, stake }, bets[0]);
             Assert.Equal(new object[] { (ushort)201, (byte)1, 1, 5000L }, bets[1]);
@@ -403,7 +408,7 @@ public class CardTests
             Assert.Contains("Seat1/TLMNOtherPlayer(Clone)/NumberCard/textNumberCard: 12", Commands.Screen());
             // The turn timer: when the player's 2 seconds run out the pass button and the cards lock.
             run.Run("push SMOnNextTurn 101u16 7i32 " + Me + "i32 2u32");
-            Until(() => BSingleton<UITLMNManager>.Instance.myPlayer.cards[0].GetComponent<UnityEngine.UI.Button>().enabled, "the turn");
+            Until(Shows("BoluotPanel/btnBoluot"), "the turn");
             run.Run("click UITLMNManager.btnBoluot");
             Until(() => Count(host, "SMSkipPhaseReq") == 1, "the pass");
             UnityHost.Step(2.5f);
