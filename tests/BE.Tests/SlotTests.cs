@@ -369,6 +369,10 @@ public class SlotTests
             host.Game.Push("OnActionFaild", Sid, (ushort)1, (ushort)3);
             Until(() => !mgr.Slot.InSpin);
             Assert.Null(mgr.serverResult);
+            // The stopped spin's watchdog is gone: the next spin, answered after its time, shows its win.
+            Until(() => mgr.Slot.Spinable());
+            Spin(host, mgr, SpinData(0, 0, new short[] { 0 }, new[] { 900 }, option: 1, slot: Reels));
+            Assert.Equal("900", mgr.textTotalWin.text);
 
             mgr.NextRoundTime = 6;
             Runner.Run(0.3);

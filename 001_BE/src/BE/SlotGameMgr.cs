@@ -459,6 +459,8 @@ namespace BE
       if (iresult == SlotReturnCode.Ok)
       {
         StartCoroutine(ServerSpin(Slot.Line));//Chạy quay
+        if (TimeOverId > 0) TimerHeap.DelTimer(TimeOverId);
+        TimeOverId = TimerHeap.AddTimer((UInt32)((NextRoundTime + 4)*1000), 0, OnTimeOver);
         ButtonEnable(false);
         UpdateUI();
         if (Slot.gameResult.InFreeSpin())
@@ -484,9 +486,6 @@ namespace BE
           MessageMgr.ShowPopup(LanguageData.ClientString.id_20003, LanguageData.ClientString.id_20005);
         }
       }
-      // Armed even when Slot.Spin fails. Any watchdog id still stored in TimeOverId is overwritten
-      // here without being cancelled.
-      TimeOverId = TimerHeap.AddTimer((UInt32)((NextRoundTime + 4)*1000), 0, OnTimeOver);
     }
 
     protected void OnTimeOver()
@@ -1240,6 +1239,10 @@ namespace BE
     /// </summary>
     void StopReel()
     {
+      if (TimeOverId > 0) {
+        TimerHeap.DelTimer(TimeOverId);
+        TimeOverId = 0;
+      }
       isWaittingResponse = true;
       for (int i = 0; i < Slot.Reels.Count; i++)
       {
