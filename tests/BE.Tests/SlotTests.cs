@@ -138,10 +138,11 @@ public class SlotTests
             Assert.Equal(new object[] { Sid }, Sent(host, "SSOpenUIReq").Single());
             Assert.Equal("100", mgr.textBet.text);
             Assert.True(mgr.btnSpin.interactable);
-            // The saved bonus round is opened again with box 1 shown open.
+            // The saved bonus round is opened again with box 1 shown open, with its amount.
             Assert.Equal(CARDDEF.SPIN.TYPE.MINIGAME, mgr.currentSpinType);
             Assert.True(mgr.uIBonusgame.gameObject.activeInHierarchy);
             Assert.True(mgr.uIBonusgame.show_game1[1].activeSelf);
+            Assert.Equal("150", mgr.uIBonusgame.money_bonusgame1[1].text);
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }

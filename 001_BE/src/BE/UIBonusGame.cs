@@ -101,8 +101,6 @@ namespace BE
                 int indexbutton = n;
                 buttons_game1[indexbutton].onClick.RemoveAllListeners();
                 buttons_game1[indexbutton].onClick.AddListener(() => OpenBoxManual(indexbutton));
-                // money_bonusgame1 needs at least as many entries as buttons_game1.
-                money_bonusgame1[indexbutton].text = string.Empty;
             }
 
             for (int n = 0; n < button_game2.Length; n++)
@@ -112,7 +110,6 @@ namespace BE
                 // Both stages route to OpenBoxManual, and OpenRewards picks the stage from
                 // gameState.
                 button_game2[indexbutton].onClick.AddListener(() => OpenBoxManual(indexbutton));
-                money_bonusgame2[indexbutton].text = string.Empty;
             }
         }
         private void OnEnable()
