@@ -110,12 +110,12 @@ namespace Player
             return root;
         }
 
-        /// <summary>A mini game's root with its manager, built inside an inactive holder so nothing of the template runs.</summary>
+        /// <summary>A mini game's root with its manager and its buttons' wiring, built inside an inactive holder so nothing of the template runs.</summary>
         static (GameObject, T) Mini<T>(string name) where T : SlotGameMgr
         {
             var holder = new GameObject(name + "Template");
             holder.SetActive(false);
-            var root = Obj(name, holder.transform, typeof(T));
+            var root = Obj(name, holder.transform, typeof(T), typeof(MiniGameButtons));
             var mgr = root.GetComponent<T>();
             SlotPanels(mgr);
             return (root, mgr);
@@ -137,6 +137,19 @@ namespace Player
             var go = Obj(name, null, typeof(Text));
             go.GetComponent<Text>().text = label;
             return go;
+        }
+    }
+
+    /// <summary>Stand-in for a mini game prefab's inspector wiring: spin as in slot1, and the window's close button.</summary>
+    public class MiniGameButtons : MonoBehaviour
+    {
+        public Button btnClose;
+
+        void Awake()
+        {
+            var mgr = GetComponent<SlotGameMgr>();
+            mgr.btnSpin.onClick.AddListener(mgr.OnButtonSpin);
+            btnClose.onClick.AddListener(mgr.BackToMenu);
         }
     }
 

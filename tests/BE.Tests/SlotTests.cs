@@ -83,7 +83,7 @@ public class SlotTests
     static void Spin(ServerHost host, SlotGameMgr mgr, Dictionary<string, object> data, string component = "SceneSlotGame")
     {
         int before = Sent(host, "SSSpinReq").Count;
-        Run(host, "call " + component + ".OnButtonSpin");
+        Run(host, "click " + component + ".btnSpin");
         Advance(2.1);
         Until(() => Sent(host, "SSSpinReq").Count > before);
         var req = Sent(host, "SSSpinReq").Last();
@@ -599,7 +599,7 @@ public class SlotTests
         {
             OpenMini(host, "MiniPoker");
             var mp = UnityEngine.Object.FindObjectOfType<MiniPoker>();
-            Run(host, "call MiniPoker.BackToMenu");
+            Run(host, "click MiniGameButtons.btnClose");
             Until(() => !mp.gameObject.activeInHierarchy && Sent(host, "LeaveServiceReq").Count > 0);
             Assert.Equal(new object[] { (ushort)411 }, Sent(host, "LeaveServiceReq").Single());
             Assert.Contains(Sent(host, "RemoveServiceInfoListenerReq"), a => a.SequenceEqual(new object[] { (ushort)18, 411 }));
