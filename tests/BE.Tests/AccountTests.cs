@@ -425,6 +425,8 @@ public class AccountTests
             TypePass(run, "secret01", "secret02", "secret02", code);
             Until(() => info.gameObject.activeInHierarchy, "back to the Private tab");
 
+            run.Run("click PopupTabManager.exitButton");
+            Assert.True(Shows("MainMenuPagePanel/btnLogout"), Commands.Screen());
             Logout(run);
             TypeLogin(run, "player01", "secret01");
             Assert.True(Shows(ErrorMaps.GetDesc("accountlogin", WebServer.WrongPassword)), Commands.Screen());
