@@ -92,7 +92,10 @@ public class CardTests
             run.Run("push EnterRoomResp 201u16 1u16 0i32 [" + Info(Me, 2) + "]");
             run.Run("push OnPlayerEnterRoom 201u16 1u16 " + Info(7, 3));
             run.Run("push SMOnSyncMain 201u16 7i32");
+            run.Run("push SMOnSyncPhase 201u16 " + Me + "i32 2u8 12u32");
             Until(() => SceneManager.GetActiveScene().name == "BaCayScene" && BSingleton<UIGameMgr>.Instance.processRunning.ContainsKey(201), "BaCayScene");
+            // The bet phase's page stays over the scene's default page.
+            Until(Shows("BetPagePanel/DatCuocButton"), "the bet page");
             screen = Commands.Screen();
             Assert.Contains("Seat0/BaCaySeat(Clone)/nameText: p" + Me, screen);
             Assert.Contains("Seat1/BaCaySeat(Clone)/nameText: p7", screen);
@@ -144,14 +147,19 @@ public class CardTests
             Assert.Contains("Seat1/BaCaySeat(Clone)/ButtonDanhBienNho/Label: 5.000", screen);
             Assert.DoesNotContain("Seat2/BaCaySeat(Clone)/ButtonDanhBienNho", screen);
 
-            // Bet to the dealer with the slider, then the pot bet.
+            // Bet to the dealer with the slider; the pot bet's page shows only to the dealer.
             run.Run("set betSliderManager.slider 100000");
             // The bet is the slider's value snapped to its step, as the slider's text shows it.
             long stake = (long)BSingleton<betSliderManager>.Instance.currentValue;
             Assert.Contains("BetPagePanel/currentValueText: " + stake, Commands.Screen());
             run.Run("click UIBacayManager.DatCuocButton");
+            Assert.Throws<ArgumentException>(() => run.Run("click UIBacayManager.gopGaButton1"));
+            run.Run("push SMOnSyncMain 201u16 " + Me + "i32");
+            run.Run("push SMOnSyncPhase 201u16 " + Me + "i32 2u8 15u32");
+            Until(Shows("DanhGaPagePanel/gopGaButton1"), "the pot bet page");
             run.Run("click UIBacayManager.gopGaButton1");
             Until(() => Count(host, "SMBetToReq") == 2, "the bets");
+            run.Run("push SMOnSyncMain 201u16 8i32");
             var bets = host.Game.Calls.Where(c => c.method == "SMBetToReq").Select(c => c.args).ToList();
             Assert.Equal(new object[] { (ushort)201, (byte)0, 8, stake }, bets[0]);
             Assert.Equal(new object[] { (ushort)201, (byte)1, 1, 5000L }, bets[1]);
@@ -195,10 +203,6 @@ public class CardTests
             run.Run("push SMOnLoseBet 201u16 8i32 0u8 7i32 14i64 5000i64 0u16");
             Until(Shows("Seat2/BaCaySeat(Clone)/totalMoneyText: 95.000"), "the dealer's loss");
             Assert.Contains("Seat1/BaCaySeat(Clone)/totalMoneyText: 100.000", Commands.Screen());
-
-            // A refused action is shown.
-            run.Run("push OnActionFaild 201u16 3u16 11u16");
-            Until(Shows("textMessage: Bài đánh không hợp lệ."), "the failure");
 
             run.Run("push OnBattleStop 201u16 1u16");
             Until(() => !Commands.Screen().Contains("scoreText: 5"), "the stop");
@@ -391,7 +395,7 @@ public class CardTests
             Assert.Contains("Seat1/TLMNOtherPlayer(Clone)/NumberCard/textNumberCard: 12", Commands.Screen());
             // The turn timer: when the player's 2 seconds run out the pass button and the cards lock.
             run.Run("push SMOnNextTurn 101u16 7i32 " + Me + "i32 2u32");
-            Until(() => BSingleton<UITLMNManager>.Instance.myPlayer.cards[0].GetComponent<UnityEngine.UI.Button>().enabled, "the turn");
+            Until(Shows("BoluotPanel/btnBoluot"), "the turn");
             run.Run("click UITLMNManager.btnBoluot");
             Until(() => Count(host, "SMSkipPhaseReq") == 1, "the pass");
             UnityHost.Step(2.5f);

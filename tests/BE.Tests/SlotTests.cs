@@ -83,7 +83,7 @@ public class SlotTests
     static void Spin(ServerHost host, SlotGameMgr mgr, Dictionary<string, object> data, string component = "SceneSlotGame")
     {
         int before = Sent(host, "SSSpinReq").Count;
-        Run(host, "call " + component + ".OnButtonSpin");
+        Run(host, "click " + component + ".btnSpin");
         Advance(2.1);
         Until(() => Sent(host, "SSSpinReq").Count > before);
         var req = Sent(host, "SSSpinReq").Last();
@@ -138,10 +138,11 @@ public class SlotTests
             Assert.Equal(new object[] { Sid }, Sent(host, "SSOpenUIReq").Single());
             Assert.Equal("100", mgr.textBet.text);
             Assert.True(mgr.btnSpin.interactable);
-            // The saved bonus round is opened again with box 1 shown open.
+            // The saved bonus round is opened again with box 1 shown open, with its amount.
             Assert.Equal(CARDDEF.SPIN.TYPE.MINIGAME, mgr.currentSpinType);
             Assert.True(mgr.uIBonusgame.gameObject.activeInHierarchy);
             Assert.True(mgr.uIBonusgame.show_game1[1].activeSelf);
+            Assert.Equal("150", mgr.uIBonusgame.money_bonusgame1[1].text);
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
@@ -369,6 +370,10 @@ public class SlotTests
             host.Game.Push("OnActionFaild", Sid, (ushort)1, (ushort)3);
             Until(() => !mgr.Slot.InSpin);
             Assert.Null(mgr.serverResult);
+            // The stopped spin's watchdog is gone: the next spin, answered after its time, shows its win.
+            Until(() => mgr.Slot.Spinable());
+            Spin(host, mgr, SpinData(0, 0, new short[] { 0 }, new[] { 900 }, option: 1, slot: Reels));
+            Assert.Equal("900", mgr.textTotalWin.text);
 
             mgr.NextRoundTime = 6;
             Runner.Run(0.3);
@@ -594,7 +599,7 @@ public class SlotTests
         {
             OpenMini(host, "MiniPoker");
             var mp = UnityEngine.Object.FindObjectOfType<MiniPoker>();
-            Run(host, "call MiniPoker.BackToMenu");
+            Run(host, "click MiniGameButtons.btnClose");
             Until(() => !mp.gameObject.activeInHierarchy && Sent(host, "LeaveServiceReq").Count > 0);
             Assert.Equal(new object[] { (ushort)411 }, Sent(host, "LeaveServiceReq").Single());
             Assert.Contains(Sent(host, "RemoveServiceInfoListenerReq"), a => a.SequenceEqual(new object[] { (ushort)18, 411 }));
