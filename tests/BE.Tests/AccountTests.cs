@@ -104,7 +104,7 @@ public class AccountTests
             Assert.DoesNotContain("UserLogin", host.Web.Calls);
 
             TypeLogin(run, "player01", "wrong01");
-            Assert.True(Shows(ErrorMaps.GetDesc("accountlogin", WebServer.WrongPassword)), Commands.Screen());
+            Assert.True(Shows("textMessage: " + Lang(3001)), Commands.Screen());
 
             host.Game.RefuseLogins = KBEngine.Wire.ErrNamePassword;
             TypeLogin(run, "player01", "secret01");
