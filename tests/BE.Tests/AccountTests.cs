@@ -489,6 +489,14 @@ public class AccountTests
             Assert.Equal((vn, "vn"), (Lang(1108), PlayerPrefs.GetString("lang", "vn")));
             run.Run("call ClientApp.ChangeLang \"en\"");
             Assert.Equal(("Please enter your account name and password.", "en"), (Lang(1108), PlayerPrefs.GetString("lang")));
+            TypeLogin(run, "nobody01", "secret01");
+            Assert.True(Shows("textMessage: Wrong account name or password."), Commands.Screen());
+            Game.Login(host);
+            run.Run("click MainMenuPanel.btnLogout");
+            Assert.True(Shows("Title: Log out") && Shows("Info: Do you want to leave?"), Commands.Screen());
+            run.Run("call MessagePopup.OnButtonCancel");
+            host.Game.Kick(KBEngine.Wire.ErrLoginElsewhere);
+            Assert.True(Shows("Info: Your account has logged in somewhere else."), Commands.Screen());
         }
         finally { Game.Stop(host); }
     }
