@@ -119,6 +119,7 @@ public class DoimatkhauTab : MonoBehaviour
         {
             if (errcode == 1)
             {
+                if (LoginSave.SavePass) LoginSave.Password = password.text;
                 Back();
             }
             else

@@ -404,6 +404,7 @@ public class AccountTests
         var host = Game.Boot();
         try
         {
+            AtLogin(host).Run("set LoginPanelMgr.chkSavePass true");
             Game.Login(host);
             var run = OpenPrivateTab(host);
             string previous = Captcha(host);
@@ -426,6 +427,8 @@ public class AccountTests
             Until(() => info.gameObject.activeInHierarchy, "back to the Private tab");
 
             Logout(run);
+            // The saved password is the new one.
+            Assert.True(Shows("password = \"secret02\""), Commands.Screen());
             TypeLogin(run, "player01", "secret01");
             Assert.True(Shows(ErrorMaps.GetDesc("accountlogin", WebServer.WrongPassword)), Commands.Screen());
             Game.Login(host, "player01", "secret02");
