@@ -287,21 +287,20 @@ public class LobbyTests
         var host = Enter();
         try
         {
-            // Services of slot 1 on the boards: 100 and 1000 on board 1, 1000 on board 2.
-            Slot.Service.dataMaps[9101] = new Slot.Service { id = 9101, slotID = 1, minBet = 100, noticeBoard = 1, noticePage = new List<int>() };
-            Slot.Service.dataMaps[9102] = new Slot.Service { id = 9102, slotID = 1, minBet = 1000, noticeBoard = 1, noticePage = new List<int>() };
-            Slot.Service.dataMaps[9201] = new Slot.Service { id = 9201, slotID = 1, minBet = 1000, noticeBoard = 2, noticePage = new List<int>() };
+            // The shipped services: 401 (bet 100) on board 1, 403, 411 and 421 (bet 1000) on board 2, 413 and 423 (10000) on board 3.
+            const string jackpots = "push OnGetJackpotInfo [401u16, 403u16, 411u16, 421u16, 413u16, 423u16, 401u16] [100i32, 200i32, 300i32, 400i32, 500i32, 600i32, 700i32]";
             Do(host, "call JackpotButton.OnClick");
             Until(() => Called(host, "AddServiceInfoListenerReq", (ushort)18, -(1 << 16)));
-            Do(host, "push OnGetJackpotInfo [9101u16, 9102u16, 9201u16, 9101u16] [100i32, 200i32, 300i32, 400i32]");
-            Func<List<string>> rows = () => JackpotUIPanelMgr.Instance.GetComponentsInChildren<JackpotPanelItem>().Select(r => r.textMoney.text).ToList();
-            Until(() => rows().SequenceEqual(new[] { "100" }), "board 1, bet 100");
+            Do(host, jackpots);
+            Func<List<string>> rows = () => JackpotUIPanelMgr.Instance.GetComponentsInChildren<JackpotPanelItem>().Select(r => r.textGameName.text + " " + r.textMoney.text).ToList();
+            Until(() => rows().SequenceEqual(new[] { "Slot 100" }), "board 1, bet 100");
 
             Do(host, "call JackpotUIPanelMgr.On1000Click true");
             Until(() => Called(host, "RemoveServiceInfoListenerReq", (ushort)18, -(1 << 16)) && Called(host, "AddServiceInfoListenerReq", (ushort)18, -(2 << 16)));
-            Do(host, "push OnGetJackpotInfo [9101u16, 9102u16, 9201u16] [100i32, 200i32, 300i32]");
-            Until(() => rows().SequenceEqual(new[] { "300" }), "board 2, bet 1000");
-            Assert.Equal("slot1", JackpotUIPanelMgr.Instance.GetComponentInChildren<JackpotPanelItem>().textGameName.text);
+            Do(host, jackpots);
+            Until(() => rows().SequenceEqual(new[] { "Slot 200", "Mini Poker 300", "Mini Slot 400" }), "board 2, bet 1000");
+            Do(host, "call JackpotUIPanelMgr.On10000Click true", jackpots);
+            Until(() => rows().SequenceEqual(new[] { "Mini Poker 500", "Mini Slot 600" }), "board 3, bet 10000");
         }
         finally { Game.Stop(host); }
     }
