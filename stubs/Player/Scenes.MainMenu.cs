@@ -173,7 +173,7 @@ namespace Player
 
         static GameObject Prefab_FriendUIDetail() => Obj("FriendUIDetail", null, typeof(FriendsUIView));
 
-        static GameObject Prefab_HistoryItem() => Obj("HistoryItem", null, typeof(HistoryListItemView));
+        static GameObject Prefab_HistoryItem() => Obj("HistoryItem", null, typeof(HistoryListItemView), typeof(HistoryInfoButton));
 
         static GameObject Prefab_MailItem() => Obj("MailItem", null, typeof(MailItemUI));
 
@@ -229,5 +229,11 @@ namespace Player
 
         /// <summary>The popup box (its buttons: `call MessagePopup.OnButtonOk` / OnButtonCancel / OnButtonClose).</summary>
         static GameObject Prefab_MessagePopup() => Obj("MessagePopup", null, typeof(UIPanel), typeof(MessagePopup));
+    }
+
+    /// <summary>Stand-in for the history row prefab's inspector wiring: its info button's click goes to OnInfoClick.</summary>
+    public sealed class HistoryInfoButton : MonoBehaviour
+    {
+        void Awake() => GetComponent<HistoryListItemView>().btnInfo.onClick.AddListener(GetComponent<HistoryListItemView>().OnInfoClick);
     }
 }

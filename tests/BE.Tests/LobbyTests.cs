@@ -428,9 +428,11 @@ public class LobbyTests
 
             Do(host, "call PageNumberItem[Page3].ButtonClick");
             Until(() => Called(host, "GetBankHistoryReq", (byte)1, (short)3));
-            Do(host, "push GetBankHistoryResp 1u8 [" + History(13, 100, 100, 1, "card") + "] 3i32 3i32");
+            Do(host, "push GetBankHistoryResp 1u8 [" + History(13, 100, 100, 1, "VTT|SERI123|CODE456|2027-01-01") + "] 3i32 3i32");
             Until(() => rows.Count(r => r.gameObject.activeSelf) == 1 && pages[2].Actived.gameObject.activeSelf && !pages[0].Actived.gameObject.activeSelf);
-            Assert.True(rows[0].btnInfo.gameObject.activeSelf);
+            // A bought card's info button shows the card.
+            Do(host, "click HistoryListItemView[#0].btnInfo");
+            Until(() => Commands.Screen().Contains("ViewCardInfo(Clone)/textSerial: SERI123"), "the card");
 
             // Another type starts at page 1; the same type again asks nothing.
             Do(host, "set HistoryTabButton[HistoryTopupGold].toggleButton true");
