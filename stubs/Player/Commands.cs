@@ -36,7 +36,7 @@ namespace Player
             switch (verb)
             {
                 case "wait": Runner.Run(double.Parse(rest, CultureInfo.InvariantCulture)); break;
-                // The pointer pressed at (x0, y0), dragged to (x1, y1) and released, a frame apart: "drag 500 300 100 300".
+                // The pointer pressed at (x0, y0), moved to (x1, y1) over ten frames, as a finger moves, and released: "drag 500 300 100 300".
                 case "drag": Drag(Args.Parse(rest).Select(v => System.Convert.ToSingle(v, CultureInfo.InvariantCulture)).ToArray()); break;
                 case "screen": output.Write(Screen()); break;
                 // The base calls the game server stand-in has recorded (the requests sent), oldest first.
@@ -172,9 +172,11 @@ namespace Player
         {
             Input.Press(new Vector3(v[0], v[1], 0));
             UnityHost.Step();
-            Input.MoveTo(new Vector3(v[2], v[3], 0));
-            UnityHost.Step();
-            UnityHost.Step();
+            for (int i = 1; i <= 10; i++)
+            {
+                Input.MoveTo(new Vector3(v[0] + (v[2] - v[0]) * i / 10, v[1] + (v[3] - v[1]) * i / 10, 0));
+                UnityHost.Step();
+            }
             Input.Release();
             UnityHost.Step();
         }

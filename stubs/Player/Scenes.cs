@@ -72,7 +72,7 @@ namespace Player
         }
 
         /// <summary>
-        /// The scene's LoadAssets, AudioManager and MessageMgr, and its UIManager (inactive until the scene is built)
+        /// The scene's LoadAssets, AudioManager, MessageMgr and EventSystem, and its UIManager (inactive until the scene is built)
         /// with its four canvases, the Loading page (LoadingPanel) and the given pages: each a panel named after the
         /// page carrying UIPanel and the listed components, under the main canvas; only the default page's panel starts
         /// active.
@@ -82,6 +82,7 @@ namespace Player
             Obj("LoadAssets", null, typeof(LoadAssets));
             Obj("AudioManager", null, typeof(AudioManager));
             Obj("MessageMgr", null, typeof(MessageMgr));
+            Obj("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem));
             var root = new GameObject("UIManager");
             root.SetActive(false);
             var ui = root.AddComponent<UIManager>();

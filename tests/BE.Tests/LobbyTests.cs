@@ -220,7 +220,8 @@ public class LobbyTests
     [Fact]
     public void Mini_game_windows_open_under_the_mini_game_canvas_and_close_when_dragged_off_screen()
     {
-        var host = Enter();
+        // No event banner, which would lie over the windows.
+        var host = Enter(h => h.Web.GameConfig["Events"] = new Newtonsoft.Json.Linq.JArray());
         var heard = new Heard();
         KBEngine.Event.registerOut(MiniGameMgr.OnMiniGameOpen, heard, "Opened");
         KBEngine.Event.registerOut(MiniGameMgr.OnMiniGameClose, heard, "Closed");
@@ -232,9 +233,7 @@ public class LobbyTests
             Assert.Equal(UIManager.Instance.GetCanvas(UIManager.UIModuleType.MiniGame), window.parent);
             Assert.False(UIManager.Instance.FindPanel("WaitPanel").activeSelf);
 
-            Do(host, "call MiniGameDrag.OnBeginDrag {\"position\": {\"x\": 0f32, \"y\": 0f32}}",
-                     "call MiniGameDrag.OnDrag {\"position\": {\"x\": 1500f32, \"y\": 0f32}}",
-                     "call MiniGameDrag.OnEndDrag {\"position\": {\"x\": 1500f32, \"y\": 0f32}}");
+            Do(host, "drag 0 0 1500 0");
             Until(() => heard.closed.Contains("JackpotUIPanel"));
             Assert.False(window.gameObject.activeSelf);
             Assert.False(MiniGameMgr.Instance.isMiniGameOpen);
@@ -243,9 +242,7 @@ public class LobbyTests
             Page(host, "MainMiniGame");
             Do(host, "call GameButtonItem[btn_taixiu].OpenGame");
             Until(() => heard.opened.Contains("TaiXiu"));
-            Do(host, "call MiniGameDragTaiXiu.OnBeginDrag {\"position\": {\"x\": 0f32, \"y\": 0f32}}",
-                     "call MiniGameDragTaiXiu.OnDrag {\"position\": {\"x\": 0f32, \"y\": -900f32}}",
-                     "call MiniGameDragTaiXiu.OnEndDrag {\"position\": {\"x\": 0f32, \"y\": -900f32}}");
+            Do(host, "drag 0 0 0 -900");
             Until(() => heard.closed.Contains("TaiXiu"));
 
             // A mini game that cannot be loaded reports failure and leaves no wait panel.
@@ -484,9 +481,7 @@ public class LobbyTests
             Do(host, "call EventsButton.OnClick");
             Until(() => ViewEventImage.Instance.isActiveAndEnabled, "the banner again");
             // Dragged off the screen, the banner panel closes.
-            Do(host, "call DragUIElement.OnBeginDrag {\"position\": {\"x\": 0f32, \"y\": 0f32}}",
-                     "call DragUIElement.OnDrag {\"position\": {\"x\": -1200f32, \"y\": 0f32}}",
-                     "call DragUIElement.OnEndDrag {\"position\": {\"x\": -1200f32, \"y\": 0f32}}");
+            Do(host, "drag 0 0 -1200 0");
             Until(() => !ViewEventImage.Instance.gameObject.activeSelf, "the banner dragged away");
 
             // An image pushed on chat channel 8 shows over the configured one.

@@ -41,6 +41,69 @@ namespace UnityEngine.EventSystems
         {
             if (s_Current == this) s_Current = null;
         }
+
+        EventTrigger pressed;
+        Vector2 pressPosition, lastPosition;
+        bool dragging;
+
+        // The input module's part: the press picks the front-most drag handler under the pointer; moving past the
+        // threshold begins its drag, each move drags it, the release ends it.
+        protected virtual void Update()
+        {
+            if (s_Current != this) return;
+            Vector2 position = Input.mousePosition;
+            var data = new PointerEventData { position = position };
+            if (Input.GetMouseButtonDown(0))
+            {
+                pressed = Under(position);
+                pressPosition = lastPosition = position;
+                dragging = false;
+            }
+            else if (pressed && Input.GetMouseButton(0))
+            {
+                if (!dragging && (position - pressPosition).magnitude >= pixelDragThreshold)
+                {
+                    dragging = true;
+                    pressed.OnBeginDrag(data);
+                }
+                if (dragging && position != lastPosition) pressed.OnDrag(data);
+                lastPosition = position;
+            }
+            if (Input.GetMouseButtonUp(0))
+            {
+                if (pressed && dragging) pressed.OnEndDrag(data);
+                pressed = null;
+            }
+        }
+
+        static EventTrigger Under(Vector2 position)
+        {
+            EventTrigger found = null;
+            foreach (var handler in FindObjectsOfType<EventTrigger>())
+            {
+                var rect = (RectTransform)handler.transform;
+                if (handler.isActiveAndEnabled && rect.rect.Contains(rect.InverseTransformPoint(position))
+                    && (found == null || DrawnOver(handler.transform, found.transform))) found = handler;
+            }
+            return found;
+        }
+
+        // A later sibling, or a child, is drawn over.
+        static bool DrawnOver(Transform a, Transform b)
+        {
+            var x = Path(a);
+            var y = Path(b);
+            for (int i = 0; i < x.Count && i < y.Count; i++)
+                if (x[i] != y[i]) return x[i] > y[i];
+            return x.Count > y.Count;
+        }
+
+        static System.Collections.Generic.List<int> Path(Transform t)
+        {
+            var path = new System.Collections.Generic.List<int>();
+            for (; t != null; t = t.parent) path.Insert(0, t.GetSiblingIndex());
+            return path;
+        }
     }
 
     /// <summary>What a pointer event carries; the host fills it when it plays a click or a drag.</summary>
