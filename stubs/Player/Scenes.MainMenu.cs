@@ -206,7 +206,10 @@ namespace Player
         {
             var go = Obj(name, null, typeof(GameButtonItem));
             var item = go.GetComponent<GameButtonItem>();
-            Get<GameObject>(item, "infoObj").SetActive(false);
+            var info = Get<GameObject>(item, "infoObj");
+            foreach (var line in new[] { "textinfo1", "textinfo2", "textinfo3", "textinfo4" })
+                Get<Text>(item, line).transform.SetParent(info.transform);
+            info.SetActive(false);
             var downloading = Get<GameObject>(item, "downloading");
             item.imgDownloading.transform.SetParent(downloading.transform);
             Get<Text>(item, "loadPercent").transform.SetParent(downloading.transform);

@@ -150,6 +150,13 @@ public class LobbyTests
             Until(() => Text(tile, "textinfo1") == "123,456");
             Assert.True(Scenes.Get<GameObject>(tile, "infoObj").activeSelf);
             Assert.False(Scenes.Get<Text>(tile, "textinfo2").gameObject.activeSelf && Text(tile, "textinfo2") == "999");
+            // Back in the lobby after leaving it, the reused tiles show no other game's jackpot.
+            Do(host, "call PopupTabButton[AvatarButton].OnButtonClick");
+            Until(() => UIManager.Instance.GetCurrentPage() == "PopupPage");
+            Do(host, "click PopupTabManager.exitButton");
+            Until(() => UIManager.Instance.GetCurrentPage() == "MainMenuPage");
+            Shown();
+            Assert.DoesNotContain("123,456", Commands.Screen());
         }
         finally { Game.Stop(host); }
     }
