@@ -251,7 +251,7 @@ public class SlotTests
             var mp = UnityEngine.Object.FindObjectOfType<MiniPoker>();
             Run(host, "set MiniPoker.btnBac true");
             Until(() => Popup() != "");
-            Assert.Equal("Thông báo | Không đủ tiền để chơi MiniPoker.", Popup());
+            Assert.Equal("Thông báo | Trò chơi MiniPoker hoặc loại tiền đã chọn hiện không khả dụng.", Popup());
             Assert.Single(Sent(host, "EnterServiceReq"));
             Run(host, "call MessagePopup.OnButtonOk");
             Runner.Run(0.3);
