@@ -173,7 +173,7 @@ namespace Player
 
         static GameObject Prefab_FriendUIDetail() => Obj("FriendUIDetail", null, typeof(FriendsUIView));
 
-        static GameObject Prefab_HistoryItem() => Obj("HistoryItem", null, typeof(HistoryListItemView));
+        static GameObject Prefab_HistoryItem() => Obj("HistoryItem", null, typeof(HistoryListItemView), typeof(HistoryInfoButton));
 
         static GameObject Prefab_MailItem() => Obj("MailItem", null, typeof(MailItemUI));
 
@@ -206,7 +206,10 @@ namespace Player
         {
             var go = Obj(name, null, typeof(GameButtonItem));
             var item = go.GetComponent<GameButtonItem>();
-            Get<GameObject>(item, "infoObj").SetActive(false);
+            var info = Get<GameObject>(item, "infoObj");
+            foreach (var line in new[] { "textinfo1", "textinfo2", "textinfo3", "textinfo4" })
+                Get<Text>(item, line).transform.SetParent(info.transform);
+            info.SetActive(false);
             var downloading = Get<GameObject>(item, "downloading");
             item.imgDownloading.transform.SetParent(downloading.transform);
             Get<Text>(item, "loadPercent").transform.SetParent(downloading.transform);
@@ -229,5 +232,11 @@ namespace Player
 
         /// <summary>The popup box (its buttons: `call MessagePopup.OnButtonOk` / OnButtonCancel / OnButtonClose).</summary>
         static GameObject Prefab_MessagePopup() => Obj("MessagePopup", null, typeof(UIPanel), typeof(MessagePopup));
+    }
+
+    /// <summary>Stand-in for the history row prefab's inspector wiring: its info button's click goes to OnInfoClick.</summary>
+    public sealed class HistoryInfoButton : MonoBehaviour
+    {
+        void Awake() => GetComponent<HistoryListItemView>().btnInfo.onClick.AddListener(GetComponent<HistoryListItemView>().OnInfoClick);
     }
 }

@@ -104,7 +104,7 @@ public class AccountTests
             Assert.DoesNotContain("UserLogin", host.Web.Calls);
 
             TypeLogin(run, "player01", "wrong01");
-            Assert.True(Shows(ErrorMaps.GetDesc("accountlogin", WebServer.WrongPassword)), Commands.Screen());
+            Assert.True(Shows("textMessage: " + Lang(3001)), Commands.Screen());
 
             host.Game.RefuseLogins = KBEngine.Wire.ErrNamePassword;
             TypeLogin(run, "player01", "secret01");
@@ -404,6 +404,7 @@ public class AccountTests
         var host = Game.Boot();
         try
         {
+            AtLogin(host).Run("set LoginPanelMgr.chkSavePass true");
             Game.Login(host);
             var run = OpenPrivateTab(host);
             string previous = Captcha(host);
@@ -428,6 +429,8 @@ public class AccountTests
             run.Run("click PopupTabManager.exitButton");
             Assert.True(Shows("MainMenuPagePanel/btnLogout"), Commands.Screen());
             Logout(run);
+            // The saved password is the new one.
+            Assert.True(Shows("password = \"secret02\""), Commands.Screen());
             TypeLogin(run, "player01", "secret01");
             Assert.True(Shows(ErrorMaps.GetDesc("accountlogin", WebServer.WrongPassword)), Commands.Screen());
             Game.Login(host, "player01", "secret02");
@@ -491,6 +494,14 @@ public class AccountTests
             Assert.Equal((vn, "vn"), (Lang(1108), PlayerPrefs.GetString("lang", "vn")));
             run.Run("call ClientApp.ChangeLang \"en\"");
             Assert.Equal(("Please enter your account name and password.", "en"), (Lang(1108), PlayerPrefs.GetString("lang")));
+            TypeLogin(run, "nobody01", "secret01");
+            Assert.True(Shows("textMessage: Wrong account name or password."), Commands.Screen());
+            Game.Login(host);
+            run.Run("click MainMenuPanel.btnLogout");
+            Assert.True(Shows("Title: Log out") && Shows("Info: Do you want to leave?"), Commands.Screen());
+            run.Run("call MessagePopup.OnButtonCancel");
+            host.Game.Kick(KBEngine.Wire.ErrLoginElsewhere);
+            Assert.True(Shows("Info: Your account has logged in somewhere else."), Commands.Screen());
         }
         finally { Game.Stop(host); }
     }

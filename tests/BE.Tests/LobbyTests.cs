@@ -150,6 +150,13 @@ public class LobbyTests
             Until(() => Text(tile, "textinfo1") == "123,456");
             Assert.True(Scenes.Get<GameObject>(tile, "infoObj").activeSelf);
             Assert.False(Scenes.Get<Text>(tile, "textinfo2").gameObject.activeSelf && Text(tile, "textinfo2") == "999");
+            // Back in the lobby after leaving it, the reused tiles show no other game's jackpot.
+            Do(host, "call PopupTabButton[AvatarButton].OnButtonClick");
+            Until(() => UIManager.Instance.GetCurrentPage() == "PopupPage");
+            Do(host, "click PopupTabManager.exitButton");
+            Until(() => UIManager.Instance.GetCurrentPage() == "MainMenuPage");
+            Shown();
+            Assert.DoesNotContain("123,456", Commands.Screen());
         }
         finally { Game.Stop(host); }
     }
@@ -243,7 +250,8 @@ public class LobbyTests
     [Fact]
     public void Mini_game_windows_open_under_the_mini_game_canvas_and_close_when_dragged_off_screen()
     {
-        var host = Enter();
+        // No event banner, which would lie over the windows.
+        var host = Enter(h => h.Web.GameConfig["Events"] = new Newtonsoft.Json.Linq.JArray());
         var heard = new Heard();
         KBEngine.Event.registerOut(MiniGameMgr.OnMiniGameOpen, heard, "Opened");
         KBEngine.Event.registerOut(MiniGameMgr.OnMiniGameClose, heard, "Closed");
@@ -255,9 +263,7 @@ public class LobbyTests
             Assert.Equal(UIManager.Instance.GetCanvas(UIManager.UIModuleType.MiniGame), window.parent);
             Assert.False(UIManager.Instance.FindPanel("WaitPanel").activeSelf);
 
-            Do(host, "call MiniGameDrag.OnBeginDrag {\"position\": {\"x\": 0f32, \"y\": 0f32}}",
-                     "call MiniGameDrag.OnDrag {\"position\": {\"x\": 1500f32, \"y\": 0f32}}",
-                     "call MiniGameDrag.OnEndDrag {\"position\": {\"x\": 1500f32, \"y\": 0f32}}");
+            Do(host, "drag 0 0 1500 0");
             Until(() => heard.closed.Contains("JackpotUIPanel"));
             Assert.False(window.gameObject.activeSelf);
             Assert.False(MiniGameMgr.Instance.isMiniGameOpen);
@@ -266,9 +272,7 @@ public class LobbyTests
             Page(host, "MainMiniGame");
             Do(host, "call GameButtonItem[btn_taixiu].OpenGame");
             Until(() => heard.opened.Contains("TaiXiu"));
-            Do(host, "call MiniGameDragTaiXiu.OnBeginDrag {\"position\": {\"x\": 0f32, \"y\": 0f32}}",
-                     "call MiniGameDragTaiXiu.OnDrag {\"position\": {\"x\": 0f32, \"y\": -900f32}}",
-                     "call MiniGameDragTaiXiu.OnEndDrag {\"position\": {\"x\": 0f32, \"y\": -900f32}}");
+            Do(host, "drag 0 0 0 -900");
             Until(() => heard.closed.Contains("TaiXiu"));
 
             // A mini game that cannot be loaded reports failure and leaves no wait panel.
@@ -310,21 +314,20 @@ public class LobbyTests
         var host = Enter();
         try
         {
-            // Services of slot 1 on the boards: 100 and 1000 on board 1, 1000 on board 2.
-            Slot.Service.dataMaps[9101] = new Slot.Service { id = 9101, slotID = 1, minBet = 100, noticeBoard = 1, noticePage = new List<int>() };
-            Slot.Service.dataMaps[9102] = new Slot.Service { id = 9102, slotID = 1, minBet = 1000, noticeBoard = 1, noticePage = new List<int>() };
-            Slot.Service.dataMaps[9201] = new Slot.Service { id = 9201, slotID = 1, minBet = 1000, noticeBoard = 2, noticePage = new List<int>() };
+            // The shipped services: 401 (bet 100) on board 1, 403, 411 and 421 (bet 1000) on board 2, 413 and 423 (10000) on board 3.
+            const string jackpots = "push OnGetJackpotInfo [401u16, 403u16, 411u16, 421u16, 413u16, 423u16, 401u16] [100i32, 200i32, 300i32, 400i32, 500i32, 600i32, 700i32]";
             Do(host, "call JackpotButton.OnClick");
             Until(() => Called(host, "AddServiceInfoListenerReq", (ushort)18, -(1 << 16)));
-            Do(host, "push OnGetJackpotInfo [9101u16, 9102u16, 9201u16, 9101u16] [100i32, 200i32, 300i32, 400i32]");
-            Func<List<string>> rows = () => JackpotUIPanelMgr.Instance.GetComponentsInChildren<JackpotPanelItem>().Select(r => r.textMoney.text).ToList();
-            Until(() => rows().SequenceEqual(new[] { "100" }), "board 1, bet 100");
+            Do(host, jackpots);
+            Func<List<string>> rows = () => JackpotUIPanelMgr.Instance.GetComponentsInChildren<JackpotPanelItem>().Select(r => r.textGameName.text + " " + r.textMoney.text).ToList();
+            Until(() => rows().SequenceEqual(new[] { "Slot 100" }), "board 1, bet 100");
 
             Do(host, "call JackpotUIPanelMgr.On1000Click true");
             Until(() => Called(host, "RemoveServiceInfoListenerReq", (ushort)18, -(1 << 16)) && Called(host, "AddServiceInfoListenerReq", (ushort)18, -(2 << 16)));
-            Do(host, "push OnGetJackpotInfo [9101u16, 9102u16, 9201u16] [100i32, 200i32, 300i32]");
-            Until(() => rows().SequenceEqual(new[] { "300" }), "board 2, bet 1000");
-            Assert.Equal("slot1", JackpotUIPanelMgr.Instance.GetComponentInChildren<JackpotPanelItem>().textGameName.text);
+            Do(host, jackpots);
+            Until(() => rows().SequenceEqual(new[] { "Slot 200", "Mini Poker 300", "Mini Slot 400" }), "board 2, bet 1000");
+            Do(host, "call JackpotUIPanelMgr.On10000Click true", jackpots);
+            Until(() => rows().SequenceEqual(new[] { "Mini Poker 500", "Mini Slot 600" }), "board 3, bet 10000");
         }
         finally { Game.Stop(host); }
     }
@@ -449,9 +452,11 @@ public class LobbyTests
 
             Do(host, "call PageNumberItem[Page3].ButtonClick");
             Until(() => Called(host, "GetBankHistoryReq", (byte)1, (short)3));
-            Do(host, "push GetBankHistoryResp 1u8 [" + History(13, 100, 100, 1, "card") + "] 3i32 3i32");
+            Do(host, "push GetBankHistoryResp 1u8 [" + History(13, 100, 100, 1, "VTT|SERI123|CODE456|2027-01-01") + "] 3i32 3i32");
             Until(() => rows.Count(r => r.gameObject.activeSelf) == 1 && pages[2].Actived.gameObject.activeSelf && !pages[0].Actived.gameObject.activeSelf);
-            Assert.True(rows[0].btnInfo.gameObject.activeSelf);
+            // A bought card's info button shows the card.
+            Do(host, "click HistoryListItemView[#0].btnInfo");
+            Until(() => Commands.Screen().Contains("ViewCardInfo(Clone)/textSerial: SERI123"), "the card");
 
             // Another type starts at page 1; the same type again asks nothing.
             Do(host, "set HistoryTabButton[HistoryTopupGold].toggleButton true");
@@ -503,9 +508,7 @@ public class LobbyTests
             Do(host, "call EventsButton.OnClick");
             Until(() => ViewEventImage.Instance.isActiveAndEnabled, "the banner again");
             // Dragged off the screen, the banner panel closes.
-            Do(host, "call DragUIElement.OnBeginDrag {\"position\": {\"x\": 0f32, \"y\": 0f32}}",
-                     "call DragUIElement.OnDrag {\"position\": {\"x\": -1200f32, \"y\": 0f32}}",
-                     "call DragUIElement.OnEndDrag {\"position\": {\"x\": -1200f32, \"y\": 0f32}}");
+            Do(host, "drag 0 0 -1200 0");
             Until(() => !ViewEventImage.Instance.gameObject.activeSelf, "the banner dragged away");
 
             // An image pushed on chat channel 8 shows over the configured one.
