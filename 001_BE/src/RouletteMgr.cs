@@ -129,6 +129,11 @@ namespace ObraNor
                 Utils.Logger.LogInfo("GetEventRouletteSpinBagResp error", serviceId, errorCode);
                 return;
             }
+            // The full bag (service 0, asked on entering the game) replaces what is held.
+            if (serviceId == 0)
+            {
+                bags.Clear();
+            }
             foreach (ROULETTE_BAGDATA bag in datas)
             {
                 bag.SetTimeOut();
