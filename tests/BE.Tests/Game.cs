@@ -52,6 +52,25 @@ public static class Game
             && (!menu || (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu" && UIManager.Instance != null)), "entering the game");
     }
 
+    /// <summary>
+    /// Logs out from the lobby and logs in another account, made on the web stand-in with those permissions: types its
+    /// name and password, creates its character and runs frames until the MainMenu scene is loaded again.
+    /// </summary>
+    public static void SwitchAccount(ServerHost host, Commands run, string name, params string[] permits)
+    {
+        run.Run("click MainMenuPanel.btnLogout");
+        Shows(Lang(20007));
+        run.Run("call MessagePopup.OnButtonOk");
+        host.Accounts.Add(name, "secret01").Permits.AddRange(permits);
+        Require(() => LoginPanelMgr.Instance != null && LoginPanelMgr.Instance.gameObject.activeInHierarchy, "the Login scene");
+        run.Run("set LoginPanelMgr.username " + name);
+        run.Run("set LoginPanelMgr.password secret01");
+        run.Run("call LoginPanelMgr.RendaLiaLogin");
+        Require(() => CreateCharacterPanelMgr.Instance != null && CreateCharacterPanelMgr.Instance.gameObject.activeInHierarchy, "the create page");
+        run.Run("call CreateCharacterPanelMgr.CreateCharacter \"" + name + "\"");
+        Require(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu" && UIManager.Instance != null, "entering the game");
+    }
+
     static void Require(Func<bool> done, string what)
     {
         if (!Runner.RunUntil(done, 40)) throw new TimeoutException("Game.Login: no " + what + "\n" + Commands.Screen());

@@ -59,16 +59,7 @@ public class RouletteTests
         {
             EnterWithBag(host, Bag(1, 2));
             var run = new Commands(host, TextWriter.Null);
-            run.Run("click MainMenuPanel.btnLogout");
-            Shows(Lang(20007));
-            run.Run("call MessagePopup.OnButtonOk");
-            host.Accounts.Add("player02", "secret01");
-            Assert.True(Runner.RunUntil(() => LoginPanelMgr.Instance != null && LoginPanelMgr.Instance.gameObject.activeInHierarchy, 10));
-            run.Run("set LoginPanelMgr.username player02");
-            run.Run("set LoginPanelMgr.password secret01");
-            run.Run("call LoginPanelMgr.RendaLiaLogin");
-            Assert.True(Runner.RunUntil(() => CreateCharacterPanelMgr.Instance != null && CreateCharacterPanelMgr.Instance.gameObject.activeInHierarchy, 10));
-            run.Run("call CreateCharacterPanelMgr.CreateCharacter \"player02\"");
+            SwitchAccount(host, run, "player02");
             Assert.True(Runner.RunUntil(() => Calls(host, "GetEventRouletteSpinBagReq").Count == 2, 10));
             host.Game.Push("GetEventRouletteSpinBagResp", (ushort)0, new List<object>(), (ushort)0);
             Assert.True(Runner.RunUntil(() => RouletteMgr.Instance.GetCount(1) == 0, 10));
