@@ -132,17 +132,17 @@ public class MarketMgr
     }
 
     /// <summary>
-    /// The charge result of a shown top-up page: the server's description is shown, then the page's
-    /// callback runs (it clears its form on success).
+    /// The charge result: the server's description is shown, then the callback of a shown top-up
+    /// page runs (it clears its form on success).
     /// </summary>
     public void OnChargeResp(string orderID, int money, byte unit, ushort error, string desc)
     {
+        if (!string.IsNullOrEmpty(desc))
+        {
+            MessageMgr.ShowPopupError(desc);
+        }
         if (OnChargeCallback != null)
         {
-            if (!string.IsNullOrEmpty(desc))
-            {
-                MessageMgr.ShowPopupError(desc);
-            }
             OnChargeCallback(error, desc);
         }
     }

@@ -411,6 +411,10 @@ public class StoreTests
             Assert.Contains("smscharge", host.Web.Billing.Requests.Last());
             run.Run("click smschargeItemUI[Row0].btnClick");
             Assert.Equal("RL NAP AB13", UniPasteBoard.GetClipBoardString());
+            // The charge answer shows though the SMS page leaves no callback.
+            host.Game.Push("OnChargeResp", "ORD2", 10000, (byte)1, (ushort)0, "Nạp SMS thành công");
+            Shows("Nạp SMS thành công");
+            Ok(run);
 
             // Shown again, the row keeps the unexpired order without asking for a new one.
             Open<VNCard>(run, "Store_NapRuby");
