@@ -188,11 +188,11 @@ public class MarketMgr
 
     /// <summary>
     /// SMS orders already issued, kept across sessions so an unexpired short code is shown again
-    /// instead of ordering anew.
+    /// instead of ordering anew; each account keeps its own.
     /// </summary>
     public class SMSCache
     {
-        const string PrefsKey = "SMSCache";
+        static string PrefsKey { get { return "SMSCache" + ClientApp.Misrv.user.accountId; } }
         static List<SMSCache> caches = new List<SMSCache>();
 
         public string orderid { get; set; }

@@ -421,6 +421,12 @@ public class StoreTests
             Open<SmsChargeUI>(run, "Store_Daily");
             Assert.Contains("RL NAP AB13", Commands.Screen());
             Assert.Equal(2, Calls(host, "GetOrderIDReq").Count);
+
+            // Another account on the same device is not shown this account's order.
+            SwitchAccount(host, run, "store02", Pages);
+            run.Run("click PopupTabButton[StoreButton].targetButton");
+            Open<SmsChargeUI>(run, "Store_Daily");
+            Assert.Contains("Row0/textSMS: " + Lang(2238), Commands.Screen());
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
