@@ -78,6 +78,14 @@ public class MarketTab : BSingleton<MarketTab>
         wantedTab = prefab;
         pendingTab = prefab;
         pendingOpened = onOpened;
+        // The others are hidden first: the page asked for enables after their OnDisable cleared MarketMgr's callbacks.
+        foreach (KeyValuePair<string, GameObject> tab in tabs)
+        {
+            if (tab.Key != prefab && tab.Value)
+            {
+                tab.Value.SetActive(false);
+            }
+        }
         GameObject page;
         if (tabs.TryGetValue(prefab, out page) && page)
         {
@@ -95,7 +103,8 @@ public class MarketTab : BSingleton<MarketTab>
                 }
                 return;
             }
-            go.SetActive(false);
+            // A fresh copy is already enabled: it stays so only when it is the page asked for.
+            go.SetActive(wantedTab == prefab);
             if (tabContent != null)
             {
                 go.transform.SetParent(tabContent);
@@ -112,16 +121,12 @@ public class MarketTab : BSingleton<MarketTab>
 
     void ShowPage(string prefab, GameObject page)
     {
-        foreach (KeyValuePair<string, GameObject> tab in tabs)
+        // Re-enabling makes a shown page rebuild for the current currency.
+        if (currentTab == prefab)
         {
-            if (tab.Key != prefab && tab.Value)
-            {
-                tab.Value.SetActive(false);
-            }
+            page.SetActive(false);
         }
         currentTab = prefab;
-        // Re-enabling makes the page rebuild for the current currency.
-        page.SetActive(false);
         page.SetActive(true);
         if (pendingTab == prefab)
         {

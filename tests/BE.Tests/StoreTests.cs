@@ -99,6 +99,10 @@ public class StoreTests
             // The Store tab opens card top-up (Store_NapRuby) with its package tiles.
             var card = Open<VNCard>(run, "Store_NapRuby");
             Assert.Contains("CardInfoItem(Clone)/textMenhgia: 100.000 VNĐ", Commands.Screen());
+            // A new page is opened once: one captcha asked.
+            Assert.True(Runner.RunUntil(() => Calls(host, "OpenUIChargeReq").Count > 0, 10));
+            Runner.Run(0.3);
+            Assert.Single(Calls(host, "OpenUIChargeReq"));
             Open<VNGetCard>(run, "Store_MuaThe");
             Assert.False(card.gameObject.activeSelf);
 
