@@ -70,7 +70,7 @@ namespace Player
 
         static GameObject Prefab_VNCard() => StorePrefab("VNCard", typeof(VNCard));
 
-        static GameObject Prefab_VNGetCard() => StorePrefab("VNGetCard", typeof(VNGetCard));
+        static GameObject Prefab_VNGetCard() => StorePrefab("VNGetCard", typeof(VNGetCard), typeof(VNGetCardWiring));
 
         /// <summary>The SMS page with its package rows (as many as the config has SMS packages, and one spare).</summary>
         static GameObject Prefab_SmsCharge()
@@ -102,6 +102,17 @@ namespace Player
             go.SetActive(false);
             foreach (var t in components) go.AddComponent(t);
             return go;
+        }
+    }
+
+    /// <summary>Stand-in for the buy-card prefab's inspector wiring: the provider dropdown and the quantity input call the page.</summary>
+    public sealed class VNGetCardWiring : MonoBehaviour
+    {
+        void Awake()
+        {
+            var page = GetComponent<VNGetCard>();
+            Scenes.Get<Dropdown>(page, "drpProvider").onValueChanged.AddListener(page.OnLoaiTheChange);
+            Scenes.Get<InputField>(page, "inputNumber").onValueChanged.AddListener(page.OnSoLuongValueChange);
         }
     }
 }

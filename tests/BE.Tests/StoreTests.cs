@@ -347,7 +347,6 @@ public class StoreTests
             Shows(Lang(2203, 0, 3));
             Ok(run);
             run.Run("set VNGetCard.inputNumber 2");
-            run.Run("call VNGetCard.OnSoLuongValueChange \"2\"");
             Assert.Contains("VNGetCard(Clone)/textTotal: 120000", Commands.Screen());
             run.Run("call VNGetCard.MuaThe");
             Shows(Lang(2416));
@@ -380,7 +379,6 @@ public class StoreTests
             Open<VNGetCard>(run, "Store_MuaThe");
             // Mobifone cards come in 100.000 only.
             run.Run("set VNGetCard.drpProvider 1");
-            run.Run("call VNGetCard.OnLoaiTheChange 1");
             Assert.Contains("VNGetCard(Clone)/drpMenhGia <100000>", Commands.Screen());
             Assert.Contains("VNGetCard(Clone)/textTotal: 120000", Commands.Screen());
             host.Web.Billing.Paid = true;
