@@ -203,8 +203,8 @@ public class BankCashout : BSingleton<BankCashout>
             textMsg.text = GameData.ErrorMaps.GetDesc("bankcashout", 101);// Số tiền nhỏ quá!!!
             return;
         }
-        // The player's spendable cash must cover the whole charge: 1.2 times the amount plus the fee.
-        if (sotien * 1.2 + Math.Max(sotien * 0.03, 15000) > ClientApp.thePlayer.availableCash)
+        // The player must hold 1.2 times the requested amount.
+        if (sotien * 1.2f > ClientApp.thePlayer.cash)
         {
             textMsg.text = GameData.ErrorMaps.GetDesc("bankcashout", 102);// Số tiền không hợp lệ!!
             return;

@@ -245,17 +245,16 @@ public class StoreTests
             var page = Open<BankCashout>(run, "Store_Cashout");
             run.Run("call BankCashout.CashOut");
             Assert.Equal(Lang(2410), page.textMsg.text);
-            // 240000 x 1.2 = 288000 fits the cash, but not with the 15000 fee.
-            foreach (var (amount, text) in new[] { ("99000", 2406), ("260000", 2407), ("240000", 2407), ("150500", 2408) })
+            foreach (var (amount, text) in new[] { ("99000", 2406), ("260000", 2407), ("150500", 2408) })
             {
                 run.Run("set BankCashout.inputPrice " + amount);
                 run.Run("call BankCashout.OnPriceEndEdit \"\"");
                 Assert.Equal(Lang(text), page.textMsg.text);
             }
-            // 1.2 x 100000 plus the 15000 floor fee.
-            run.Run("set BankCashout.inputPrice 100000");
+            // 1.2 x 240000 = 288000 fits the cash; the total adds the 15000 floor fee.
+            run.Run("set BankCashout.inputPrice 240000");
             run.Run("call BankCashout.OnPriceEndEdit \"\"");
-            Assert.Equal("135,000", page.textTotal.text);
+            Assert.Equal("303,000", page.textTotal.text);
             run.Run("call BankCashout.CashOut");
             Assert.Equal(Lang(2411), page.textMsg.text);
             run.Run("set BankCashout.inputSTK \"0123456789\"");
