@@ -132,17 +132,17 @@ public class MarketMgr
     }
 
     /// <summary>
-    /// The charge result of a shown top-up page: the server's description is shown, then the page's
-    /// callback runs (it clears its form on success).
+    /// The charge result: the server's description is shown, then the callback of a shown top-up
+    /// page runs (it clears its form on success).
     /// </summary>
     public void OnChargeResp(string orderID, int money, byte unit, ushort error, string desc)
     {
+        if (!string.IsNullOrEmpty(desc))
+        {
+            MessageMgr.ShowPopupError(desc);
+        }
         if (OnChargeCallback != null)
         {
-            if (!string.IsNullOrEmpty(desc))
-            {
-                MessageMgr.ShowPopupError(desc);
-            }
             OnChargeCallback(error, desc);
         }
     }
@@ -188,11 +188,11 @@ public class MarketMgr
 
     /// <summary>
     /// SMS orders already issued, kept across sessions so an unexpired short code is shown again
-    /// instead of ordering anew.
+    /// instead of ordering anew; each account keeps its own.
     /// </summary>
     public class SMSCache
     {
-        const string PrefsKey = "SMSCache";
+        static string PrefsKey { get { return "SMSCache" + ClientApp.Misrv.user.accountId; } }
         static List<SMSCache> caches = new List<SMSCache>();
 
         public string orderid { get; set; }

@@ -50,6 +50,25 @@ public class RouletteTests
     }
 
     [Fact]
+    public void The_next_account_entering_gets_only_its_own_bag()
+    {
+        var host = Game.Boot();
+        try
+        {
+            EnterWithBag(host, Bag(1, 2));
+            var run = new Commands(host, TextWriter.Null);
+            SwitchAccount(host, run, "player02");
+            Assert.True(Runner.RunUntil(() => Calls(host, "GetEventRouletteSpinBagReq").Count == 2, 10));
+            host.Game.Push("GetEventRouletteSpinBagResp", (ushort)0, new List<object>(), (ushort)0);
+            Assert.True(Runner.RunUntil(() => RouletteMgr.Instance.GetCount(1) == 0, 10));
+            run.Run("call FreeSpinButton.OnFreeSpin");
+            Shows(Lang(20030));
+            Assert.Empty(Calls(host, "RouletteSpinReq"));
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
     public void Free_spin_spins_the_daily_pool_shows_the_reward_and_says_when_no_spin_is_left()
     {
         var host = Game.Boot();

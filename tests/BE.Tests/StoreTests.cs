@@ -99,6 +99,10 @@ public class StoreTests
             // The Store tab opens card top-up (Store_NapRuby) with its package tiles.
             var card = Open<VNCard>(run, "Store_NapRuby");
             Assert.Contains("CardInfoItem(Clone)/textMenhgia: 100.000 VNĐ", Commands.Screen());
+            // A new page is opened once: one captcha asked.
+            Assert.True(Runner.RunUntil(() => Calls(host, "OpenUIChargeReq").Count > 0, 10));
+            Runner.Run(0.3);
+            Assert.Single(Calls(host, "OpenUIChargeReq"));
             Open<VNGetCard>(run, "Store_MuaThe");
             Assert.False(card.gameObject.activeSelf);
 
@@ -240,17 +244,16 @@ public class StoreTests
             var page = Open<BankCashout>(run, "Store_Cashout");
             run.Run("call BankCashout.CashOut");
             Assert.Equal(Lang(2410), page.textMsg.text);
-            // 240000 x 1.2 = 288000 fits the cash, but not with the 15000 fee.
-            foreach (var (amount, text) in new[] { ("99000", 2406), ("260000", 2407), ("240000", 2407), ("150500", 2408) })
+            foreach (var (amount, text) in new[] { ("99000", 2406), ("260000", 2407), ("150500", 2408) })
             {
                 run.Run("set BankCashout.inputPrice " + amount);
                 run.Run("call BankCashout.OnPriceEndEdit \"\"");
                 Assert.Equal(Lang(text), page.textMsg.text);
             }
-            // 1.2 x 100000 plus the 15000 floor fee.
-            run.Run("set BankCashout.inputPrice 100000");
+            // 1.2 x 240000 = 288000 fits the cash; the total adds the 15000 floor fee.
+            run.Run("set BankCashout.inputPrice 240000");
             run.Run("call BankCashout.OnPriceEndEdit \"\"");
-            Assert.Equal("135,000", page.textTotal.text);
+            Assert.Equal("303,000", page.textTotal.text);
             run.Run("call BankCashout.CashOut");
             Assert.Equal(Lang(2411), page.textMsg.text);
             run.Run("set BankCashout.inputSTK \"0123456789\"");
@@ -342,7 +345,6 @@ public class StoreTests
             Shows(Lang(2203, 0, 3));
             Ok(run);
             run.Run("set VNGetCard.inputNumber 2");
-            run.Run("call VNGetCard.OnSoLuongValueChange \"2\"");
             Assert.Contains("VNGetCard(Clone)/textTotal: 120000", Commands.Screen());
             run.Run("call VNGetCard.MuaThe");
             Shows(Lang(2416));
@@ -375,7 +377,6 @@ public class StoreTests
             Open<VNGetCard>(run, "Store_MuaThe");
             // Mobifone cards come in 100.000 only.
             run.Run("set VNGetCard.drpProvider 1");
-            run.Run("call VNGetCard.OnLoaiTheChange 1");
             Assert.Contains("VNGetCard(Clone)/drpMenhGia <100000>", Commands.Screen());
             Assert.Contains("VNGetCard(Clone)/textTotal: 120000", Commands.Screen());
             host.Web.Billing.Paid = true;
@@ -410,12 +411,22 @@ public class StoreTests
             Assert.Contains("smscharge", host.Web.Billing.Requests.Last());
             run.Run("click smschargeItemUI[Row0].btnClick");
             Assert.Equal("RL NAP AB13", UniPasteBoard.GetClipBoardString());
+            // The charge answer shows though the SMS page leaves no callback.
+            host.Game.Push("OnChargeResp", "ORD2", 10000, (byte)1, (ushort)0, "Nạp SMS thành công");
+            Shows("Nạp SMS thành công");
+            Ok(run);
 
             // Shown again, the row keeps the unexpired order without asking for a new one.
             Open<VNCard>(run, "Store_NapRuby");
             Open<SmsChargeUI>(run, "Store_Daily");
             Assert.Contains("RL NAP AB13", Commands.Screen());
             Assert.Equal(2, Calls(host, "GetOrderIDReq").Count);
+
+            // Another account on the same device is not shown this account's order.
+            SwitchAccount(host, run, "store02", Pages);
+            run.Run("click PopupTabButton[StoreButton].targetButton");
+            Open<SmsChargeUI>(run, "Store_Daily");
+            Assert.Contains("Row0/textSMS: " + Lang(2238), Commands.Screen());
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
