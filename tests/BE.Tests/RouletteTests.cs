@@ -59,8 +59,7 @@ public class RouletteTests
             var run = new Commands(host, TextWriter.Null);
             SwitchAccount(host, run, "player02");
             Assert.True(Runner.RunUntil(() => Calls(host, "GetEventRouletteSpinBagReq").Count == 2, 10));
-            host.Game.Push("GetEventRouletteSpinBagResp", (ushort)0, new List<object>(), (ushort)0);
-            Assert.True(Runner.RunUntil(() => RouletteMgr.Instance.GetCount(1) == 0, 10));
+            PushBag(host);
             run.Run("call FreeSpinButton.OnFreeSpin");
             Shows(Lang(20030));
             Assert.Empty(Calls(host, "RouletteSpinReq"));
