@@ -423,6 +423,7 @@ public class StoreTests
             Assert.Equal(2, Calls(host, "GetOrderIDReq").Count);
 
             // Another account on the same device is not shown this account's order.
+            run.Run("click PopupTabManager.exitButton");
             SwitchAccount(host, run, "store02", Pages);
             run.Run("click PopupTabButton[StoreButton].targetButton");
             Open<SmsChargeUI>(run, "Store_Daily");
