@@ -149,6 +149,29 @@ public class SlotTests
     }
 
     [Fact]
+    public void A_saved_bonus_of_the_next_bet_level_reopens_after_a_spin()
+    {
+        var host = Game.Boot();
+        try
+        {
+            var mgr = EnterSlot(host);
+            Spin(host, mgr, SpinData(0, 0, new short[] { 0 }, new[] { 500 }, option: 1, slot: Reels));
+            Fast(() => mgr.btnBet.interactable);
+            Run(host, "click SceneSlotGame.btnBet");
+            Until(() => Sent(host, "EnterServiceReq").Count == 2);
+            host.Game.Push("EnterServiceResp", (ushort)403, (ushort)0);
+            Until(() => Sent(host, "SSOpenUIReq").Count == 2);
+            host.Game.Push("SSOpenUIResp", (ushort)403, Bag(3, 0, 1, new[] { -1, 1, -1, -1, -1 }), L(new int[0]), L(new int[0]), (ushort)0);
+            Until(() => mgr.uIBonusgame.gameObject.activeInHierarchy);
+            Runner.Run(0.2);
+            // Box 1 holds 1.5 times the bet of 1,000.
+            Assert.Equal("1500", mgr.uIBonusgame.money_bonusgame1[1].text);
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
     public void A_saved_free_round_reopens_with_the_spins_left()
     {
         var host = Game.Boot();

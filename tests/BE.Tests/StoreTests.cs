@@ -138,7 +138,7 @@ public class StoreTests
             run.Run("set CaptchaMgr.inputCapcha " + host.Web.CaptchaCode("7"));
             run.Run("call BankTopup.Nap");
             // The second package (100.000) is picked by default.
-            Assert.True(Runner.RunUntil(() => Calls(host, "GetOrderIDReq").Count == 1, 10));
+            Assert.True(Runner.RunUntil(() => Calls(host, "GetOrderIDReq").Count == 1, 10), Commands.Screen());
             Assert.Equal("702", Calls(host, "GetOrderIDReq")[0].args[0]);
             Order(host, "ORD1");
             Shows(Lang(2416));

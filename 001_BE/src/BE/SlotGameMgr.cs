@@ -1641,6 +1641,8 @@ namespace BE
     public void SSOpenUIResp(UInt16 serviceId, SLOT_BAGDATA slotBag, List<int> itemID, List<int> itemHeld, UInt16 errorCode)
     {
       if (!myMachine.ContentService(serviceId)) return;
+      // The bag is the state now; a result left by an earlier normal spin is no longer current.
+      this.serverResult = null;
       this.slotBag = slotBag;
       this.itemBags.Clear();
       for (int i = 0; i < itemID.Count; i++) {
