@@ -3,9 +3,9 @@
 // "permit store01 VNCard BankTopup SmsCharge VNGetCard BankCashout"):
 //   click PopupTabButton[StoreButton].targetButton          (the account popup's Store tab; card top-up opens first)
 //   call MarketTab.OpenTab Store_NapBac | Store_Daily | Store_MuaThe | Store_Cashout    (bank, SMS, buy cards, cash-out)
-//   bank:     set BankTopup.inputName "Nguyen Van A" / inputEmail / inputMobile / set CaptchaMgr.inputCapcha NNNN / call BankTopup.Nap
+//   bank:     set BankTopup.inputName "Nguyen Van A" / inputEmail / inputMobile / set CaptchaMgr.inputCapcha "NNNN" / call BankTopup.Nap
 //   cash-out: set BankCashout.inputPrice 200000 / call BankCashout.OnPriceEndEdit "" / set inputSTK, inputCTK / call BankCashout.CashOut
-//   card:     set VNCard.inputSerial / inputCode / set CaptchaMgr.inputCapcha NNNN / call VNCard.NapThe
+//   card:     set VNCard.inputSerial / inputCode / set CaptchaMgr.inputCapcha "NNNN" / call VNCard.NapThe
 //   buy:      set VNGetCard.inputNumber 2 / call VNGetCard.MuaThe ; from a bought card: call ViewCardInfoUI.Nap
 //   SMS:      click smschargeItemUI[Row0].btnClick (again to copy the text)
 // and the game server's answers: push OpenUIChargeResp 7i64 0u16 / push GetOrderIDResp "702" "ORD1" "S1" 600i32 0u16 /
@@ -135,7 +135,8 @@ public class StoreTests
             run.Run("set BankTopup.inputName \"Nguyen Van A\"");
             run.Run("set BankTopup.inputEmail \"a@example.vn\"");
             run.Run("set BankTopup.inputMobile \"0912 345 678\"");
-            run.Run("set CaptchaMgr.inputCapcha " + host.Web.CaptchaCode("7"));
+            // Quoted: a bare code such as 0936 would be read as the number 936.
+            run.Run("set CaptchaMgr.inputCapcha \"" + host.Web.CaptchaCode("7") + "\"");
             run.Run("call BankTopup.Nap");
             // The second package (100.000) is picked by default.
             Assert.True(Runner.RunUntil(() => Calls(host, "GetOrderIDReq").Count == 1, 10), Commands.Screen());
