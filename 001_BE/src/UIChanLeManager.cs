@@ -150,8 +150,9 @@ public class UIChanLeManager : BSingleton<UIChanLeManager>
     void ClickBienButton(Button buttonSlot, int slotID)
     {
         currentBetedSlotID = slotID;
-        this.PlayerChanLeManagerList.Find(x => x.playerID == myPlayerId).FlyMoney(buttonSlot.transform);
-        this.PlayerChanLeManagerList.Find(x => x.playerID == myPlayerId).showPlusSubMoneyFromTotal(-currentSelectedBetMoney);
+        var mySeat = this.PlayerChanLeManagerList.Find(x => x.playerID == myPlayerId);
+        mySeat.FlyMoney(buttonSlot.transform);
+        mySeat.showPlusSubMoneyFromTotal(-currentSelectedBetMoney);
     }
 
     void onSelectChipButton(Button buttonChip, int money)

@@ -237,6 +237,10 @@ namespace Player
     /// <summary>Stand-in for the history row prefab's inspector wiring: its info button's click goes to OnInfoClick.</summary>
     public sealed class HistoryInfoButton : MonoBehaviour
     {
-        void Awake() => GetComponent<HistoryListItemView>().btnInfo.onClick.AddListener(GetComponent<HistoryListItemView>().OnInfoClick);
+        void Awake()
+        {
+            var row = GetComponent<HistoryListItemView>();
+            row.btnInfo.onClick.AddListener(row.OnInfoClick);
+        }
     }
 }
