@@ -36,7 +36,7 @@ namespace Player
             switch (verb)
             {
                 case "wait": Runner.Run(double.Parse(rest, CultureInfo.InvariantCulture)); break;
-                // The pointer pressed at (x0, y0), moved to (x1, y1) over ten frames, as a finger moves, and released: "drag 500 300 100 300".
+                // The pointer pressed at (x0, y0), moved to (x1, y1) over ten frames, as a finger moves, and released: "drag 0 0 300 0" moves a window that opened in the middle.
                 case "drag": Drag(Args.Parse(rest).Select(v => System.Convert.ToSingle(v, CultureInfo.InvariantCulture)).ToArray()); break;
                 case "screen": output.Write(Screen()); break;
                 // The base calls the game server stand-in has recorded (the requests sent), oldest first.
