@@ -81,11 +81,14 @@ public class NoteLuotUIView : MonoBehaviour
         });
 
     }
+    bool hasMatchIdListener;
     public void SetMatchId(long matchId)
     {
-        // Guarded so the matchId listener is attached once; repeat calls only update the id.
-        if (btnChiTiet == null)
+        // Guarded so the matchId listener is attached once, also to a button wired in the inspector;
+        // repeat calls only update the id.
+        if (!hasMatchIdListener)
             AddbtnChiTiet();
+        hasMatchIdListener = true;
         this.matchId = matchId;
 
     }

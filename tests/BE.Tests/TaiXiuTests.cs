@@ -387,6 +387,12 @@ public class TaiXiuTests
             Until(() => Called(host, "GetTXMatchInfoReq", (byte)1, 1000L) && Called(host, "GetTXMatchDetailReq", (byte)0, 1000L, 1));
             Run(host, "call ChiTietPhienMgr.ClosePopup");
             Assert.False(ct.gameObject.activeSelf);
+            // A note given its round id reports it when its button (the prefab's own) is clicked.
+            long clicked = 0;
+            TX.lstNotes[3].onClick = id => clicked = id;
+            Run(host, "call NoteLuotUIView[Note3].SetMatchId 1001i64");
+            Run(host, "click NoteLuotUIView[Note3].btnChiTiet");
+            Assert.Equal(1001, clicked);
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
