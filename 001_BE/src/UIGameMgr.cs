@@ -423,7 +423,8 @@ public class UIGameMgr : BSingleton<UIGameMgr>
 
         if (info != null && info.Slots.Count > 0 && info.ServicesCount > 0)
         {
-            ((Behaviour)EventSystem.current).enabled = false;
+            Behaviour eventSystem = EventSystem.current;
+            eventSystem.enabled = false;
             StartCoroutine(ClientApp.Ins.ChangeScene(sceneName, result =>
             {
                 if (result)
@@ -432,8 +433,9 @@ public class UIGameMgr : BSingleton<UIGameMgr>
                 }
                 else
                 {
-                    finish(result);
+                    eventSystem.enabled = true;
                 }
+                finish(result);
             }
             , progress));
         }

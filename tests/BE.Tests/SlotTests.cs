@@ -68,7 +68,7 @@ public class SlotTests
     static SceneSlotGame EnterSlot(ServerHost host, Dictionary<string, object> bag = null, int[] itemID = null, int[] itemHeld = null)
     {
         Game.Login(host);
-        Run(host, "call UIGameMgr.SlotEnter slot1 null");
+        Run(host, "call GameButtonItem[btn_slot1].OpenGame");
         Until(() => SceneSlotGame.Instance != null && Sent(host, "EnterServiceReq").Count > 0);
         var mgr = SceneSlotGame.Instance;
         host.Game.Push("EnterServiceResp", Sid, (ushort)0);
@@ -194,8 +194,9 @@ public class SlotTests
         try
         {
             Game.Login(host);
-            Run(host, "call UIGameMgr.SlotEnter slot1 null");
-            Until(() => Sent(host, "EnterServiceReq").Count == 1);
+            bool? entered = null;
+            UIGameMgr.Instance.SlotEnter("slot1", result => entered = result);
+            Until(() => Sent(host, "EnterServiceReq").Count == 1 && entered == true);
             host.Game.Push("EnterServiceResp", Sid, (ushort)65535);
             Until(() => Popup() != "");
             Assert.Equal("Thông báo | Dịch vụ 402 (EnterService) lỗi 65535.", Popup());
@@ -523,7 +524,10 @@ public class SlotTests
             Until(() => mgr.serverResult != null && mgr.isWaittingResponse);
             Runner.Run(0.1);
             Assert.True(bonus.end_game1[box].activeSelf);
+            // An auto tick in the 3 s before stage two shows picks nothing.
+            bonus.OpenBoxAuto();
             Fast(() => bonus.Bonusgame2.activeSelf, 5);
+            Assert.DoesNotContain(bonus.show_game2, g => g.activeSelf);
             // Stage two: the multiplier, then the payout panel with moneyWin[0].
             Pick(host, mgr, 0, 3, 1, 900);
             Assert.Equal("X3", bonus.money_bonusgame2[0].text);
@@ -644,6 +648,9 @@ public class SlotTests
         {
             OpenMini(host, "MiniPoker");
             var mp = UnityEngine.Object.FindObjectOfType<MiniPoker>();
+            // Machines linked by Init are found again by their scene name, whatever its case, and not linked twice.
+            GameData.Slot.Machine.Init();
+            Assert.Single(GameData.Slot.Machine.GetItem("MiniSlots").Slots);
             host.Game.Push("EnterServiceResp", (ushort)411, (ushort)0);
             Runner.Run(0.3);
             mp.NextRoundTime = 0;

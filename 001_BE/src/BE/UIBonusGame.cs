@@ -465,6 +465,8 @@ namespace BE
                 ClosePrefab(null);
                 return;
             }
+            // Stage one has ended but stage two's panel opens 3 s later: no box of either stage to pick yet.
+            if (gameState == 1 && !Bonusgame2.activeSelf) return;
             // Max is the last valid box index of the current stage.
             int Max = show_game1.Length - 1;
             if (gameState > 0) Max = show_game2.Length - 1;

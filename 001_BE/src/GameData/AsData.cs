@@ -55,6 +55,9 @@ namespace GameData {
             else if (Slot.Service.dataMaps.ContainsKey(ServiceId)) {
                 gameId = Slot.Service.dataMaps[ServiceId].gameid;
             }
+            else if (Roulette.Service.dataMaps.ContainsKey(ServiceId)) {
+                gameId = Roulette.Service.dataMaps[ServiceId].gameid;
+            }
 
             if (gameId == 0) {
                 return null;

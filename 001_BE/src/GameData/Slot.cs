@@ -153,7 +153,7 @@ namespace GameData
 			static Dictionary<string,Machine> infoDic = new Dictionary<string, Machine> ();
 			/// <summary>
 			/// Links each machine to its SlotInfo rows, and each slot to its enabled services,
-			/// keyed by sceneName. A scene already in infoDic is skipped so its slots are not added
+			/// keyed by the lowercased sceneName. A scene already in infoDic is skipped so its slots are not added
 			/// twice. Slots that already have services are not filled again, because SlotInfo rows
 			/// are shared data.
 			/// </summary>
@@ -161,7 +161,7 @@ namespace GameData
 			{
 				foreach (var item in dataMaps.Values) 
 				{
-					if (infoDic.ContainsKey(item.sceneName))
+					if (infoDic.ContainsKey(item.sceneName.ToLower ()))
 						continue;
 					foreach (var slot in AsData<SlotInfo>.dataMaps) 
 					{
@@ -179,9 +179,8 @@ namespace GameData
 							}
 						}
 					}
-					// The key is the sceneName exactly as stored, while GetItem(string) looks up
-					// lowercased names, so a mixed-case scene is linked again on its first lookup.
-					infoDic.Add (item.sceneName, item);
+					// The key is the lowercased sceneName, the key GetItem(string) looks up.
+					infoDic.Add (item.sceneName.ToLower (), item);
 				}
 			}
 
