@@ -84,8 +84,9 @@ public class BankTopup : BSingleton<BankTopup> {
     }
     void OnDisable()
     {
-        // Cleared so a late order reply after closing does not reuse old input.
+        // Cleared so a late order reply after closing is ignored and does not reuse old input.
         napbank = null;
+        MarketMgr.Ins.OnGetOrderCallback = null;
     }
     void CloseWait()
     {

@@ -62,6 +62,10 @@ public class CardInfoitem : MonoBehaviour {
                 imageSpite.overrideSprite = sp;
             });// load hình ở lời mới
         }
+        else if (imageSpite != null)
+        {
+            imageSpite.overrideSprite = null;
+        }
         if (btnOpen != null)
         {
             // Listeners are cleared because pooled tiles get SetInfo called again.
