@@ -283,8 +283,14 @@ public class TLMNPlayer : MonoBehaviour
     {
         for (int i = 0; i < cards.Count; i++)
         {
+            // A selected card is laid out from its rest position and lifted again, so the lift
+            // never becomes its rest.
+            if (cards[i].clicked)
+                cards[i].SetNormalPosition();
             var x = XStart + cards[i].GetPosition() * XDistance * XDirection;
             cards[i].UpdateLocalPosition(new Vector3(x, cards[i].transform.localPosition.y, cards[i].transform.localPosition.z));
+            if (cards[i].clicked)
+                cards[i].SetPositionChooseCard();
         }
         SortIndexLayerCard();
     }

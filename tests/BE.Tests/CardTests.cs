@@ -278,6 +278,13 @@ public class CardTests
             run.Run("push SMOnNextRound 101u16 0i32 " + Me + "i32 20u32");
             Until(() => Commands.Screen().Contains("DanhbaiPanel/btnDanhbai/Label: Đánh bài"), "the turn");
             Assert.Throws<ArgumentException>(() => run.Run("click UITLMNManager.btnDanhbai"));
+            // A card sorted while raised stays raised by 20, and drops back in line when deselected.
+            var first = BSingleton<UITLMNManager>.Instance.myPlayer.cards[0].transform;
+            run.Run("click TLMNMyPlayer.cards[0].btnCard");
+            run.Run("call UITLMNManager.OnClickXaoBai");
+            Assert.Equal(20f, first.localPosition.y);
+            run.Run("click TLMNMyPlayer.cards[0].btnCard");
+            Assert.Equal(0f, first.localPosition.y);
             run.Run("click TLMNMyPlayer.cards[0].btnCard");
             run.Run("click TLMNMyPlayer.cards[1].btnCard");
             run.Run("click UITLMNManager.btnDanhbai");
