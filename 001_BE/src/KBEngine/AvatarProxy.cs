@@ -310,11 +310,10 @@ public class AvatarProxy : KBEngine.Entity
     public void SMSummonPairsReq(ushort serviceId, List<List<ushort>> lstCards)
     {
         Utils.Logger.LogDebug(new object[] { "SMSummonPairsReq: ", serviceId });
-        // Each inner card list is boxed the same way; the outer sequence stays a lazy IEnumerable
-        // and is enumerated only when baseCall serializes it.
-        IEnumerable <List <object>>  lstCardInhers = lstCards.Select(x =>
-           x.Select(y => (object)y).ToList()
-        );
+        // Each inner card list is boxed the same way, and the outer one is a list of objects too.
+        List<object> lstCardInhers = lstCards.Select(x =>
+           (object)x.Select(y => (object)y).ToList()
+        ).ToList();
         baseCall("SMSummonPairsReq", new object[] { serviceId, lstCardInhers });
     }
     public void SMSummonAllReq(ushort serviceId)
