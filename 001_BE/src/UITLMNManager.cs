@@ -417,6 +417,13 @@ public class UITLMNManager : BSingleton<UITLMNManager>
     {
         isServerResponse = true;
         Debug.LogWarningFormat("OnRegister leaveRoom {0}  {1}", playerID, error_code);
+        // A refused leave is not registered: the next press asks to leave again.
+        if (error_code != 0)
+        {
+            if (playerID.Equals(myPlayerId))
+                isRegisterLeaveRoom = false;
+            return;
+        }
         if (playerID.Equals(myPlayerId))
         {
             ShowMessage(GameData.LanguageData.GetContent(105), 5);
