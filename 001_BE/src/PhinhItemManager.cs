@@ -28,11 +28,12 @@ public class PhinhItemManager : MonoBehaviour
 
         bool isSuccess = false;
 
-        // Picks sprite i when the running total lies strictly between milestone i and i+1; for
-        // example, 7000 lies between 5000 and 10000 and gives sprite 1.
+        // Picks sprite i when the running total lies below milestone i+1 and not below milestone i;
+        // for example, 7000 lies between 5000 and 10000 and gives sprite 1, and 5000 gives sprite 1
+        // too. Totals below 5000 give sprite 0.
         for (int i = 0; i < moneyMilestones.Length - 1; i++)
         {
-            if (currentMoney > moneyMilestones[i] && currentMoney < moneyMilestones[i + 1])
+            if (currentMoney < moneyMilestones[i + 1])
             {
                 phinhImage.sprite = phinhSpriteList[i];
                 isSuccess = true;
@@ -40,7 +41,7 @@ public class PhinhItemManager : MonoBehaviour
             }
         }
 
-        // Any total that falls in no band shows the last sprite.
+        // A total from the last milestone up shows the last sprite.
         if (!isSuccess)
         {
             phinhImage.sprite = phinhSpriteList[phinhSpriteList.Length - 1];

@@ -44,7 +44,7 @@ public class PlayerChanLeManager : MonoBehaviour
         // ResetChipPos returns the chip to this point after each flight.
         originPosChipFly = ChipFly.position;
         nameText.text = infos.name;
-        totalMoneyText.text = Utilities.formatMoney((int)infos.money);
+        totalMoneyText.text = Utilities.formatMoney(infos.money);
         playerID = infos.playerId;
     }
 
@@ -69,7 +69,7 @@ public class PlayerChanLeManager : MonoBehaviour
         // The chip always starts from this seat's own position, whatever its rest position is,
         // then takes 1.5 seconds to reach the target.
         ChipFly.position = transform.position;
-        ChipFly.DOMove(desPos.transform.position, 1.5f).OnComplete(() =>
+        ChipFly.DOMove(desPos.transform.position, 1.5f).SetId(this).OnComplete(() =>
          {
              ResetChipPos();
          });
@@ -92,8 +92,7 @@ public class PlayerChanLeManager : MonoBehaviour
     /// </summary>
     public void showPlusSubMoneyFromTotal(int textmoney)
     {
-        // The sum is done in int, so money values beyond int range are cut off here.
-        int c = (int)this.playerInfos.money;
+        long c = this.playerInfos.money;
         c += textmoney;
         this.playerInfos.money = c;
         totalMoneyText.text = Utilities.formatMoney(c);
@@ -122,7 +121,7 @@ public class PlayerChanLeManager : MonoBehaviour
         MoneyTextPlusSub.color = textmoney < 0 ? Color.red : Color.green;
         // The label rises 150 units over 3 seconds, then goes back to the pool and frees its delay
         // slot.
-        MoneyTextPlusSub.transform.DOLocalMoveY(150, 3).OnComplete(() =>
+        MoneyTextPlusSub.transform.DOLocalMoveY(150, 3).SetId(this).OnComplete(() =>
         {
             go.SetActive(false);
             plusSubMoneyList.Push(go);
@@ -151,10 +150,12 @@ public class PlayerChanLeManager : MonoBehaviour
 
     public void countDown(float time)
     {
-        // Resets the ring to empty first, so a restarted countdown always fills from zero.
+        // Stops the previous countdown and resets the ring to empty first, so a restarted countdown
+        // always fills from zero.
+        DOTween.Kill(timeLapseCircle);
         timeLapseCircle.fillAmount = 0;
 
-        timeLapseCircle.DOFillAmount(1, time).SetEase(Ease.Linear).OnComplete(() =>
+        timeLapseCircle.DOFillAmount(1, time).SetEase(Ease.Linear).SetId(this).OnComplete(() =>
         {
             timeLapseCircle.fillAmount = 0;
         });
@@ -175,8 +176,10 @@ public class PlayerChanLeManager : MonoBehaviour
     {
         
             StopAllCoroutines();
-        // KillAll stops every DOTween tween in the scene, not only this seat's tweens.
-        DOTween.KillAll();
+        // Completes only this seat's tweens, so the chip and the labels go back to rest; the labels
+        // stopped while waiting leave no delay behind.
+        DOTween.Kill(this, true);
+        subIndex = 0;
         timeLapseCircle.fillAmount = 0;
     }
 

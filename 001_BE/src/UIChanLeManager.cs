@@ -122,12 +122,7 @@ public class UIChanLeManager : BSingleton<UIChanLeManager>
 
     private void OnDestroy()
     {
-        // This removes a new lambda instance, not the one added in Start, so the exit listener
-        // stays on the button.
-        exitGameTypeButton.onClick.RemoveListener(() =>
-        {
-            LeaveRoom();
-        });
+        exitGameTypeButton.onClick.RemoveAllListeners();
         slotButtonDongViDo.onClick.RemoveAllListeners();
         slotButtonDongViTrang.onClick.RemoveAllListeners();
         slotButtonChan.onClick.RemoveAllListeners();
@@ -144,11 +139,13 @@ public class UIChanLeManager : BSingleton<UIChanLeManager>
     }
 
     /// <summary>
-    /// Every bet is shown on the local player's seat, and the chip value is taken off that seat's
-    /// total at once.
+    /// Bets are taken only while betting is open; every bet is shown on the local player's seat,
+    /// and the chip value is taken off that seat's total at once.
     /// </summary>
     void ClickBienButton(Button buttonSlot, int slotID)
     {
+        if (currentCase != ChanLeCase.Betting)
+            return;
         currentBetedSlotID = slotID;
         var mySeat = this.PlayerChanLeManagerList.Find(x => x.playerID == myPlayerId);
         mySeat.FlyMoney(buttonSlot.transform);
@@ -204,9 +201,8 @@ public class UIChanLeManager : BSingleton<UIChanLeManager>
         ShowMessage("CHỜ VÁN MỚI BẮT ĐẦU", 5f);
         while (time > 0)
         {
-            // Shows whole seconds only, for example 7 as "00:07" and 45 as "00:45"; 60 or more
-            // seconds do not fit this format.
-            timerText.text = time > 9 ? "00:" + time : "00:0" + time;
+            // Shows whole minutes and seconds, for example 7 as "00:07" and 60 as "01:00".
+            timerText.text = string.Format("{0:00}:{1:00}", (int)time / 60, (int)time % 60);
 
             yield return new WaitForSeconds(1);
             time--;

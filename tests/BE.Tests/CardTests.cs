@@ -127,6 +127,63 @@ public class CardTests
         finally { Game.Stop(host); }
     }
 
+    // ---------------- Chan Le ----------------
+
+    [Fact]
+    public void ChanLe_BetsOnlyWhileBettingAndABattleStopPutsTheSeatBack()
+    {
+        var host = Game.Boot();
+        try
+        {
+            Game.Login(host);
+            var run = new Commands(host, TextWriter.Null);
+            run.Run("call GameButtonItem[btn_chanle].OpenGame");
+            run.Run("call UIGameMgr.EnterService 601");
+            Until(() => Count(host, "EnterServiceReq") == 1, "EnterServiceReq");
+            Enter(run, 601, "ChanLeScene", 0);
+            Until(() => UIChanLeManager.Instance.PlayerChanLeManagerList.Count == 1, "the seat");
+            var seat = UIChanLeManager.Instance.PlayerChanLeManagerList[0];
+            var timer = Scenes.Get<UnityEngine.UI.Text>(UIChanLeManager.Instance, "timerText");
+            void Betting() { for (int i = 0; i < 700 && timer.text != "00:52"; i++) UnityHost.Step(0.1f); }
+            // Before betting opens a click takes nothing.
+            run.Run("click UIChanLeManager.slotButtonChan");
+            Assert.Equal("100.000", seat.totalMoneyText.text);
+            Betting();
+            run.Run("click UIChanLeManager.slotButtonChan");
+            run.Run("click UIChanLeManager.slotButtonChan");
+            Assert.Equal("98.000", seat.totalMoneyText.text);
+            // A stop while the chip flies, one label rises and one waits: the chip and the label are put away.
+            run.Run("push OnBattleStop 601u16 1u16");
+            Until(Shows("timerText: 00:00"), "the stop");
+            Assert.DoesNotContain("plusSubPrefab(Clone)", Commands.Screen());
+            Assert.False(seat.ChipFly.gameObject.activeSelf);
+            // The next round's bet shows its label at once.
+            UnityHost.Step(1f);
+            Betting();
+            run.Run("click UIChanLeManager.slotButtonChan");
+            UnityHost.Step(0.1f);
+            UnityHost.Step(0.1f);
+            Assert.Contains("Pos0/Seat0(Clone)/plusSubPrefab(Clone): -1.000", Commands.Screen());
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void ChanLe_PhinhShowsTheBandOfItsTotal()
+    {
+        var phinh = new GameObject("phinh").AddComponent<PhinhItemManager>();
+        var sprites = Enumerable.Range(0, 10).Select(_ => Sprite.Create(null, default, default)).ToArray();
+        Scenes.Set(phinh, "phinhSpriteList", sprites);
+        UnityHost.Step();
+        var image = phinh.GetComponent<UnityEngine.UI.Image>();
+        phinh.setPhinh(500);
+        Assert.Same(sprites[0], image.sprite);
+        phinh.setPhinh(4500);
+        Assert.Same(sprites[1], image.sprite);
+        UnityHost.Reset();
+    }
+
     // ---------------- job 2: Ba Cay ----------------
 
     [Fact]

@@ -566,6 +566,12 @@ public class TaiXiuTests
             Assert.Equal("me", pos[0].GetComponentInChildren<PlayerChanLeManager>().nameText.text);
             Assert.Equal("lan", pos[2].GetComponentInChildren<PlayerChanLeManager>().nameText.text);
 
+            // The round: wait message, betting at 52 s, the result with four discs at 40 s.
+            var text = Scenes.Get<Text>(BSingleton<MessageMgr>.Instance, "textMessage");
+            var timer = Scenes.Get<Text>(table, "timerText");
+            ForwardUntil(() => timer.text == "00:52", 60);
+            Assert.Equal("ĐẶC CƯỢC", text.text);
+            Assert.Equal("Xocdia", table.animXocDia.lastPlayed);
             Run(host, "click UIChanLeManager.chipCuocSelected10k");
             Run(host, "click UIChanLeManager.slotButtonChan");
             // The bet comes off the own seat, not the room list's first one.
@@ -586,12 +592,6 @@ public class TaiXiuTests
             Push(host, "OnBattleStop", (ushort)601, (ushort)1);
             Until(() => !Scenes.Get<bool>(table, "isPlay"));
 
-            // The round: wait message, betting at 52 s, the result with four discs at 40 s.
-            var text = Scenes.Get<Text>(BSingleton<MessageMgr>.Instance, "textMessage");
-            var timer = Scenes.Get<Text>(table, "timerText");
-            ForwardUntil(() => timer.text == "00:52", 60);
-            Assert.Equal("ĐẶC CƯỢC", text.text);
-            Assert.Equal("Xocdia", table.animXocDia.lastPlayed);
             ForwardUntil(() => timer.text == "00:40", 15);
             Assert.Equal("KẾT QUẢ", text.text);
             Assert.Equal("Mobat", table.animMobat.lastPlayed);

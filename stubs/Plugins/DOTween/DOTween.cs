@@ -34,6 +34,7 @@ namespace DG.Tweening
         internal float delay;
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
+        internal object id;
         internal bool alive = true;
 
         private protected Tween(object target, float duration, Func<Action<float>> begin)
@@ -63,6 +64,19 @@ namespace DG.Tweening
             alive = false;
             onComplete?.Invoke();
             return false;
+        }
+
+        /// <summary>Stops the tween; complete first moves it to its end value and calls OnComplete.</summary>
+        internal bool Kill(object targetOrId, bool complete)
+        {
+            if (!alive || targetOrId == null || !(Equals(id, targetOrId) || Equals(target, targetOrId))) return false;
+            alive = false;
+            if (complete && !(target is Object o && !o))
+            {
+                (apply ??= begin())(1f);
+                onComplete?.Invoke();
+            }
+            return true;
         }
 
         static float Evaluate(Ease ease, float t)
@@ -104,6 +118,9 @@ namespace DG.Tweening
 
         /// <summary>Stops every tween without completing it; returns how many were running.</summary>
         public static int KillAll() => TweenRunner.KillAll();
+
+        /// <summary>Stops the tweens with that id or target, completing them first when told; returns how many.</summary>
+        public static int Kill(object targetOrId, bool complete = false) => TweenRunner.Kill(targetOrId, complete);
     }
 
     public static class TweenSettingsExtensions
@@ -111,6 +128,7 @@ namespace DG.Tweening
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+        public static T SetId<T>(this T t, object objectId) where T : Tween { t.id = objectId; return t; }
     }
 
     public static class ShortcutExtensions
@@ -186,6 +204,14 @@ namespace DG.Tweening
             foreach (var t in tweens)
                 if (t.alive) { t.alive = false; n++; }
             tweens.Clear();
+            return n;
+        }
+
+        internal static int Kill(object targetOrId, bool complete)
+        {
+            int n = 0;
+            foreach (var t in tweens.ToArray())
+                if (t.Kill(targetOrId, complete)) n++;
             return n;
         }
 
