@@ -117,9 +117,8 @@ public class HistoryMgr : BSingleton<HistoryMgr>
     void ShowPage()
     {
         Utils.Logger.LogDebug(_page, nPage);
-        // Indexes lstPage up to nPage, so a maxPage larger than lstPage.Count would go out of
-        // range.
-        for (int i = 0; i < nPage; i++)
+        // Pages beyond lstPage.Count have no button to light, as in UnitPage.
+        for (int i = 0; i < nPage && i < lstPage.Count; i++)
         {
             lstPage[i].SetActived((_page - 1 == i));
         }

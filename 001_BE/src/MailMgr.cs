@@ -108,8 +108,12 @@ public class MailMgr : SingletonMonoBehaviour<MailMgr>
     {
         Utils.Logger.LogDebug(mail_id, MIUtils.JsonGet(attachment), captcharId, errorCode);
         int index = getMailIndex(mail_id);
-        lstMails[index].attach = attachment;
-        SingletonMonoBehaviour<HopthuTab>.Instance.MailGetAttachInfoResp(lstMails[index], captcharId, errorCode);
+        // A reply for mail no longer in the list (a list fetched since replaced it) is dropped.
+        if (index > -1)
+        {
+            lstMails[index].attach = attachment;
+            SingletonMonoBehaviour<HopthuTab>.Instance.MailGetAttachInfoResp(lstMails[index], captcharId, errorCode);
+        }
     }
 
     public void MailRecvAttachResp(long mail_id, ushort errorCode)
@@ -120,7 +124,8 @@ public class MailMgr : SingletonMonoBehaviour<MailMgr>
             // 4 is textAndAttReadReceive, marking the attachment as claimed.
             lstMails[index].state = 4;
         }
-        SingletonMonoBehaviour<HopthuTab>.Instance.MailRecvAttachResp(lstMails[index], errorCode);
+        if (index > -1)
+            SingletonMonoBehaviour<HopthuTab>.Instance.MailRecvAttachResp(lstMails[index], errorCode);
     }
     public void MailGetInfoReq(int index)
     {

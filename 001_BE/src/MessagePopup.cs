@@ -61,16 +61,15 @@ public class MessagePopup : MonoBehaviour
         Callback(-1);
     }
     /// <summary>
-    /// The callback runs before hiding, so it can open another popup, which Hide may then
-    /// deactivate 0.1 seconds later.
+    /// Hiding starts before the callback runs, so a popup the callback opens stops that hide.
     /// </summary>
     public void Callback(int value)
     {
+        Hide();
         if (ButtonCallback != null)
         {
             ButtonCallback(value);
         }
-        Hide();
     }
     public void Hide()
     {
@@ -88,6 +87,8 @@ public class MessagePopup : MonoBehaviour
     }
     public void _Show(string title, string info, MessageMgr.MsgType type, UnityAction<int> _Callback)
     {
+        // A hide still running would deactivate this new message.
+        StopAllCoroutines();
         // Moved to the top of its siblings so it draws over other UI.
         gameObject.transform.SetAsLastSibling();
         gameObject.transform.localPosition = Vector3.zero;

@@ -84,7 +84,7 @@ public static class Game
 
     public static string Lang(int id, params object[] args) => GameData.LanguageData.GetContent(id, args);
 
-    /// <summary>Presses the popup's OK and lets it finish hiding (a popup shown during its 0.1 s hide would be hidden too).</summary>
+    /// <summary>Presses the popup's OK and lets it finish hiding.</summary>
     public static void Ok(Commands run)
     {
         run.Run("call MessagePopup.OnButtonOk");

@@ -420,6 +420,11 @@ public class LobbyTests
             Until(() => !Scenes.Get<Button>(inbox, "btnNhan").gameObject.activeSelf);
             Assert.Equal(4u, MailMgr.Instance.lstMails.Single(m => m.mail_id == 2).state);
 
+            // Replies for a mail that a list fetched since no longer holds throw nothing.
+            Do(host, "push OnGetMailInfo [" + Mail(6, "Moi", 0, 5000) + "] 1i32 1i32", "push MailGetAttachInfoResp 2i64 {\"id\": [1u32], \"held\": [5u32]} 78i64 0u16",
+                     "push MailRecvAttachResp 2i64 1001u16");
+            Until(() => MailRows().SequenceEqual(new[] { "Moi" }));
+            Runner.Run(0.5);
             NoErrors();
         }
         finally { Game.Stop(host); }
@@ -464,6 +469,11 @@ public class LobbyTests
             int asked = host.Game.Calls.Count(c => c.method == "GetBankHistoryReq");
             Do(host, "call HistoryTabButton[HistoryTopupGold].OnClick true");
             Assert.Equal(asked, host.Game.Calls.Count(c => c.method == "GetBankHistoryReq"));
+
+            // More pages than page buttons: the rows still fill and the first page is lit.
+            Do(host, "push GetBankHistoryResp 2u8 [" + History(14, 1, 1) + ", " + History(15, 2, 3) + "] 1i32 7i32");
+            Until(() => rows.Count(r => r.gameObject.activeSelf) == 2 && pages.All(p => p.gameObject.activeSelf) && pages[0].Actived.gameObject.activeSelf);
+            NoErrors();
         }
         finally { Game.Stop(host); }
     }
@@ -486,6 +496,21 @@ public class LobbyTests
             Until(() => UIManager.Instance.GetCurrentPage() == "MainMenuPage");
             Do(host, "call PopupTabButton[AvatarButton].OnButtonClick");
             Until(() => UIManager.Instance.GetCurrentPage() == "PopupPage" && shown("avatarTabObject") && !shown("privateTabObject"));
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void A_message_shown_from_a_popup_button_stays_shown()
+    {
+        var host = Enter();
+        try
+        {
+            MessageMgr.ShowPopup("Hoi", "Mot", MessageMgr.MsgType.OkCancel, ok => MessageMgr.ShowPopup("Hoi", "Hai"));
+            Game.Shows("Info: Mot");
+            Do(host, "call MessagePopup.OnButtonOk");
+            Runner.Run(0.5);
+            Assert.True(MessagePopup.instance.gameObject.activeSelf && MessagePopup.instance.Info.text == "Hai", Commands.Screen());
         }
         finally { Game.Stop(host); }
     }
