@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class EventsButton : MonoBehaviour
 {
+    uint openTimer;
     void Start()
     {
         // Hidden when no events are configured.
@@ -16,12 +17,17 @@ public class EventsButton : MonoBehaviour
             
 
             // In the main menu the banner opens on its own 5 seconds after this becomes enabled.
-            Utils.TimerHeap.AddTimer(5000, 0, () =>
+            openTimer = Utils.TimerHeap.AddTimer(5000, 0, () =>
             {
                 
                 OnClick();
             });
         }
+    }
+    void OnDisable()
+    {
+        // A banner not yet opened waits for the next enable.
+        Utils.TimerHeap.DelTimer(openTimer);
     }
     void Update()
     {

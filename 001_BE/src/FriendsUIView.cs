@@ -49,7 +49,8 @@ public class FriendsUIView : MonoBehaviour {
 	IEnumerator fetchProfilePic(string url){
 		WWW www = new WWW (url);
 		yield return www;
-		friendImage.overrideSprite=Sprite.Create (www.texture, new Rect (0, 0, www.texture.width, www.texture.height), new Vector2 (0.5f,0.5f));
+		if (string.IsNullOrEmpty (www.error))
+			friendImage.overrideSprite=Sprite.Create (www.texture, new Rect (0, 0, www.texture.width, www.texture.height), new Vector2 (0.5f,0.5f));
 	}
 
 	// Use this for initialization

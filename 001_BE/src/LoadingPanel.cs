@@ -79,7 +79,6 @@ public class LoadingPanel : BSingleton<LoadingPanel>
         // Name lookups run only while textPercent is unset; once it is found, every later call
         // returns here at once.
         if (textPercent != null) return;
-        current = 0f;
         if (textPercent != null)
             textPercent.text = "0%";
         else
@@ -87,6 +86,7 @@ public class LoadingPanel : BSingleton<LoadingPanel>
             var trans = transform.Find("textPercent");
             if (trans != null)
             {
+                current = 0f;
                 textPercent = trans.GetComponent<Text>();
                 textPercent.text = "0%";
             }

@@ -37,25 +37,13 @@ public class MoibanMgr : MonoBehaviour
 
     void Start()
     {
-        btnLogin.onClick.AddListener(() =>
-                                     {
-            FacebookLogin();
-        });
+        btnLogin.onClick.AddListener(FacebookLogin);
 
-        btnMore.onClick.AddListener(() =>
-                                     {
-            GetNext();
-        });
+        btnMore.onClick.AddListener(GetNext);
 
-        btnSelectAll.onClick.AddListener(() =>
-        {
-            SelectAll();
-        });
+        btnSelectAll.onClick.AddListener(SelectAll);
 
-        btnInvite.onClick.AddListener(() =>
-        {
-            Invite();
-        });
+        btnInvite.onClick.AddListener(Invite);
     }
 
     void SelectAll()
@@ -71,25 +59,14 @@ public class MoibanMgr : MonoBehaviour
 
     void OnDestroy()
     {
-        btnLogin.onClick.RemoveListener(() =>
-                                     {
-            FacebookLogin();
-        });
+        // The same methods as Start added, so each listener is found and removed.
+        btnLogin.onClick.RemoveListener(FacebookLogin);
 
-        btnMore.onClick.RemoveListener(() =>
-                                    {
-            GetNext();
-        });
+        btnMore.onClick.RemoveListener(GetNext);
 
-        btnSelectAll.onClick.RemoveListener(() =>
-            {
-                SelectAll();
-            });
+        btnSelectAll.onClick.RemoveListener(SelectAll);
 
-        btnInvite.onClick.RemoveListener(() =>
-                                     {
-            Invite();
-        });
+        btnInvite.onClick.RemoveListener(Invite);
     }
 
     void Update()
@@ -245,6 +222,11 @@ public class MoibanMgr : MonoBehaviour
 
         FB.API(url, Facebook.Unity.HttpMethod.GET, (IGraphResult result) =>
                {
+                     if (!string.IsNullOrEmpty(result.Error))
+                     {
+                         Debug.LogError("Error Response: " + result.Error);
+                         return;
+                     }
 
                      // Clearing happens inside the callback, so the old page stays visible until
                      // the response arrives.

@@ -29,6 +29,8 @@ public class MoreButtonUI : MonoBehaviour
     public void ClosePanel()
     {
         anim.Play("Close");
+        Panel.gameObject.SetActive(false);
+        toglgtBtn.isOn = false;
     }
 
     public void GiftCodeClick()

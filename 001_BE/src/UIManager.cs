@@ -100,7 +100,9 @@ public class UIManager : SingletonMonoBehaviour<UIManager> {
                         if (onFinished != null)
                             onFinished(false, null);
                     }
-                    CloseWaitPanel();
+                    // Loading the wait panel itself leaves it to the load it was shown for.
+                    if (prefabName != "WaitPanel")
+                        CloseWaitPanel();
                 }, null);
             };
             // The wait panel is loaded without showing itself first; ShowWaitPanel would otherwise
