@@ -200,9 +200,9 @@ public class MilistonePanel : MonoBehaviour
     void ValueChangeCheck()
     {
         // Snaps the value to a multiple of maxBet. With a step of 1000, 2400 becomes 2000 and 2600
-        // becomes 3000. At a capped maximum that is not a multiple, the snapped value can round to
-        // one step above the cap.
-        currentValue = Mathf.Round(sliderbar.value / (UnitPerSlide)) * (UnitPerSlide);
+        // becomes 3000. At a capped maximum that is not a multiple, the snapped value is held at the
+        // cap, so it never asks for more than the balance.
+        currentValue = Mathf.Clamp(Mathf.Round(sliderbar.value / (UnitPerSlide)) * (UnitPerSlide), sliderbar.minValue, sliderbar.maxValue);
         selectMoney.text = Utilities.formatMoney((long)currentValue);
     }
 }

@@ -49,6 +49,9 @@ public class betSliderManager : BSingleton<betSliderManager>
     {
         // Snaps to the nearest step counted from the minimum, e.g. 3400 with min 500 and step 1000 becomes 3500.
         currentValue = slider.minValue + Mathf.Round((slider.value - slider.minValue) / UnitPerSlide) * UnitPerSlide;
+        // The maximum, which may lie off the steps, is a stop too: a value nearer to it than to its step takes it.
+        if (slider.maxValue - slider.value < Mathf.Abs(slider.value - currentValue))
+            currentValue = slider.maxValue;
         // The all-in label shows only when the snapped value exactly equals the maximum.
         if (currentValue == allInt)
         {

@@ -87,6 +87,18 @@ public class CardTests
             // An error code is shown as a popup; the table is not entered.
             run.Run("push EnterServiceResp 201u16 7u16");
             Until(Shows("Dịch vụ 201 (EnterService) lỗi 7."), "the join error popup");
+            // Below ten times the minimum the balance caps the buy-in: the slider at the cap asks for the balance.
+            Game.Ok(run);
+            run.Run("prop gold 760000i64");
+            Until(() => ClientApp.thePlayer.availableGold == 760000, "the new balance");
+            run.Run("call UIGameMgr.SetGameType 2");
+            run.Run("click MilistonePanel.InitXu");
+            run.Run("call MilistonePanel.OpenBank 201");
+            run.Run("set MilistonePanel.sliderbar 760000");
+            Assert.Contains("bankObj/selectMoney: 760.000", Commands.Screen());
+            run.Run("click MilistonePanel.btnOK");
+            Until(() => Count(host, "EnterServiceReq") == 2, "the capped EnterServiceReq");
+            Assert.Equal(760000L, Last(host, "EnterServiceReq").args[1]);
 
             // Events of the table that come before its scene has loaded wait in UIGameMgr until the seats exist.
             run.Run("push EnterRoomResp 201u16 1u16 0i32 [" + Info(Me, 2) + "]");
@@ -222,6 +234,29 @@ public class CardTests
             Until(Shows("textMessage: Bạn đã hủy đăng ký rời bàn."), "the cancel");
             run.Run("push LeaveServiceResp 201u16 0i32 0u8 0u16");
             Until(() => SceneManager.GetActiveScene().name == "MainMenu", "MainMenu");
+            Assert.Empty(UnityHost.Exceptions);
+        }
+        finally { Game.Stop(host); }
+    }
+
+    [Fact]
+    public void BaCay_BetSliderReachesAMaximumOffItsSteps()
+    {
+        var host = Game.Boot();
+        try
+        {
+            var run = Pick(host, 2, 202);
+            // 1.000 to 10.005: the slider's step is 900, so the maximum is none of its steps.
+            GameData.AsData<GameData.RoomServices>.Get(202).maxBet = 10005;
+            Enter(run, 202, "BaCayScene", 0, Info(7, 1));
+            run.Run("push SMOnSyncMain 202u16 7i32");
+            run.Run("push SMOnSyncPhase 202u16 " + Me + "i32 2u8 15u32");
+            Until(Shows("BetPagePanel/DatCuocButton"), "the bet page");
+            run.Run("set betSliderManager.slider 10005");
+            Assert.Contains("AllIn/AllInText: 10.005", Commands.Screen());
+            run.Run("click UIBacayManager.DatCuocButton");
+            Until(() => Count(host, "SMBetToReq") == 1, "the bet");
+            Assert.Equal(10005L, Last(host, "SMBetToReq").args[3]);
             Assert.Empty(UnityHost.Exceptions);
         }
         finally { Game.Stop(host); }
