@@ -436,12 +436,13 @@ public partial class PlayerManager : MonoBehaviour {
 
     /// <summary>
     /// Fills the ring linearly from 0 to 1 over the given seconds, then clears it; starting again
-    /// resets the fill to 0 first.
+    /// stops the earlier countdown and resets the fill to 0 first.
     /// </summary>
     public void countDown(float time)
     {
+        timeLapseCircle.DOKill();
         timeLapseCircle.fillAmount = 0f;
-        DOTween.To(() => timeLapseCircle.fillAmount, x => timeLapseCircle.fillAmount = x, 1.0f, time).SetEase(Ease.Linear).OnComplete(() =>
+        DOTween.To(() => timeLapseCircle.fillAmount, x => timeLapseCircle.fillAmount = x, 1.0f, time).SetTarget(timeLapseCircle).SetEase(Ease.Linear).OnComplete(() =>
         {
             timeLapseCircle.fillAmount = 0f;
         });
@@ -461,9 +462,12 @@ public partial class PlayerManager : MonoBehaviour {
     public void OnBattleStop()
     {
         StopAllCoroutines();
-        // This kills every DOTween tween in the scene, not only this seat's, so pending OnComplete
-        // callbacks such as the chip reset do not run.
-        DOTween.KillAll();
+        // Only this seat's tweens stop, each run to its end first, so the chip and the floating money
+        // texts go back as on arrival; the texts still waiting no longer count for the delay.
+        foreach (Transform child in GetComponentsInChildren<Transform>(true))
+            child.DOKill(true);
+        timeLapseCircle.DOKill();
+        subIndex = 0;
         SetDanhBienCase(PlayerManager.DanhBienCase.battleStop);
         SetBetMoney(0);
         showGa(false);

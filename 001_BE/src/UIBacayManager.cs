@@ -125,26 +125,11 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 
 	private void OnDestroy()
 	{
-		DatCuocButton.onClick.RemoveListener(delegate
-		{
-			onClickDatCuoc();
-		});
-		latBaiButton.onClick.RemoveListener(delegate
-		{
-			PutDownAll();
-		});
-		gopGaButton1.onClick.RemoveListener(delegate
-		{
-			onClickDanhGa();
-		});
-		menuButton.onClick.RemoveListener(delegate
-		{
-			LeaveRoom();
-		});
-		exitGameTypeButton.onClick.RemoveListener(delegate
-		{
-			LeaveRoom();
-		});
+		DatCuocButton.onClick.RemoveAllListeners();
+		latBaiButton.onClick.RemoveAllListeners();
+		gopGaButton1.onClick.RemoveAllListeners();
+		menuButton.onClick.RemoveAllListeners();
+		exitGameTypeButton.onClick.RemoveAllListeners();
 	}
 
 	private void ShowMessage(string mess, float time = 5f)

@@ -218,6 +218,11 @@ public class CardTests
 
             run.Run("push OnBattleStop 201u16 1u16");
             Until(() => !Commands.Screen().Contains("scoreText: 5"), "the stop");
+            // The stop ends the floating money texts; the next one shows at once.
+            Assert.DoesNotContain("PlusSub(Clone)", Commands.Screen());
+            run.Run("push SMOnBetTo 201u16 7i32 0u8 8i32 16i64 5000i64 0u16");
+            Runner.Run(0.3);
+            Assert.Contains("Seat1/BaCaySeat(Clone)/PlusSub(Clone): -5.000", Commands.Screen());
 
             // Table talk reaches the server.
             run.Run("call UIBaCayProcess.Say \"xin chao\"");

@@ -26,7 +26,7 @@ namespace DG.Tweening
     /// </summary>
     public abstract class Tween
     {
-        readonly object target;
+        internal object target;
         readonly float duration;
         readonly Func<Action<float>> begin;
         Action<float> apply;
@@ -63,6 +63,16 @@ namespace DG.Tweening
             alive = false;
             onComplete?.Invoke();
             return false;
+        }
+
+        /// <summary>Stops the tween; with complete it first jumps to its end value and calls OnComplete.</summary>
+        internal void Kill(bool complete)
+        {
+            alive = false;
+            if (!complete) return;
+            apply ??= begin();
+            apply(1f);
+            onComplete?.Invoke();
         }
 
         static float Evaluate(Ease ease, float t)
@@ -111,6 +121,7 @@ namespace DG.Tweening
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
     }
 
     public static class ShortcutExtensions
@@ -136,6 +147,9 @@ namespace DG.Tweening
                     if (local) target.localPosition = q; else target.position = q;
                 };
             });
+
+        /// <summary>Stops the tweens whose target is this component, completing them first when asked; returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false) => TweenRunner.Kill(target, complete);
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration) =>
             Vector(target, duration, () => target.position, v => target.position = v, _ => endValue);
@@ -186,6 +200,14 @@ namespace DG.Tweening
             foreach (var t in tweens)
                 if (t.alive) { t.alive = false; n++; }
             tweens.Clear();
+            return n;
+        }
+
+        internal static int Kill(object target, bool complete)
+        {
+            int n = 0;
+            foreach (var t in tweens.ToArray())
+                if (t.alive && t.target == target) { t.Kill(complete); n++; }
             return n;
         }
 
