@@ -155,7 +155,7 @@ public partial class PlayerManager : MonoBehaviour {
     {
         ChipFly.gameObject.SetActive(true);
         ChipFly.position = cashTransform.position;
-        ChipFly.transform.DOMove(desPos.transform.position, 1.5f).OnComplete(ResetChipPos);
+        ChipFly.transform.DOMove(desPos.transform.position, 1.5f).SetId(this).OnComplete(ResetChipPos);
     }
 
     public void FlyMoneyChiken()
@@ -380,7 +380,7 @@ public partial class PlayerManager : MonoBehaviour {
 
         // Zero shows green with no plus sign; only positive amounts get a "+".
         MoneyTextPlusSub.color = textmoney < 0 ? Color.red : Color.green;
-        MoneyTextPlusSub.transform.DOLocalMoveY(150f, 3f)
+        MoneyTextPlusSub.transform.DOLocalMoveY(150f, 3f).SetId(this)
             .OnComplete(() =>
             {
                 go.SetActive(false);
@@ -436,12 +436,13 @@ public partial class PlayerManager : MonoBehaviour {
 
     /// <summary>
     /// Fills the ring linearly from 0 to 1 over the given seconds, then clears it; starting again
-    /// resets the fill to 0 first.
+    /// stops the earlier countdown and resets the fill to 0 first.
     /// </summary>
     public void countDown(float time)
     {
+        DOTween.Kill(timeLapseCircle);
         timeLapseCircle.fillAmount = 0f;
-        DOTween.To(() => timeLapseCircle.fillAmount, x => timeLapseCircle.fillAmount = x, 1.0f, time).SetEase(Ease.Linear).OnComplete(() =>
+        DOTween.To(() => timeLapseCircle.fillAmount, x => timeLapseCircle.fillAmount = x, 1.0f, time).SetId(timeLapseCircle).SetEase(Ease.Linear).OnComplete(() =>
         {
             timeLapseCircle.fillAmount = 0f;
         });
@@ -461,9 +462,11 @@ public partial class PlayerManager : MonoBehaviour {
     public void OnBattleStop()
     {
         StopAllCoroutines();
-        // This kills every DOTween tween in the scene, not only this seat's, so pending OnComplete
-        // callbacks such as the chip reset do not run.
-        DOTween.KillAll();
+        // Only this seat's tweens stop: the chip and the floating money texts run to their end first
+        // and go back as on arrival; the texts still waiting no longer count for the delay.
+        DOTween.Kill(this, true);
+        DOTween.Kill(timeLapseCircle);
+        subIndex = 0;
         SetDanhBienCase(PlayerManager.DanhBienCase.battleStop);
         SetBetMoney(0);
         showGa(false);
