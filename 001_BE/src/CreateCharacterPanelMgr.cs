@@ -46,11 +46,12 @@ public class CreateCharacterPanelMgr : BSingleton<CreateCharacterPanelMgr>
 	}
 
 	/// <summary>
-	/// Runs from OnEnable and instantiates one toggle per avatar icon in the data map each time the
-	/// panel is enabled.
+	/// Runs from OnEnable and instantiates one toggle per avatar icon in the data map the first time
+	/// the panel is enabled; later calls keep the toggles already in lstObjs.
 	/// </summary>
 	public void ShowAvatarIconList()
 	{
+		if (lstObjs.Count > 0) return;
 		foreach (var pair in GameData.GameData<GameData.AvatarIcon>.dataMap)
 		{
 			// Copied to a local so each toggle's listener keeps its own icon id.

@@ -119,7 +119,7 @@ public class DoimatkhauTab : MonoBehaviour
         {
             if (errcode == 1)
             {
-                if (LoginSave.SavePass) LoginSave.Password = password.text;
+                if (LoginSave.SavePass) LoginSave.Password = Md5.String(password.text);
                 Back();
             }
             else

@@ -99,6 +99,9 @@ public class LoginPanelMgr : BSingleton<LoginPanelMgr>
     
     public void Login(LoginSave.loginType accType, string SocialId, string struser, string strpass, string passVerify, string captcha)
     {
+        // Taken for this login only, so a later login never answers as an account creation.
+        System.Action<int> createcallback = Createcallback;
+        Createcallback = null;
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             UIManager.CloseWaitPanel();
@@ -127,10 +130,9 @@ public class LoginPanelMgr : BSingleton<LoginPanelMgr>
             {
                 MessageMgr.ShowMess(string.Empty, 0);
             }
-			if(Createcallback != null){
-				Createcallback(errorCode);
+			if(createcallback != null){
+				createcallback(errorCode);
 				ShowCreateAccountError(errorCode);
-				Createcallback = null;
 			}
 			else if(errorCode != 1)
 			{

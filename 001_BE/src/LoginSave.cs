@@ -26,9 +26,9 @@ public sealed class LoginSave
     }
 
     /// <summary>
-    /// The saved password.
+    /// The saved password, kept as the MD5 that the login sends, never as typed.
     /// </summary>
-    /// <value>The saved password.</value>
+    /// <value>The saved password's MD5.</value>
     public static string Password
     {
         get
@@ -251,7 +251,9 @@ public sealed class LoginSave
     {
         Utils.Logger.LogDebug(AccountType, SocialId, UserName, captcha);
 
-        string md5 = Md5.String(strpass);
+        // The saved password (a relogin, or the Login page's refilled field) is already the MD5, 32
+        // characters long; one saved as typed by an earlier version is shorter and is hashed here.
+        string md5 = strpass == LoginSave.Password && strpass.Length == 32 ? strpass : Md5.String(strpass);
 
         Action<string, string> accLogin = new Action<string, string>((mi_acc, Password) =>
         {
@@ -263,7 +265,7 @@ public sealed class LoginSave
                     {
                         if (SavePass)
                         {
-                            LoginSave.Password = strpass;
+                            LoginSave.Password = md5;
                         }
                         else
                         {

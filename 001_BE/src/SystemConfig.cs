@@ -215,11 +215,13 @@ public class SystemConfig {
         public string NoticeUrl { get; set; }
         public string ResourceUrl {
             get {
+                // A platform's address gets the slash the setter gives the generic one, so that
+                // SystemConfig.Init never writes a platform's address over the generic one.
                 if (Application.platform == RuntimePlatform.Android && !string.IsNullOrEmpty(this.AndroidResourceUrl)) {
-                    return this.AndroidResourceUrl;
+                    return this.AndroidResourceUrl.EndsWith("/") ? this.AndroidResourceUrl : this.AndroidResourceUrl + "/";
                 }
                 if (Application.platform == RuntimePlatform.IPhonePlayer && !string.IsNullOrEmpty(this.IosResourceUrl)) {
-                    return this.IosResourceUrl;
+                    return this.IosResourceUrl.EndsWith("/") ? this.IosResourceUrl : this.IosResourceUrl + "/";
                 }
                 return _ResourceUrl;
             }

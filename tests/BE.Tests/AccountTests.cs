@@ -118,7 +118,7 @@ public class AccountTests
             Until(CreatePageShown, "create page");
             Until(() => LoginSave.SavePass && LoginSave.UserName == "player01", "saved login");
             run.Run("call CreateCharacterPanelMgr.CreateCharacter \"player01\"");
-            Until(() => ClientApp.thePlayer != null && LoginSave.Password == "secret01", "password saved");
+            Until(() => ClientApp.thePlayer != null && LoginSave.Password == MIUtils.Md5.String("secret01"), "password saved (its MD5, not as typed)");
         }
         finally { Game.Stop(host); }
     }
@@ -156,7 +156,7 @@ public class AccountTests
         {
             host.Accounts.Add("player01", "secret01");
             LoginSave.UserName = "player01";
-            LoginSave.Password = "secret01";
+            LoginSave.Password = MIUtils.Md5.String("secret01");
             LoginSave.SavePass = true;
             AtLogin(host);
             Until(CreatePageShown, "login without typing");
@@ -264,6 +264,11 @@ public class AccountTests
 
             Register(run, "taken01", "secret01", "secret01", code);
             Assert.True(Shows(ErrorMaps.GetDesc("createaccount", WebServer.NameTaken)), Commands.Screen());
+            // A registration that the game server refuses never answers the create callback.
+            host.Game.RefuseLogins = KBEngine.Wire.ErrNamePassword;
+            Register(run, "player03", "secret01", "secret01", code);
+            Assert.True(Shows(ErrorMaps.GetDesc("servererror", KBEngine.Wire.ErrNamePassword)), Commands.Screen());
+            host.Game.RefuseLogins = 0;
 
             // After a failed registration a plain login reports as a login again (Createcallback cleared).
             run.Run("call UIManager.ShowPage Login");
@@ -297,6 +302,8 @@ public class AccountTests
             run.Run("call CreateCharacterPanelMgr.CreateCharacter \"player02\"");
             Assert.True(Shows(ErrorMaps.GetDesc("createavatar", GameServer.NameTaken)), Commands.Screen());
 
+            run.Run("call UIManager.ShowPage Login");
+            run.Run("call UIManager.ShowPage CreateCharacter");
             var toggles = CreateCharacterPanelMgr.Instance.GetComponentsInChildren<Toggle>();
             Assert.Equal(AvatarIcon.dataMap.Count, toggles.Length);
             toggles[2].isOn = true;
@@ -430,7 +437,7 @@ public class AccountTests
             Assert.True(Shows("MainMenuPagePanel/btnLogout"), Commands.Screen());
             Logout(run);
             // The saved password is the new one.
-            Assert.True(Shows("password = \"secret02\""), Commands.Screen());
+            Assert.True(Shows("password = \"" + MIUtils.Md5.String("secret02") + "\""), Commands.Screen());
             TypeLogin(run, "player01", "secret01");
             Assert.True(Shows(ErrorMaps.GetDesc("accountlogin", WebServer.WrongPassword)), Commands.Screen());
             Game.Login(host, "player01", "secret02");

@@ -124,7 +124,8 @@ namespace RendaLia
             }
             if (string.IsNullOrEmpty(uid))
             {
-                string str_id = string.Empty;
+                // The Android bridge works on Android only; elsewhere the device id is the id.
+                string str_id = Application.platform == RuntimePlatform.Android ? string.Empty : UnityEngine.SystemInfo.deviceUniqueIdentifier;
                 
                 if (string.IsNullOrEmpty(str_id))
                 {
@@ -265,6 +266,11 @@ namespace RendaLia
                 if (onFinished != null)
                 {
                     Debug.Log("loadCaptcha Callback");
+                    if (response == null)
+                    {
+                        onFinished(null);
+                        return;
+                    }
                     var img = new Texture2D(300, 75);
                     img.LoadImage(response.Data);
                     onFinished(img);
