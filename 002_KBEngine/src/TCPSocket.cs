@@ -81,14 +81,15 @@ using System.Net.Sockets;
 
     /// <summary>
     /// Only the first call creates ipBase. Later calls still resolve the address, but the base
-    /// stays unchanged. VerifyUrl may return null, which makes tcpsocket.ipifo throw here.
+    /// stays unchanged. A literal IP is its own base. VerifyUrl may return null, which makes
+    /// tcpsocket.ipifo throw here.
     /// </summary>
     public static void SetIPBase (string configAddress)
     {
       
       var tcpsocket = VerifyUrl (configAddress);
       if (null == ipBase) {
-          ipBase = new IPBase (tcpsocket.ipifo.szlp);
+          ipBase = new IPBase (tcpsocket.ipifo.szlp ?? tcpsocket.realUrl);
       }
     }
     /// <summary>
@@ -123,8 +124,7 @@ using System.Net.Sockets;
         }
         break;
       case AddressFamily.InterNetworkV6:
-        // The length over 15 excludes short IPv6 literals such as "::1".
-        if (address.Contains(":") && address.Length > 15) {
+        if (address.Contains(":")) {
           return true;
         }
         break;
@@ -201,10 +201,10 @@ using System.Net.Sockets;
         
         //不是ip，多数情况是地址了
         string urlTmp = sSourceIP.ToString();
-        // A host without a port gets the caller's port appended, since VerifyUrl reads the port
-        // from the parsed Uri.
+        // A host without a port gets a scheme and the caller's port, since VerifyUrl reads the host
+        // and the port from the parsed Uri.
         if (!urlTmp.Contains (":")) {
-          urlTmp = urlTmp + ":" + port.ToString ();
+          urlTmp = "http://" + urlTmp + ":" + port.ToString ();
         }
         // A non-IP address goes down the URL path and returns from there, never reaching the cache
         // and base checks below.
