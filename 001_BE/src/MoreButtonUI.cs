@@ -29,7 +29,8 @@ public class MoreButtonUI : MonoBehaviour
     public void ClosePanel()
     {
         anim.Play("Close");
-        Panel.gameObject.SetActive(false);
+        // Closed through its toggle, as the mini game menu collapses, so the panel hides and the
+        // next press opens it.
         toglgtBtn.isOn = false;
     }
 
