@@ -56,13 +56,12 @@ namespace KBEngine
                 // example, "64:ff9b::c0a8:0101" gives Base64 "64:ff9b::".
                 Base64 = IP.Remove(IP.Length - 9);
                 string[] ips = IP.Split(new char[] { ':' });
-                var num = ips.Length;
-                var ip = ips[num - 2];
-                var port = ips[num - 1];
-                ip40 = int.Parse(ip.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
-                ip41 = int.Parse(ip.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
-                ip42 = int.Parse(port.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
-                ip43 = int.Parse(port.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
+                var highGroup = ips[ips.Length - 2];
+                var lowGroup = ips[ips.Length - 1];
+                ip40 = int.Parse(highGroup.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
+                ip41 = int.Parse(highGroup.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
+                ip42 = int.Parse(lowGroup.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
+                ip43 = int.Parse(lowGroup.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
             }
             else
             {
@@ -87,11 +86,11 @@ namespace KBEngine
                 return inputIP;
             }
             var ips = inputIP.Split(new char[] { '.' });
-            var num0 = int.Parse(ips[0]);
-            var num1 = int.Parse(ips[1]);
-            var num2 = int.Parse(ips[2]);
-            var num3 = int.Parse(ips[3]);
-            var ipout = Base64 + string.Format("{0:X2}{1:X2}:{2:X2}{3:X2}",num0,num1,num2,num3);
+            var octet0 = int.Parse(ips[0]);
+            var octet1 = int.Parse(ips[1]);
+            var octet2 = int.Parse(ips[2]);
+            var octet3 = int.Parse(ips[3]);
+            var ipout = Base64 + string.Format("{0:X2}{1:X2}:{2:X2}{3:X2}",octet0,octet1,octet2,octet3);
             Dbg.DEBUG_MSG("RealIP: " + string.Format("ipout:{0}", ipout));
             return ipout;
         }
@@ -105,16 +104,12 @@ namespace KBEngine
                 return string.Empty;
             }
             var ips = inputSubIP.Split(new char[] { '.' });
-            var num0 = int.Parse(ips[0]);
-            var num1 = int.Parse(ips[1]);
-            var num2 = int.Parse(ips[2]);
-            var num3 = int.Parse(ips[3]);
-            var num40 = ip40 + num0;
-            var num41 = ip41 + num1;
-            var num42 = ip42 + num2;
-            var num43 = ip43 + num3;
+            var octet0 = int.Parse(ips[0]);
+            var octet1 = int.Parse(ips[1]);
+            var octet2 = int.Parse(ips[2]);
+            var octet3 = int.Parse(ips[3]);
 
-            return Base64 + string.Format("{0:X2}{1:X2}:{2:X2}{3:X2}", num40, num41, num42, num43);
+            return Base64 + string.Format("{0:X2}{1:X2}:{2:X2}{3:X2}", ip40 + octet0, ip41 + octet1, ip42 + octet2, ip43 + octet3);
         }
 
         public int ai_fam
