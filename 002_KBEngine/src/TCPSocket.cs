@@ -12,7 +12,7 @@ using System.Net.Sockets;
   /// </summary>
   public struct IpInfo
   {
-    public string szlp;
+    public string szIp;
     public int ai_family;
   }
 
@@ -89,7 +89,7 @@ using System.Net.Sockets;
       
       var tcpsocket = VerifyUrl (configAddress);
       if (null == ipBase) {
-          ipBase = new IPBase (tcpsocket.ipifo.szlp ?? tcpsocket.realUrl);
+          ipBase = new IPBase (tcpsocket.ipifo.szIp ?? tcpsocket.realUrl);
       }
     }
     /// <summary>
@@ -170,7 +170,7 @@ using System.Net.Sockets;
     }
     static private void AddMap(string key,IpInfo info)
     {
-      Dbg.DEBUG_MSG("AddMap ip: " + key + ", ipdest: " + info.szlp + ", ai_fam: " + info.ai_family);
+      Dbg.DEBUG_MSG("AddMap ip: " + key + ", ipdest: " + info.szIp + ", ai_fam: " + info.ai_family);
       // Strips brackets to match the keys that lookups build from a stripped host.
       string sKey = key.Replace ("[", string.Empty).Replace ("]", string.Empty);  
       if (ipMaps.ContainsKey (sKey)) {
@@ -186,21 +186,19 @@ using System.Net.Sockets;
       string realIP = ipBase.RealIPFromBase (subip);
       if (!string.IsNullOrEmpty (realIP)) {
         info = new IpInfo ();
-        info.szlp = realIP;
+        info.szIp = realIP;
         info.ai_family = ipBase.ai_fam;
       } else {
         return null;
       }
-      TCPSocket info_url = new TCPSocket(info.szlp,port,getKey(info.szlp,port,info.szlp.Contains(":")),string.Empty,info);
-      return info_url;
+      return new TCPSocket(info.szIp,port,getKey(info.szIp,port,info.szIp.Contains(":")),string.Empty,info);
     }
     public static TCPSocket VerifyIP(string sourceIP,int port)
     {
-      string sSourceIP = sourceIP;
-      if (!isIP (sSourceIP)) {
+      if (!isIP (sourceIP)) {
         
         //不是ip，多数情况是地址了
-        string urlTmp = sSourceIP.ToString();
+        string urlTmp = sourceIP;
         // A host without a port gets a scheme and the caller's port, since VerifyUrl reads the host
         // and the port from the parsed Uri.
         if (!urlTmp.Contains (":")) {
@@ -212,16 +210,16 @@ using System.Net.Sockets;
       }
       
       
-      bool ai_fam = false;
+      bool bIpv6 = false;
       // 记录是ipv6
-      if (sSourceIP.Contains (":")) {
-        ai_fam = true;
+      if (sourceIP.Contains (":")) {
+        bIpv6 = true;
       }
-      string key = getKey(sSourceIP,port,ai_fam);
+      string key = getKey(sourceIP,port,bIpv6);
         
       IpInfo info;
       
-      string sKey = sSourceIP.Replace ("[", string.Empty).Replace ("]", string.Empty);
+      string sKey = sourceIP.Replace ("[", string.Empty).Replace ("]", string.Empty);
       // 是ip,判断有没有对应映射
       if (ipMaps.ContainsKey (sKey)) {
         info = ipMaps [sKey];
@@ -231,8 +229,7 @@ using System.Net.Sockets;
         
         if( null != ipBase)
         {
-          // sourceIP and sSourceIP hold the same value here, so the base lookup uses the string as
-          // given, brackets included.
+          // The base lookup uses the string as given, brackets included.
           ipbase = ipBase.RealIP(sourceIP);
         }
         
@@ -243,7 +240,7 @@ using System.Net.Sockets;
           info = CheckRealIP (uri.Host, uri.Port, uri.HostNameType);  
         } else {
           info = new IpInfo();
-          info.szlp = ipbase;
+          info.szIp = ipbase;
           info.ai_family = ipBase.ai_fam;
         }
 
@@ -253,16 +250,15 @@ using System.Net.Sockets;
       
       // 没有找到对应真实IP
 
-      if (string.IsNullOrEmpty (info.szlp)) {
+      if (string.IsNullOrEmpty (info.szIp)) {
         return null;
       }
       
-      ai_fam = false;
+      bIpv6 = false;
         if (info.ai_family == 30) {
-          ai_fam = true;
+          bIpv6 = true;
         }
-      TCPSocket info_url = new TCPSocket(info.szlp,port,getKey(info.szlp,port,ai_fam),string.Empty,info);
-      return info_url;
+      return new TCPSocket(info.szIp,port,getKey(info.szIp,port,bIpv6),string.Empty,info);
     }
     public static TCPSocket VerifyUrl (string address)
     {
@@ -282,7 +278,7 @@ using System.Net.Sockets;
         
         IpInfo info;
         info = new IpInfo ();
-        info.szlp = string.Empty;
+        info.szIp = string.Empty;
         info.ai_family = 0;
         
 
@@ -301,7 +297,7 @@ using System.Net.Sockets;
             if(!string.IsNullOrEmpty(ipbase))
             {
               info = new IpInfo ();
-              info.szlp = ipbase;
+              info.szIp = ipbase;
               info.ai_family = ipBase.ai_fam;
             }
           }
@@ -314,17 +310,17 @@ using System.Net.Sockets;
         }
         
         // 没有找到对应真实IP
-        if (string.IsNullOrEmpty (info.szlp)) {
+        if (string.IsNullOrEmpty (info.szIp)) {
           return null;
         }
-        string key = getKey(info.szlp,uri.Port,info.szlp.Contains(":"));
+        string key = getKey(info.szIp,uri.Port,info.szIp.Contains(":"));
         if (uri.Port == 80) {
           key = key.Substring(0, key.Length - ":80".Length);
         }
 
         // 创建套接字
-        string PathAndQuery = key + uri.PathAndQuery;
-        TCPSocket socket = new TCPSocket(info.szlp,uri.Port,PathAndQuery,uri.PathAndQuery,info);
+        string realUrl = key + uri.PathAndQuery;
+        TCPSocket socket = new TCPSocket(info.szIp,uri.Port,realUrl,uri.PathAndQuery,info);
         Dbg.DEBUG_MSG ("VerifyUrl: " + address + ", realUrl: " + socket.realUrl);
         return socket;
       } catch (Exception e) {
@@ -335,17 +331,16 @@ using System.Net.Sockets;
     }
     static IpInfo[] getFromDNS (string iporhosname)
     {
-      IpInfo[] ipinfos = null;
       Dbg.DEBUG_MSG("get dns:" + iporhosname);    
       List<IpInfo> infos = new List<IpInfo>();
       // Throws on resolution failure. VerifyUrl catches it, but VerifyIP does not.
-      IPHostEntry ipinfo = Dns.GetHostEntry (iporhosname);
+      IPHostEntry hostEntry = Dns.GetHostEntry (iporhosname);
       
-      foreach (IPAddress address in ipinfo.AddressList) {
+      foreach (IPAddress address in hostEntry.AddressList) {
         Dbg.DEBUG_MSG("AddressList IP:" + address.ToString());
         IpInfo info;
         info = new IpInfo ();
-        info.szlp = address.ToString ();
+        info.szIp = address.ToString ();
         info.ai_family = 0;
         if (address.AddressFamily == AddressFamily.InterNetwork) {
           info.ai_family = (int)AddressFamily.InterNetwork;
@@ -357,12 +352,11 @@ using System.Net.Sockets;
           infos.Add(info);
         }
       }
-      ipinfos = infos.ToArray ();
-      return ipinfos;
+      return infos.ToArray ();
     }
     /// <summary>
     /// Resolves the host and caches the first candidate that accepts a TCP connection. If none
-    /// connects, the result has an empty szlp.
+    /// connects, the result has an empty szIp.
     /// </summary>
     public static IpInfo CheckRealIP(string ip,int port = 80, UriHostNameType type = UriHostNameType.IPv4)
     {
@@ -374,7 +368,7 @@ using System.Net.Sockets;
       } else if (type == UriHostNameType.IPv6) {
         IpInfo infoTmp;
         infoTmp = new IpInfo ();
-        infoTmp.szlp = ip;
+        infoTmp.szIp = ip;
         infoTmp.ai_family = 30;
         ipinfos = new IpInfo[1];
         ipinfos[0] = infoTmp;
@@ -383,7 +377,7 @@ using System.Net.Sockets;
          // address for the literal.
          ipinfos = getFromDNS (ip);
          for (int i = 0; i < ipinfos.Length; i++) {
-           Dbg.DEBUG_MSG ("Source IP" + ip + ", Des IP: " + ipinfos [i].szlp + ", ai_family = " + ipinfos [i].ai_family);
+           Dbg.DEBUG_MSG ("Source IP" + ip + ", Des IP: " + ipinfos [i].szIp + ", ai_family = " + ipinfos [i].ai_family);
          }
       }
 
@@ -391,12 +385,12 @@ using System.Net.Sockets;
       // through to the connect loop.
       if (ipinfos.Length == 1 ) {
          IpInfo info = ipinfos[0];
-         bool ai_fam = info.ai_family == 30;
+         bool bIpv6 = info.ai_family == 30;
          AddMap(ip,info);
          // An IPv6 result is also cached under its own address, so later lookups by the resolved
          // IP hit the cache.
-         if (ai_fam && ip != info.szlp) {
-           AddMap (info.szlp, info);
+         if (bIpv6 && ip != info.szIp) {
+           AddMap (info.szIp, info);
          }
          return info;
       }
@@ -404,7 +398,7 @@ using System.Net.Sockets;
         Dbg.DEBUG_MSG("ipinfos.Length:" + ipinfos.Length);
         foreach(IpInfo info in ipinfos){
           
-          Dbg.DEBUG_MSG("Ai Family:" + info.ai_family.ToString() + ", IP: " + info.szlp + ", port: " + port.ToString());
+          Dbg.DEBUG_MSG("Ai Family:" + info.ai_family.ToString() + ", IP: " + info.szIp + ", port: " + port.ToString());
           bool bIpv6 = false;
           AddressFamily ai_fam = AddressFamily.Unspecified;
           if (info.ai_family == (int)AddressFamily.InterNetwork) {
@@ -426,31 +420,31 @@ using System.Net.Sockets;
           }
         
           try {
-            socket.Connect (info.szlp, port);
+            socket.Connect (info.szIp, port);
           } catch (Exception e) {
-            Dbg.ERROR_MSG("Socket cannot connect :" + info.szlp +", port:" + port +", ex: " + e.ToString());
+            Dbg.ERROR_MSG("Socket cannot connect :" + info.szIp +", port:" + port +", ex: " + e.ToString());
             continue;
           }
 
           if (socket.Connected) {
-            Dbg.DEBUG_MSG ("Socket connect to :" + info.szlp + ", port:" + port);
+            Dbg.DEBUG_MSG ("Socket connect to :" + info.szIp + ", port:" + port);
             // The probe socket is only a reachability test and is closed once the connection
             // succeeds.
             socket.Close();
             AddMap(ip,info);
-              if (bIpv6 && ip != info.szlp) {
-                 AddMap (info.szlp, info);
+              if (bIpv6 && ip != info.szIp) {
+                 AddMap (info.szIp, info);
               }
             return info;
           } else {
-            Dbg.ERROR_MSG("Socket not connect to:" + info.szlp + ", port:" + port);
+            Dbg.ERROR_MSG("Socket not connect to:" + info.szIp + ", port:" + port);
             if (null != socket && socket.Connected) {
               socket.Close();
             }
           }
         }
         Dbg.ERROR_MSG("Can not check ip invalid:" + ip + ", port:" + port);
-        return new IpInfo {szlp = string.Empty}; 
+        return new IpInfo {szIp = string.Empty}; 
     }
   }
 }
