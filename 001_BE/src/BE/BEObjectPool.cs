@@ -12,41 +12,41 @@ namespace BE
         public GameObject Spawn(GameObject prefab, Transform parent)
         {
             Stack<GameObject> stack;
-            GameObject obj = null;
+            GameObject instance = null;
             if (free.TryGetValue(prefab, out stack))
             {
-                while (stack.Count > 0 && obj == null)
+                while (stack.Count > 0 && instance == null)
                 {
-                    obj = stack.Pop();
+                    instance = stack.Pop();
                 }
             }
-            if (obj == null)
+            if (instance == null)
             {
-                obj = Instantiate(prefab);
-                prefabOf[obj] = prefab;
+                instance = Instantiate(prefab);
+                prefabOf[instance] = prefab;
             }
-            obj.transform.SetParent(parent);
-            obj.transform.localScale = Vector3.one;
-            obj.SetActive(true);
-            return obj;
+            instance.transform.SetParent(parent);
+            instance.transform.localScale = Vector3.one;
+            instance.SetActive(true);
+            return instance;
         }
 
-        public void Despawn(GameObject obj)
+        public void Despawn(GameObject instance)
         {
             GameObject prefab;
-            if (obj == null || !prefabOf.TryGetValue(obj, out prefab))
+            if (instance == null || !prefabOf.TryGetValue(instance, out prefab))
             {
                 return;
             }
-            obj.SetActive(false);
-            obj.transform.SetParent(transform);
+            instance.SetActive(false);
+            instance.transform.SetParent(transform);
             Stack<GameObject> stack;
             if (!free.TryGetValue(prefab, out stack))
             {
                 stack = new Stack<GameObject>();
                 free[prefab] = stack;
             }
-            stack.Push(obj);
+            stack.Push(instance);
         }
     }
 }
