@@ -132,19 +132,19 @@ namespace BE
             Transform canvas = SingletonMonoBehaviour<UIManager>.Instance.UImodules[1];
             if (prefab != null && canvas != null)
             {
-                GameObject cp = Lean.LeanPool.Spawn(prefab);
-                cp.transform.SetParent(canvas);
-                var rectTransform = cp.GetComponent<RectTransform>();
+                GameObject popup = Lean.LeanPool.Spawn(prefab);
+                popup.transform.SetParent(canvas);
+                var rectTransform = popup.GetComponent<RectTransform>();
                 // Stretches the pooled popup to fill the canvas and resets scale and position,
                 // since a reused instance may carry values from its last parent.
                 rectTransform.anchorMax = new Vector2(1, 1);
                 rectTransform.anchorMin = new Vector2(0, 0);
                 rectTransform.offsetMax = Vector2.zero;
                 rectTransform.offsetMin = Vector2.zero;
-                cp.transform.localScale = Vector3.one;
-                cp.transform.localPosition = Vector3.zero;
+                popup.transform.localScale = Vector3.one;
+                popup.transform.localPosition = Vector3.zero;
                 // Drawn last so it sits above every other popup.
-                cp.transform.SetAsLastSibling();
+                popup.transform.SetAsLastSibling();
             }
         }
 
@@ -282,9 +282,9 @@ namespace BE
                     int index = this.serverResult.lineWinIndexs[0];
                     // The first winning line indexes into a run of language messages starting at
                     // the MiniPocker id.
-                    int mess = ((int)GameData.LanguageData.FixMessID.MiniPocker + index);
-                    textInfo.text = GameData.LanguageData.GetContent(mess);
-                    Utils.Logger.LogDebug("MiniPocker show " , serverResult.lineWinIndexs.Count,index,mess,textInfo.text);
+                    int messageId = ((int)GameData.LanguageData.FixMessID.MiniPocker + index);
+                    textInfo.text = GameData.LanguageData.GetContent(messageId);
+                    Utils.Logger.LogDebug("MiniPocker show " , serverResult.lineWinIndexs.Count,index,messageId,textInfo.text);
                 }
             }
         }

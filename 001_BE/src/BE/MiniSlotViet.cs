@@ -108,18 +108,18 @@ namespace BE
             Transform canvas = SingletonMonoBehaviour<UIManager>.Instance.GetCanvas(UIManager.UIModuleType.Popup);
             if (prefab != null && canvas != null)
             {
-                GameObject cp = Lean.LeanPool.Spawn(prefab);
-                cp.transform.SetParent(canvas);
-                var rectTransform = cp.GetComponent<RectTransform>();
+                GameObject popup = Lean.LeanPool.Spawn(prefab);
+                popup.transform.SetParent(canvas);
+                var rectTransform = popup.GetComponent<RectTransform>();
                 // Full-stretch anchors with zero offsets, scale and position reset, since pooled
                 // instances keep earlier transforms.
                 rectTransform.anchorMax = new Vector2(1, 1);
                 rectTransform.anchorMin = new Vector2(0, 0);
                 rectTransform.offsetMax = Vector2.zero;
                 rectTransform.offsetMin = Vector2.zero;
-                cp.transform.localScale = Vector3.one;
-                cp.transform.localPosition = Vector3.zero;
-                cp.transform.SetAsLastSibling();
+                popup.transform.localScale = Vector3.one;
+                popup.transform.localPosition = Vector3.zero;
+                popup.transform.SetAsLastSibling();
             }
         }
 
