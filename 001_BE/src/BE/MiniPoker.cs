@@ -282,7 +282,7 @@ namespace BE
                     int index = this.serverResult.lineWinIndexs[0];
                     // The first winning line indexes into a run of language messages starting at
                     // the MiniPocker id.
-                    int messageId = ((int)GameData.LanguageData.FixMessID.MiniPocker + index);
+                    int messageId = GameData.LanguageData.FixMessID.MiniPocker + index;
                     textInfo.text = GameData.LanguageData.GetContent(messageId);
                     Utils.Logger.LogDebug("MiniPocker show " , serverResult.lineWinIndexs.Count,index,messageId,textInfo.text);
                 }
