@@ -77,8 +77,8 @@ namespace BE
             // is in flight.
             if (Slot.InSpin) 
             { 
-                MessageMgr.ShowPopup(20003
-                , 20004, null, MessageMgr.MsgType.Ok); return; 
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20004, null, MessageMgr.MsgType.Ok); return; 
             }
             // A negative result means this machine has no service in that currency; the popup
             // names the scene.
@@ -88,8 +88,8 @@ namespace BE
             }
             else
             {
-                MessageMgr.ShowPopup(20003
-                    , 20009
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                    , GameData.LanguageData.ClientString.id_20009
                     , new object[] { myMachine.sceneName }, MessageMgr.MsgType.Ok);
             }
         }
@@ -98,8 +98,8 @@ namespace BE
         {
             if (Slot.InSpin) 
             { 
-                MessageMgr.ShowPopup(20003
-                , 20004, null, MessageMgr.MsgType.Ok); return; 
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20004, null, MessageMgr.MsgType.Ok); return; 
             }
             if (SetMoneyType(CARDDEF.MONEY.Gold_Xu_Bac) > -1)
             {
@@ -107,8 +107,8 @@ namespace BE
             }
             else
             {
-                MessageMgr.ShowPopup(20003
-                    , 20009
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                    , GameData.LanguageData.ClientString.id_20009
                     , new object[] { myMachine.sceneName }, MessageMgr.MsgType.Ok);
             }
 

@@ -56,8 +56,8 @@ namespace BE
         {
             if (Slot.InSpin)
             {
-                MessageMgr.ShowPopup(20003
-                , 20004, null, MessageMgr.MsgType.Ok);
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20004, null, MessageMgr.MsgType.Ok);
                 return;
             }
             if (SetMoneyType(CARDDEF.MONEY.Cash_Ruby) > -1)
@@ -70,8 +70,8 @@ namespace BE
             }
             else
             {
-                MessageMgr.ShowPopup(20003
-                    , 20009
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                    , GameData.LanguageData.ClientString.id_20009
                     , new object[] { myMachine.sceneName }, MessageMgr.MsgType.Ok);
             }
         }
@@ -82,8 +82,8 @@ namespace BE
             // spin.
             if (Slot.InSpin)
             {
-                MessageMgr.ShowPopup(20003
-                , 20004, null, MessageMgr.MsgType.Ok);
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20004, null, MessageMgr.MsgType.Ok);
                 return;
             }
             // A negative result means the machine offers no Bac service; the popup reports it by
@@ -96,8 +96,8 @@ namespace BE
             }
             else
             {
-                MessageMgr.ShowPopup(20003
-                , 20009
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20009
                 , new object[] { myMachine.sceneName }, MessageMgr.MsgType.Ok);
             }
 
