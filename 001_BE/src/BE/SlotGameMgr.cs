@@ -455,8 +455,8 @@ namespace BE
 
       // Slot.Spin animates the reels and checks the local state. Only a spin it accepts is sent,
       // 2 s after the reels start (ServerSpin), so the reels are already moving while the server answers.
-      SlotReturnCode iresult = Slot.Spin();
-      if (iresult == SlotReturnCode.Ok)
+      SlotReturnCode spinResult = Slot.Spin();
+      if (spinResult == SlotReturnCode.Ok)
       {
         StartCoroutine(ServerSpin(Slot.Line));//Chạy quay
         if (TimeOverId > 0) TimerHeap.DelTimer(TimeOverId);
@@ -477,11 +477,11 @@ namespace BE
       }
       else
       {
-        if (iresult == SlotReturnCode.InSpin)
+        if (spinResult == SlotReturnCode.InSpin)
         {
           MessageMgr.ShowPopup(LanguageData.ClientString.id_20003, LanguageData.ClientString.id_20004);
         }
-        else if (currentSpinType == CARDDEF.SPIN.TYPE.NORMAL && iresult == SlotReturnCode.NoGold)
+        else if (currentSpinType == CARDDEF.SPIN.TYPE.NORMAL && spinResult == SlotReturnCode.NoGold)
         {
           MessageMgr.ShowPopup(LanguageData.ClientString.id_20003, LanguageData.ClientString.id_20005);
         }
@@ -696,12 +696,12 @@ namespace BE
     /// </summary>
     public virtual void OnButtonBet()
     {
-      List<int> ls = new List<int>();
+      List<int> serviceIndexes = new List<int>();
       for (int i = 0; i < slotServices.Count; i++)
       {
         if (slotServices[i].moneyType == this.moneyType)
         {
-          ls.Add(i);
+          serviceIndexes.Add(i);
           if (i > this.SlotServiceIdx)
           {
             UnitBet(i);
@@ -709,7 +709,7 @@ namespace BE
           }
         }
       }
-      UnitBet(ls[0]);
+      UnitBet(serviceIndexes[0]);
     }
 
     /// <summary>
@@ -729,15 +729,15 @@ namespace BE
         int idex = i;
         if (slotServices[i].moneyType == this.moneyType)
         {
-          GameObject fb = Instantiate(btnchoncuoc);
-          fb.GetComponent<SelectBetSlot>().SelectBetSlotButton.onClick.AddListener(() => {
+          GameObject betButton = Instantiate(btnchoncuoc);
+          betButton.GetComponent<SelectBetSlot>().SelectBetSlotButton.onClick.AddListener(() => {
             UnitBet(idex);
             BangCuoc.SetActive(false);
           });
-          Text text = fb.transform.GetComponent<SelectBetSlot>().MoneyText;
+          Text text = betButton.transform.GetComponent<SelectBetSlot>().MoneyText;
           text.text = slotServices[i].minBet.ToString();
-          fb.transform.SetParent(choncuoc);
-          fb.transform.localScale = Vector3.one;
+          betButton.transform.SetParent(choncuoc);
+          betButton.transform.localScale = Vector3.one;
         }
       }
     }
@@ -833,16 +833,16 @@ namespace BE
       
       if (prefab != null && UIPopupParent != null)
       {
-        GameObject obj = Lean.LeanPool.Spawn(prefab);
-        obj.transform.SetParent(UIPopupParent);
-        RectTransform rect = obj.GetComponent<RectTransform>();
+        GameObject popup = Lean.LeanPool.Spawn(prefab);
+        popup.transform.SetParent(UIPopupParent);
+        RectTransform rect = popup.GetComponent<RectTransform>();
         rect.anchorMax = new Vector2(1f, 1f);
         rect.anchorMin = new Vector2(0f, 0f);
         rect.offsetMax = Vector2.zero;
         rect.offsetMin = Vector2.zero;
-        obj.transform.localScale = Vector3.one;
-        obj.transform.localPosition = Vector3.zero;
-        obj.transform.SetAsLastSibling();
+        popup.transform.localScale = Vector3.one;
+        popup.transform.localPosition = Vector3.zero;
+        popup.transform.SetAsLastSibling();
       }
       
     }
@@ -1001,9 +1001,9 @@ namespace BE
               List<int> moneyWins = serverResult.spinData.moneyWin;
               textTotalWin.text = moneyWins[1].ToString();
 
-              int m1 = moneyWins[1];
+              int extraWin = moneyWins[1];
 
-              money_save += m1;        
+              money_save += extraWin;        
  
               textWinExtra.text = money_save.ToString();
 
@@ -1019,7 +1019,7 @@ namespace BE
               }
               else
               {
-                Win.ChangeTo(m1);
+                Win.ChangeTo(extraWin);
               }
               break;
           }
@@ -1164,14 +1164,14 @@ namespace BE
     {
       ButtonEnable(false);
       Slot.Lines.Clear();
-      List<GameData.Slot.Line> ls = sdata.GetLines();
+      List<GameData.Slot.Line> lines = sdata.GetLines();
 
-      if (ls.Count > 1)
+      if (lines.Count > 1)
       {
-        for (int i = 0; i < ls.Count; i++)
+        for (int i = 0; i < lines.Count; i++)
         {
           // Each position character is parsed as a single digit, so one reel row per character.
-          int[] pos = ls[i].pos.Select(x => int.Parse(x.ToString())).ToArray();
+          int[] pos = lines[i].pos.Select(x => int.Parse(x.ToString())).ToArray();
           Line line = new Line(pos, GetRandomHexColor());
           Slot.Lines.Insert(i, line);
         }
