@@ -722,7 +722,6 @@ namespace BE
       {
         Destroy(child.gameObject);
       }
-      List<int> ls = new List<int>();
       for (int i = 0; i < slotServices.Count; i++)
       {
         // Copied so each listener captures its own index instead of the shared loop variable.
@@ -1183,7 +1182,6 @@ namespace BE
       int nLoaded = 0;
       for (int i = 0; i < symbols.Count; i++)
       {
-        var idex = i;
         LoadSymbol(symbols[i].iconName, i,(idx,obj) =>
         {
           GameData.Slot.Symbol data = symbols[idx];
@@ -1306,8 +1304,7 @@ namespace BE
     public string GetRandomHexColor() {
       // Takes the first 6 hex characters of a fresh GUID, giving a random RRGGBB string for line
       // colours.
-      string HexColor = Guid.NewGuid().ToString().Substring(0, 6);
-      return HexColor;
+      return Guid.NewGuid().ToString().Substring(0, 6);
     }
     public void OpenRank() {
       SingletonMonoBehaviour<UIManager>.Instance.ShowPage("PopupSlotPage");
