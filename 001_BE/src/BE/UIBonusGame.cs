@@ -349,14 +349,14 @@ namespace BE
 
         public void ShowReward()
         {
-            List<Int16> slm = slotMgr.serverResult.spinData.showLine;
-            Utils.Logger.LogWarning("UIBonusGame.ShowReward", "userArg: " + slotMgr.serverResult.userArg, slm[0], slm[1]);
+            List<Int16> showLine = slotMgr.serverResult.spinData.showLine;
+            Utils.Logger.LogWarning("UIBonusGame.ShowReward", "userArg: " + slotMgr.serverResult.userArg, showLine[0], showLine[1]);
 
 
             isReward = false;
             // showLine must hold at least two entries; the second is the index into the reward
             // table.
-            Int16 rewardIndex = slm[1];
+            Int16 rewardIndex = showLine[1];
             int spinState = slotMgr.serverResult.spinData.spinState;
             int percents = getPercent(rewardIndex, spinState);
 
