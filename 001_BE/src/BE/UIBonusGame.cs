@@ -187,13 +187,11 @@ namespace BE
             rewardObj = null;
             for (int i = 0; i < buttons_game1.Length; i++)
             {
-                int indexbutton = i;
                 buttons_game1[i].interactable = true;
             }
 
             for (int i = 0; i < button_game2.Length; i++)
             {
-                int indexbutton = i;
                 button_game2[i].interactable = true;
             }
 
@@ -207,7 +205,6 @@ namespace BE
             {
                 for (int i = 0; i < show_game1.Length; i++)
                 {
-                    int indexbutton = i;
                     show_game1[i].SetActive(false);
                 }
             }
@@ -216,7 +213,6 @@ namespace BE
             {
                 for (int i = 0; i < show_game2.Length; i++)
                 {
-                    int indexbutton = i;
                     show_game2[i].SetActive(false);
                 }
             }
@@ -226,7 +222,6 @@ namespace BE
             {
                 for (int i = 0; i < disable_game1.Length; i++)
                 {
-                    int indexbutton = i;
                     disable_game1[i].SetActive(true);
                 }
             }
@@ -236,7 +231,6 @@ namespace BE
             {
                 for (int i = 0; i < disable_game2.Length; i++)
                 {
-                    int indexbutton = i;
                     disable_game2[i].SetActive(true);
                 }
             }
@@ -246,7 +240,6 @@ namespace BE
             {
                 for (int i = 0; i < end_game1.Length; i++)
                 {
-                    int indexbutton = i;
                     end_game1[i].SetActive(false);
                 }
             }
@@ -256,7 +249,6 @@ namespace BE
             {
                 for (int i = 0; i < end_game2.Length; i++)
                 {
-                    int indexbutton = i;
                     end_game2[i].SetActive(false);
                 }
             }
@@ -266,7 +258,6 @@ namespace BE
             {
                 for (int i = 0; i < money_bonusgame1.Length; i++)
                 {
-                    int indexbutton = i;
                     money_bonusgame1[i].text = string.Empty;
                 }
             }
@@ -276,7 +267,6 @@ namespace BE
             {
                 for (int i = 0; i < money_bonusgame2.Length; i++)
                 {
-                    int indexbutton = i;
                     money_bonusgame2[i].text = string.Empty;
                 }
             }
@@ -378,7 +368,6 @@ namespace BE
 
                 for (int i = 0; i < buttons_game1.Length; i++)
                 {
-                    int indexbutton = i;
                     buttons_game1[i].interactable = false;
                 }
             }
@@ -508,7 +497,6 @@ namespace BE
         {
             for (int i = 0; i < buttons_game1.Length; i++)
             {
-                int indexbutton = i;
                 buttons_game1[i].interactable = false;
             }
         }
