@@ -106,7 +106,7 @@ namespace BE
 
         public void ShowHistory(List<SlotHistory> lstDatas, int index, int maxPage)
         {
-            int num = lstDatas.Count;
+            int dataCount = lstDatas.Count;
             // Page buttons are rebuilt only when the page count changes.
             if (nPage != maxPage)
             {
@@ -120,7 +120,7 @@ namespace BE
             // Rows beyond the returned data are hidden. Data beyond lstViews.Count is not shown.
             for (int i = 0; i < lstViews.Count; i++)
             {
-                if (i < num)
+                if (i < dataCount)
                 {
                     lstViews[i].SetActive(true);
                     lstViews[i].SetData(lstDatas[i]);
