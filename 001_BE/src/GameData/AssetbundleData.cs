@@ -36,8 +36,8 @@ namespace GameData
             realassetName = assetName;
             if (assetName.Contains("/"))
             {
-                string[] tmp = assetName.Split('/');
-                realassetName = tmp[tmp.Length - 1];
+                string[] segments = assetName.Split('/');
+                realassetName = segments[segments.Length - 1];
             }
 
             string result = string.Empty;

@@ -37,11 +37,11 @@ namespace GameData
         public Service service
         {
             get {
-                foreach (var i in Service.dataMaps)
+                foreach (var entry in Service.dataMaps)
                 {
-                    if(i.Value.roule_id == id)
+                    if(entry.Value.roule_id == id)
                     {
-                        return i.Value;
+                        return entry.Value;
                     }
                 }
                 return null;

@@ -99,12 +99,12 @@ namespace GameData
 			{
 				get
 				{
-					int i = 0;
+					int count = 0;
 					foreach (var item in Slots) 
 					{
-						i += item.Services.Count;
+						count += item.Services.Count;
 					}
-					return i;
+					return count;
 				}
 			}
 			public MACHINETYPE MachineType
