@@ -135,7 +135,6 @@ namespace GameData {
 
         public string Name {
             get {
-                string nameBet = string.Empty;
                 double content = minBet;
                 if (content < 1000) {
                     return content.ToString();
@@ -176,7 +175,6 @@ namespace GameData {
         public string Name {
 
             get {
-                string nameBet = string.Empty;
                 double content = minBet;
                 if (content < 1000) {
                     return content.ToString();
