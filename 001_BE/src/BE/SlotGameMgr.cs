@@ -1182,16 +1182,16 @@ namespace BE
       int nLoaded = 0;
       for (int i = 0; i < symbols.Count; i++)
       {
-        LoadSymbol(symbols[i].iconName, i,(idx,obj) =>
+        LoadSymbol(symbols[i].iconName, i,(idx,prefab) =>
         {
           GameData.Slot.Symbol data = symbols[idx];
-          if(obj == null)
+          if(prefab == null)
           {
             Debug.LogError("Resources not exits: " + data.iconName);
             // A missing asset falls back to the default symbol prefab so the reels still fill.
-            obj = (GameObject)Resources.Load("slotItemDefault", typeof(GameObject));
+            prefab = (GameObject)Resources.Load("slotItemDefault", typeof(GameObject));
           }
-          Symbol symbol = new Symbol(data.id, obj, (SymbolType)data.WildType);
+          Symbol symbol = new Symbol(data.id, prefab, (SymbolType)data.WildType);
           Slot.SymbolInsert(idx, symbol);
         
           nLoaded++;
