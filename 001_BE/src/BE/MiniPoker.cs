@@ -77,8 +77,8 @@ namespace BE
             // is in flight.
             if (Slot.InSpin) 
             { 
-                MessageMgr.ShowPopup(20003
-                , 20004, null, MessageMgr.MsgType.Ok); return; 
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20004, null, MessageMgr.MsgType.Ok); return; 
             }
             // A negative result means this machine has no service in that currency; the popup
             // names the scene.
@@ -88,8 +88,8 @@ namespace BE
             }
             else
             {
-                MessageMgr.ShowPopup(20003
-                    , 20009
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                    , GameData.LanguageData.ClientString.id_20009
                     , new object[] { myMachine.sceneName }, MessageMgr.MsgType.Ok);
             }
         }
@@ -98,8 +98,8 @@ namespace BE
         {
             if (Slot.InSpin) 
             { 
-                MessageMgr.ShowPopup(20003
-                , 20004, null, MessageMgr.MsgType.Ok); return; 
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20004, null, MessageMgr.MsgType.Ok); return; 
             }
             if (SetMoneyType(CARDDEF.MONEY.Gold_Xu_Bac) > -1)
             {
@@ -107,8 +107,8 @@ namespace BE
             }
             else
             {
-                MessageMgr.ShowPopup(20003
-                    , 20009
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                    , GameData.LanguageData.ClientString.id_20009
                     , new object[] { myMachine.sceneName }, MessageMgr.MsgType.Ok);
             }
 
@@ -132,19 +132,19 @@ namespace BE
             Transform canvas = SingletonMonoBehaviour<UIManager>.Instance.UImodules[1];
             if (prefab != null && canvas != null)
             {
-                GameObject cp = Lean.LeanPool.Spawn(prefab);
-                cp.transform.SetParent(canvas);
-                var rectTransform = cp.GetComponent<RectTransform>();
+                GameObject popup = Lean.LeanPool.Spawn(prefab);
+                popup.transform.SetParent(canvas);
+                var rectTransform = popup.GetComponent<RectTransform>();
                 // Stretches the pooled popup to fill the canvas and resets scale and position,
                 // since a reused instance may carry values from its last parent.
                 rectTransform.anchorMax = new Vector2(1, 1);
                 rectTransform.anchorMin = new Vector2(0, 0);
                 rectTransform.offsetMax = Vector2.zero;
                 rectTransform.offsetMin = Vector2.zero;
-                cp.transform.localScale = Vector3.one;
-                cp.transform.localPosition = Vector3.zero;
+                popup.transform.localScale = Vector3.one;
+                popup.transform.localPosition = Vector3.zero;
                 // Drawn last so it sits above every other popup.
-                cp.transform.SetAsLastSibling();
+                popup.transform.SetAsLastSibling();
             }
         }
 
@@ -282,9 +282,9 @@ namespace BE
                     int index = this.serverResult.lineWinIndexs[0];
                     // The first winning line indexes into a run of language messages starting at
                     // the MiniPocker id.
-                    int mess = ((int)GameData.LanguageData.FixMessID.MiniPocker + index);
-                    textInfo.text = GameData.LanguageData.GetContent(mess);
-                    Utils.Logger.LogDebug("MiniPocker show " , serverResult.lineWinIndexs.Count,index,mess,textInfo.text);
+                    int messageId = GameData.LanguageData.FixMessID.MiniPocker + index;
+                    textInfo.text = GameData.LanguageData.GetContent(messageId);
+                    Utils.Logger.LogDebug("MiniPocker show " , serverResult.lineWinIndexs.Count,index,messageId,textInfo.text);
                 }
             }
         }

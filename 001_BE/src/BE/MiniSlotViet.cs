@@ -56,8 +56,8 @@ namespace BE
         {
             if (Slot.InSpin)
             {
-                MessageMgr.ShowPopup(20003
-                , 20004, null, MessageMgr.MsgType.Ok);
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20004, null, MessageMgr.MsgType.Ok);
                 return;
             }
             if (SetMoneyType(CARDDEF.MONEY.Cash_Ruby) > -1)
@@ -70,8 +70,8 @@ namespace BE
             }
             else
             {
-                MessageMgr.ShowPopup(20003
-                    , 20009
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                    , GameData.LanguageData.ClientString.id_20009
                     , new object[] { myMachine.sceneName }, MessageMgr.MsgType.Ok);
             }
         }
@@ -82,8 +82,8 @@ namespace BE
             // spin.
             if (Slot.InSpin)
             {
-                MessageMgr.ShowPopup(20003
-                , 20004, null, MessageMgr.MsgType.Ok);
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20004, null, MessageMgr.MsgType.Ok);
                 return;
             }
             // A negative result means the machine offers no Bac service; the popup reports it by
@@ -96,8 +96,8 @@ namespace BE
             }
             else
             {
-                MessageMgr.ShowPopup(20003
-                , 20009
+                MessageMgr.ShowPopup(GameData.LanguageData.ClientString.id_20003
+                , GameData.LanguageData.ClientString.id_20009
                 , new object[] { myMachine.sceneName }, MessageMgr.MsgType.Ok);
             }
 
@@ -108,18 +108,18 @@ namespace BE
             Transform canvas = SingletonMonoBehaviour<UIManager>.Instance.GetCanvas(UIManager.UIModuleType.Popup);
             if (prefab != null && canvas != null)
             {
-                GameObject cp = Lean.LeanPool.Spawn(prefab);
-                cp.transform.SetParent(canvas);
-                var rectTransform = cp.GetComponent<RectTransform>();
+                GameObject popup = Lean.LeanPool.Spawn(prefab);
+                popup.transform.SetParent(canvas);
+                var rectTransform = popup.GetComponent<RectTransform>();
                 // Full-stretch anchors with zero offsets, scale and position reset, since pooled
                 // instances keep earlier transforms.
                 rectTransform.anchorMax = new Vector2(1, 1);
                 rectTransform.anchorMin = new Vector2(0, 0);
                 rectTransform.offsetMax = Vector2.zero;
                 rectTransform.offsetMin = Vector2.zero;
-                cp.transform.localScale = Vector3.one;
-                cp.transform.localPosition = Vector3.zero;
-                cp.transform.SetAsLastSibling();
+                popup.transform.localScale = Vector3.one;
+                popup.transform.localPosition = Vector3.zero;
+                popup.transform.SetAsLastSibling();
             }
         }
 
