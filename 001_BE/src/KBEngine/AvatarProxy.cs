@@ -8,9 +8,6 @@ namespace KBEngine
     using System.Collections.Concurrent;
     using KBEngine;
     using UnityEngine.Events;
-	using System.Collections.Generic;
-	using System.Linq;
-	using System.Collections;
 	using static KBEngine.CARDDEF;
 	using static KBEngine.PAIRUtils;
 	
