@@ -954,8 +954,8 @@ public class AvatarProxy : KBEngine.Entity
         List<SlotHistory> lsthis = new List<SlotHistory>();
         for (int i = 0; i < lsthistories.Count; i++)
         {
-            Dictionary<string, object> dicis = (Dictionary<string, object>)lsthistories[i];
-            SlotHistory his = new SlotHistory(dicis);
+            Dictionary<string, object> dicHistory = (Dictionary<string, object>)lsthistories[i];
+            SlotHistory his = new SlotHistory(dicHistory);
             lsthis.Add(his);
         }
         // Entries are sorted with SlotHistory.OrderByTime before being sent, so the UI receives

@@ -395,14 +395,14 @@ namespace KBEngine
 				return;
 			}
 
-			GameData.Roulette.SpinData.Pool p = GameData.AsData<GameData.Roulette.SpinData.Pool>.Get(pool_id);
+			GameData.Roulette.SpinData.Pool pool = GameData.AsData<GameData.Roulette.SpinData.Pool>.Get(pool_id);
 
-			if (p == null)
+			if (pool == null)
 			{
 				return;
 			}
 
-			if (p.pool_type == CARDDEF.ROULETTE_POOLTYPE.POOLTYPE_DAILY && duration > 0)
+			if (pool.pool_type == CARDDEF.ROULETTE_POOLTYPE.POOLTYPE_DAILY && duration > 0)
 			{
 				Utils.TimerHeap.AddTimer((uint) (1000 * duration), 0, () => { _count = 0; });
 			}

@@ -10,12 +10,12 @@ namespace KBEngine
 
 			// Copies the outer list. Each element must itself be a List<object>, or the cast below
 			// throws.
-			List<object> _tempSlot = ConvertListTo<object>(lstresult);
+			List<object> items = ConvertListTo<object>(lstresult);
 
-			for (int i = 0; i < _tempSlot.Count; i++)
+			for (int i = 0; i < items.Count; i++)
 			{
-				List<T> _SlotLine = ConvertListTo<T>((List<object>) _tempSlot[i]);
-				Out.Add(_SlotLine);
+				List<T> innerList = ConvertListTo<T>((List<object>) items[i]);
+				Out.Add(innerList);
 			}
 
 			return Out;
