@@ -191,10 +191,10 @@ public class ClientApp : KBEMain
                 // image is not reused.
                 string bgUrl = string.Format("{0}bgloading/{1}/{2}.jpg?t={3}", SystemConfig.Ins.ResourceUrl, AssetBundles.Utility.GetPlatformName(), LocalConfig.Ins.realCPID, DateTime.Now.ToString("yyyyMMddHHmmss"));
                 // A missing or failed background image is not fatal. Startup continues either way.
-                RendaLia.MIUtils.DowndLoadTexture2D(bgUrl, (bref, texture) =>
+                RendaLia.MIUtils.DowndLoadTexture2D(bgUrl, (loaded, texture) =>
                 {
-                    Utils.Logger.LogDebug("DowndLoadTexture2D", bgUrl, bref);
-                    if (bref && texture != null)
+                    Utils.Logger.LogDebug("DowndLoadTexture2D", bgUrl, loaded);
+                    if (loaded && texture != null)
                     {
                         onlineBgLoading = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                         LoadingPanel.Instance.SetBackGround(onlineBgLoading);
@@ -285,9 +285,9 @@ public class ClientApp : KBEMain
             {
                 if (dresult)
                 {
-                    Misrv.GetGameConfig(rg =>
+                    Misrv.GetGameConfig(config =>
                     {
-                        gameConfig = rg;
+                        gameConfig = config;
                         AddProgress(1f, 10f);
                         LoadingConfig = false;
                         // initBase is deferred to the next timer heap tick instead of being run
