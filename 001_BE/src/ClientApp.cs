@@ -307,7 +307,7 @@ public class ClientApp : KBEMain
             {
                 // The download stage is weighted at 50 percent. Whether fper is passed as a
                 // fraction or as a percent is decided by DownLoadControler.
-                AddProgress((float)fper, 50f);
+                AddProgress(fper, 50f);
             });
         UnitAppsFlyer();
         if (LocalConfig.Ins.preloadAssetBundle != null && LocalConfig.Ins.preloadAssetBundle.Count > 0)
@@ -407,7 +407,7 @@ public class ClientApp : KBEMain
     {
         Utils.Logger.LogDebug(character, iconId, LocalConfig.Ins.CPID);
         UIManager.ShowWaitPanel();
-        Event.fireIn(EventName.Account.CreateCharacter, (object)character, (object)iconId, LocalConfig.Ins.CPID.ToString());
+        Event.fireIn(EventName.Account.CreateCharacter, character, iconId, LocalConfig.Ins.CPID.ToString());
     }
 
     public void onEnterGameSuccessfully(AvatarProxy avatarEntity)
