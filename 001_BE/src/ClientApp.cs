@@ -622,7 +622,7 @@ public class ClientApp : KBEMain
         // The kick popup is not shown while already in the login scene.
         if (currentScence != ScenceName.Login)
         {
-            MessageMgr.ShowPopup(1999, 2009, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
+            MessageMgr.ShowPopup(GameData.LanguageData.FixMessID.ThongBaoId, 2009, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
             {
                 BackToLogin();
             }));
@@ -664,7 +664,7 @@ public class ClientApp : KBEMain
 
     void ReLoginBase()
     {
-        MessageMgr.ShowPopup(1999, 2015, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
+        MessageMgr.ShowPopup(GameData.LanguageData.FixMessID.ThongBaoId, 2015, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
         {
             BackToLogin();
         }));
@@ -672,7 +672,7 @@ public class ClientApp : KBEMain
 
     void OnLoginBaseError()
     {
-        MessageMgr.ShowPopup(1999, 2013, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
+        MessageMgr.ShowPopup(GameData.LanguageData.FixMessID.ThongBaoId, 2013, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
       {
           BackToLogin();
       }));
