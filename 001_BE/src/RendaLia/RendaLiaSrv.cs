@@ -88,24 +88,24 @@ namespace RendaLia
 
             request.Callback = (originalRequest, response) =>
             {
-                OutputResult trueResult = new OutputResult();
-                trueResult.Code = -99;
-                trueResult.Desc = "Json Error";
+                OutputResult result = new OutputResult();
+                result.Code = -99;
+                result.Desc = "Json Error";
                 try
                 {
-                    string isvalid= response.isJsonValid();
-                    if(!string.IsNullOrEmpty(isvalid))
+                    string json= response.isJsonValid();
+                    if(!string.IsNullOrEmpty(json))
                     {
-                        trueResult = isvalid.JsonParse<OutputResult>();
+                        result = json.JsonParse<OutputResult>();
                     }
                 }
                 catch(Exception ex)
                 {
                     Debug.Log(ex.ToString());
-                    trueResult.Desc = ex.ToString();
+                    result.Desc = ex.ToString();
                 }
 
-                callback.Invoke(trueResult);
+                callback.Invoke(result);
             };
             request.Send();
         }
@@ -129,8 +129,8 @@ namespace RendaLia
                 
                 if (string.IsNullOrEmpty(str_id))
                 {
-                    AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                    AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+                    AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                    AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                     AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
                     AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
                     str_id = secure.CallStatic<String>("getString", contentResolver, "android_id");
