@@ -151,11 +151,11 @@ public class SystemConfig {
     #region Download and Parse
     public static void Init(System.Action<bool> onFinished, System.Action<float> progress = null) {
         Utils.Logger.Info("SystemConfig.Init: ", true);
-        System.Action<SystemConfig> OnDownloadFinish = delegate (SystemConfig Tins) {
-            _ins = Tins;
-            MIUtils.DowndLoadUrl<SystemConfigCommon>(_ins.commonUrl + "?t=" + System.DateTime.Now.ToString("ddMMyyyyHHmmss"), delegate (bool comResult, SystemConfigCommon Com) {
+        System.Action<SystemConfig> OnDownloadFinish = delegate (SystemConfig config) {
+            _ins = config;
+            MIUtils.DowndLoadUrl<SystemConfigCommon>(_ins.commonUrl + "?t=" + System.DateTime.Now.ToString("ddMMyyyyHHmmss"), delegate (bool comResult, SystemConfigCommon common) {
                 if (comResult) {
-                    _ins.SysCom = Com;
+                    _ins.SysCom = common;
 
                     if (!_ins.SysCom.MiBaseUrl.EndsWith("/")) {
                         _ins.SysCom.MiBaseUrl += "/";
@@ -179,10 +179,10 @@ public class SystemConfig {
         };
 
         string configUrl = LocalConfig.ConfigUrl;
-        MIUtils.DowndLoadUrl<SystemConfig>(configUrl, delegate (bool bResult, SystemConfig Tins) {
+        MIUtils.DowndLoadUrl<SystemConfig>(configUrl, delegate (bool bResult, SystemConfig config) {
             Utils.Logger.LogDebug("DowndLoadUrl", configUrl, bResult);
             if (bResult) {
-                OnDownloadFinish(Tins);
+                OnDownloadFinish(config);
                 return;
             }
             else {
