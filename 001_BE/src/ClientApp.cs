@@ -265,12 +265,12 @@ public class ClientApp : KBEMain
             StartCoroutine(LoadAssets.Instance.DoInit(() =>
             {
                 GameData.LanguageData.Language = language;
-                GameData.GameDataControler.Init((int percent, int total) =>
+                GameData.GameDataControler.Init((int done, int total) =>
                 {
                     // The data loader reports a count done out of a total, and this turns it into
                     // a share of a 30 percent stage. For example, 15 of 30 gives 0.5, which adds
                     // 0.15.
-                    AddProgress((float)percent / total, 30f);
+                    AddProgress((float)done / total, 30f);
                 }, OnGameDataComplete);
             }));
             Misrv.UnitFistTime();
