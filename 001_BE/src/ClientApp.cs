@@ -191,10 +191,10 @@ public class ClientApp : KBEMain
                 // image is not reused.
                 string bgUrl = string.Format("{0}bgloading/{1}/{2}.jpg?t={3}", SystemConfig.Ins.ResourceUrl, AssetBundles.Utility.GetPlatformName(), LocalConfig.Ins.realCPID, DateTime.Now.ToString("yyyyMMddHHmmss"));
                 // A missing or failed background image is not fatal. Startup continues either way.
-                RendaLia.MIUtils.DowndLoadTexture2D(bgUrl, (bref, texture) =>
+                RendaLia.MIUtils.DowndLoadTexture2D(bgUrl, (loaded, texture) =>
                 {
-                    Utils.Logger.LogDebug("DowndLoadTexture2D", bgUrl, bref);
-                    if (bref && texture != null)
+                    Utils.Logger.LogDebug("DowndLoadTexture2D", bgUrl, loaded);
+                    if (loaded && texture != null)
                     {
                         onlineBgLoading = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                         LoadingPanel.Instance.SetBackGround(onlineBgLoading);
@@ -265,12 +265,12 @@ public class ClientApp : KBEMain
             StartCoroutine(LoadAssets.Instance.DoInit(() =>
             {
                 GameData.LanguageData.Language = language;
-                GameData.GameDataControler.Init((int percent, int total) =>
+                GameData.GameDataControler.Init((int done, int total) =>
                 {
                     // The data loader reports a count done out of a total, and this turns it into
                     // a share of a 30 percent stage. For example, 15 of 30 gives 0.5, which adds
                     // 0.15.
-                    AddProgress((float)percent / total, 30f);
+                    AddProgress((float)done / total, 30f);
                 }, OnGameDataComplete);
             }));
             Misrv.UnitFistTime();
@@ -285,9 +285,9 @@ public class ClientApp : KBEMain
             {
                 if (dresult)
                 {
-                    Misrv.GetGameConfig(rg =>
+                    Misrv.GetGameConfig(config =>
                     {
-                        gameConfig = rg;
+                        gameConfig = config;
                         AddProgress(1f, 10f);
                         LoadingConfig = false;
                         // initBase is deferred to the next timer heap tick instead of being run
@@ -307,7 +307,7 @@ public class ClientApp : KBEMain
             {
                 // The download stage is weighted at 50 percent. Whether fper is passed as a
                 // fraction or as a percent is decided by DownLoadControler.
-                AddProgress((float)fper, 50f);
+                AddProgress(fper, 50f);
             });
         UnitAppsFlyer();
         if (LocalConfig.Ins.preloadAssetBundle != null && LocalConfig.Ins.preloadAssetBundle.Count > 0)
@@ -407,7 +407,7 @@ public class ClientApp : KBEMain
     {
         Utils.Logger.LogDebug(character, iconId, LocalConfig.Ins.CPID);
         UIManager.ShowWaitPanel();
-        Event.fireIn(EventName.Account.CreateCharacter, (object)character, (object)iconId, LocalConfig.Ins.CPID.ToString());
+        Event.fireIn(EventName.Account.CreateCharacter, character, iconId, LocalConfig.Ins.CPID.ToString());
     }
 
     public void onEnterGameSuccessfully(AvatarProxy avatarEntity)
@@ -622,7 +622,7 @@ public class ClientApp : KBEMain
         // The kick popup is not shown while already in the login scene.
         if (currentScence != ScenceName.Login)
         {
-            MessageMgr.ShowPopup(1999, 2009, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
+            MessageMgr.ShowPopup(GameData.LanguageData.FixMessID.ThongBaoId, 2009, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
             {
                 BackToLogin();
             }));
@@ -664,7 +664,7 @@ public class ClientApp : KBEMain
 
     void ReLoginBase()
     {
-        MessageMgr.ShowPopup(1999, 2015, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
+        MessageMgr.ShowPopup(GameData.LanguageData.FixMessID.ThongBaoId, 2015, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
         {
             BackToLogin();
         }));
@@ -672,7 +672,7 @@ public class ClientApp : KBEMain
 
     void OnLoginBaseError()
     {
-        MessageMgr.ShowPopup(1999, 2013, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
+        MessageMgr.ShowPopup(GameData.LanguageData.FixMessID.ThongBaoId, 2013, null, MessageMgr.MsgType.Ok, new UnityEngine.Events.UnityAction<int>((ok) =>
       {
           BackToLogin();
       }));
