@@ -23,23 +23,23 @@ public class BaCayBetInfo
 
     public static void Add(int fromplayerid, byte toetype, int toplayerid, long orderid, long money, BaCayBetInfo.STATUS status = STATUS.BET)
     {
-        BaCayBetInfo b = new BaCayBetInfo();
-        b.fromplayerId = fromplayerid;
-        b.toetype = toetype;
-        b.toplayerid = toplayerid;
-        b.orderid = orderid;
-        b.money = money;
-        b.status = status;
+        BaCayBetInfo bet = new BaCayBetInfo();
+        bet.fromplayerId = fromplayerid;
+        bet.toetype = toetype;
+        bet.toplayerid = toplayerid;
+        bet.orderid = orderid;
+        bet.money = money;
+        bet.status = status;
 
         // A repeated order id replaces the earlier bet entirely, status included, rather than
         // adding a second entry.
         if (maps.ContainsKey(orderid))
         {
-            maps[orderid] = b;
+            maps[orderid] = bet;
         }
         else
         {
-            maps.Add(orderid, b);
+            maps.Add(orderid, bet);
         }
     }
 
