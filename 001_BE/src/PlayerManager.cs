@@ -100,7 +100,7 @@ public partial class PlayerManager : MonoBehaviour {
         {
             // Other seats' avatars, and our own seat when no client avatar sprite is set, load by
             // profile index, falling back to the "ava0" resource if the load yields null.
-            SingletonMonoBehaviour<LoadAssets>.Instance.LoadSprite(GameData.AvatarIcon.Get((int)infos.profile_avatar), (Sprite sp) => {
+            SingletonMonoBehaviour<LoadAssets>.Instance.LoadSprite(GameData.AvatarIcon.Get(infos.profile_avatar), (Sprite sp) => {
                 if (sp != null)
                     avatarImage.overrideSprite = sp;
                 else

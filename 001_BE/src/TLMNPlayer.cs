@@ -68,7 +68,7 @@ public class TLMNPlayer : MonoBehaviour
         }
         else if (avatarImage != null)
         {
-            LoadAssets.Instance.LoadSprite(GameData.AvatarIcon.Get((int)infos.profile_avatar, 0), (Sprite sp) =>
+            LoadAssets.Instance.LoadSprite(GameData.AvatarIcon.Get(infos.profile_avatar, 0), (Sprite sp) =>
             {
                 if (sp != null)
                 {

@@ -378,13 +378,13 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 				playerManagerList.Find((PlayerManager x) => x.playerID == current.playerId).ShowScore(current.score);
 				// Groups players by integer score. A group of two or more is a tie, and those
 				// players get ShowCardMax.
-				if (dictionary.ContainsKey((int)current.score))
+				if (dictionary.ContainsKey(current.score))
 				{
-					dictionary[(int)current.score].Add(current);
+					dictionary[current.score].Add(current);
 				}
 				else
 				{
-					dictionary.Add((int)current.score, new List<SCORE_DATA> { current });
+					dictionary.Add(current.score, new List<SCORE_DATA> { current });
 				}
 			}
 		}
@@ -460,7 +460,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			if (!(playerManager == null))
 			{
 				Debug.LogFormat("handata playerId {0}   ", hand.playerId);
-				SYNC_PHASE_PLAYER(hand.playerId, (CARDDEF.PHASE)hand.phase, hand.duration);
+				SYNC_PHASE_PLAYER(hand.playerId, hand.phase, hand.duration);
 				List<CardInfo> list = new List<CardInfo>();
 				// A non-empty summon list means the hand is already revealed, so its first set is
 				// shown face up. A hand that is not empty but not revealed only shows card backs.

@@ -357,7 +357,7 @@ public class UITLMNManager : BSingleton<UITLMNManager>
                 }
                 for (int j = 0; j < cards.Count; j++)
                 {
-                    var info = new KBEngine.CardInfo((ushort)cards[j]);
+                    var info = new KBEngine.CardInfo(cards[j]);
                     var card = BSingleton<SplitCardMgr>.Instance.GetCard(midTableTrans.position);
                     card.ShowCard(info, false);
                     // Each card of an old play gets its own random spot. This differs from live
@@ -684,7 +684,7 @@ public class UITLMNManager : BSingleton<UITLMNManager>
         {
             if (player.playerInfos.playerId.Equals(playerID))
             {
-                player.ShowPlayerTurn((float)duration);
+                player.ShowPlayerTurn(duration);
             }
             else
             {

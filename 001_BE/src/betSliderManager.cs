@@ -24,7 +24,7 @@ public class betSliderManager : BSingleton<betSliderManager>
             int min = gameinfo.minBet;
             int max = gameinfo.maxBet;
             // Ten slider steps across the range, e.g. min 1000 and max 11000 give step 1000.
-            int step = (int)((max - min) / 10);
+            int step = (max - min) / 10;
             setSLiderUnit(min, max, step);
         }
         
