@@ -160,11 +160,11 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			// Converts the server slot to a view index relative to our own slot. The result picks
 			// both the prefab name and the entry in playerPos, so it must stay within the
 			// playerPos array.
-			int num = Utilities.ConvertPosFromServer(info.slot, mySlot);
-			Debug.Log("Player" + num);
-			PlayerManager item = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem<PlayerManager>("Player" + num);
+			int seatIndex = Utilities.ConvertPosFromServer(info.slot, mySlot);
+			Debug.Log("Player" + seatIndex);
+			PlayerManager item = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem<PlayerManager>("Player" + seatIndex);
 			item.Init(info);
-			item.transform.SetParent(playerPos[num]);
+			item.transform.SetParent(playerPos[seatIndex]);
 			item.transform.localScale = Vector3.one;
 			item.transform.localPosition = Vector3.zero;
 			playerManagerList.Add(item);
@@ -175,10 +175,10 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 
 	public void OnPlayerEnterRoom(PLAYER_INFOS info)
 	{
-		int num = Utilities.ConvertPosFromServer(info.slot, mySlot);
-		PlayerManager item = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem<PlayerManager>("Player" + num);
+		int seatIndex = Utilities.ConvertPosFromServer(info.slot, mySlot);
+		PlayerManager item = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem<PlayerManager>("Player" + seatIndex);
 		item.Init(info);
-		item.transform.SetParent(playerPos[num]);
+		item.transform.SetParent(playerPos[seatIndex]);
 		item.transform.localScale = Vector3.one;
 		item.transform.localPosition = Vector3.zero;
 		playerManagerList.Add(item);
@@ -368,7 +368,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 	/// </summary>
 	public void OnScoreGame(List<SCORE_DATA> scoreDatas)
 	{
-		Dictionary<int, List<SCORE_DATA>> dictionary = new Dictionary<int, List<SCORE_DATA>>();
+		Dictionary<int, List<SCORE_DATA>> playersByScore = new Dictionary<int, List<SCORE_DATA>>();
 		using (List<SCORE_DATA>.Enumerator enumerator = scoreDatas.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -378,17 +378,17 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 				playerManagerList.Find((PlayerManager x) => x.playerID == current.playerId).ShowScore(current.score);
 				// Groups players by integer score. A group of two or more is a tie, and those
 				// players get ShowCardMax.
-				if (dictionary.ContainsKey(current.score))
+				if (playersByScore.ContainsKey(current.score))
 				{
-					dictionary[current.score].Add(current);
+					playersByScore[current.score].Add(current);
 				}
 				else
 				{
-					dictionary.Add(current.score, new List<SCORE_DATA> { current });
+					playersByScore.Add(current.score, new List<SCORE_DATA> { current });
 				}
 			}
 		}
-		foreach (KeyValuePair<int, List<SCORE_DATA>> item in dictionary)
+		foreach (KeyValuePair<int, List<SCORE_DATA>> item in playersByScore)
 		{
 			if (item.Value.Count <= 1)
 			{
@@ -398,8 +398,8 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			{
 				while (enumerator.MoveNext())
 				{
-					SCORE_DATA current2 = enumerator.Current;
-					playerManagerList.Find((PlayerManager x) => x.playerID == current2.playerId).ShowCardMax();
+					SCORE_DATA tiedScore = enumerator.Current;
+					playerManagerList.Find((PlayerManager x) => x.playerID == tiedScore.playerId).ShowCardMax();
 				}
 			}
 		}
@@ -461,16 +461,16 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			{
 				Debug.LogFormat("handata playerId {0}   ", hand.playerId);
 				SYNC_PHASE_PLAYER(hand.playerId, hand.phase, hand.duration);
-				List<CardInfo> list = new List<CardInfo>();
+				List<CardInfo> summonedCards = new List<CardInfo>();
 				// A non-empty summon list means the hand is already revealed, so its first set is
 				// shown face up. A hand that is not empty but not revealed only shows card backs.
 				if (hand.summon.Count > 0)
 				{
 					foreach (ushort item in hand.summon[0])
 					{
-						list.Add(new CardInfo(item));
+						summonedCards.Add(new CardInfo(item));
 					}
-					playerManager.FlipCard(list);
+					playerManager.FlipCard(summonedCards);
 				}
 				else if (hand.hand_len > 0)
 				{
@@ -572,10 +572,10 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			}
 			else if (myPlayerId == toplayerId)
 			{
-				PlayerManager playerManager2 = playerManagerList.Find((PlayerManager x) => x.playerID == playerid);
-				if ((bool)playerManager2)
+				PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == playerid);
+				if ((bool)playerManager)
 				{
-					playerManager2.SetDanhBienCase(PlayerManager.DanhBienCase.acceptedDanhBien, 0L, 0L);
+					playerManager.SetDanhBienCase(PlayerManager.DanhBienCase.acceptedDanhBien, 0L, 0L);
 				}
 			}
 		}
@@ -783,9 +783,9 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			}
 			if (result != 0)
 			{
-				List<CardInfo> cardsInfo = playerManagerList.Find((PlayerManager x) => x.playerID == result).GetCardsInfo();
-				List<CardInfo> cardsInfo2 = playerManagerList.Find((PlayerManager x) => x.playerID == scoreData.playerId).GetCardsInfo();
-				if (Utilities.CompareCardInfosBaCay(cardsInfo2, cardsInfo))
+				List<CardInfo> bestCards = playerManagerList.Find((PlayerManager x) => x.playerID == result).GetCardsInfo();
+				List<CardInfo> candidateCards = playerManagerList.Find((PlayerManager x) => x.playerID == scoreData.playerId).GetCardsInfo();
+				if (Utilities.CompareCardInfosBaCay(candidateCards, bestCards))
 				{
 					result = scoreData.playerId;
 				}
