@@ -546,7 +546,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			if (toplayerid == myPlayerId)
 			{
 				Debug.LogWarning("NOTIFY_BET  from: " + playerid + "to : " + toplayerid + ", orderid: " + orderid + ", money: " + money);
-				if ((bool)playerManager)
+				if (playerManager)
 				{
 					SingletonMonoBehaviour<UIManager>.Instance.ShowPage("DanhBienPage");
 					playerManager.SetDanhBienCase(PlayerManager.DanhBienCase.receivedRequestedDanhBien, orderid, money);
@@ -565,7 +565,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			if (myPlayerId == playerid)
 			{
 				PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == toplayerId);
-				if ((bool)playerManager)
+				if (playerManager)
 				{
 					playerManager.SetDanhBienCase(PlayerManager.DanhBienCase.acceptedDanhBien, 0L, 0L);
 				}
@@ -573,7 +573,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			else if (myPlayerId == toplayerId)
 			{
 				PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == playerid);
-				if ((bool)playerManager)
+				if (playerManager)
 				{
 					playerManager.SetDanhBienCase(PlayerManager.DanhBienCase.acceptedDanhBien, 0L, 0L);
 				}
@@ -741,7 +741,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 		{
 			playerIDAnGa = playerID;
 			PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == playerID);
-			if ((bool)playerManager)
+			if (playerManager)
 			{
 				// Effects on our own seat are full size. Effects on other seats are scaled by the
 				// same fixed factor used for every effect here.
@@ -761,7 +761,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 		}
 		playerIDAnChuong = playerAnChuong;
 		PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == playerAnChuong);
-		if ((bool)playerManager)
+		if (playerManager)
 		{
 			GameObject item = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem("AnChuong", playerManager.transform, Vector3.zero, (playerAnChuong == myPlayerId) ? Vector3.one : new Vector3(0.7669903f, 0.7669903f, 0.7669903f));
 			battleEffects.Add(item);
@@ -801,7 +801,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 	private void ShowPhatLuong(int playerID)
 	{
 		PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == playerID);
-		if ((bool)playerManager)
+		if (playerManager)
 		{
 			GameObject item = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem("PhatLuong", playerManager.transform, Vector3.zero, (playerID == myPlayerId) ? Vector3.one : new Vector3(0.7669903f, 0.7669903f, 0.7669903f));
 			battleEffects.Add(item);
@@ -816,7 +816,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			return;
 		}
 		PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == playerID);
-		if ((bool)playerManager)
+		if (playerManager)
 		{
 			GameObject item = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem("CaNhaSangTien", playerManager.transform, Vector3.zero, (playerID == myPlayerId) ? Vector3.one : new Vector3(0.7669903f, 0.7669903f, 0.7669903f));
 			battleEffects.Add(item);
@@ -831,7 +831,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 			return;
 		}
 		PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == playerID);
-		if ((bool)playerManager)
+		if (playerManager)
 		{
 			GameObject item = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem("Thang", playerManager.transform, Vector3.zero, (playerID == myPlayerId) ? Vector3.one : new Vector3(0.7669903f, 0.7669903f, 0.7669903f));
 			battleEffects.Add(item);
@@ -843,7 +843,7 @@ public class UIBacayManager : BSingleton<UIBacayManager>
 		if (playerID != playerIDAnGa)
 		{
 			PlayerManager playerManager = playerManagerList.Find((PlayerManager x) => x.playerID == playerID);
-			if ((bool)playerManager)
+			if (playerManager)
 			{
 				GameObject item = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem("Thua", playerManager.transform, Vector3.zero, (playerID == myPlayerId) ? Vector3.one : new Vector3(0.7669903f, 0.7669903f, 0.7669903f));
 				battleEffects.Add(item);
