@@ -92,10 +92,10 @@ public class PlayerChanLeManager : MonoBehaviour
     /// </summary>
     public void showPlusSubMoneyFromTotal(int textmoney)
     {
-        long c = this.playerInfos.money;
-        c += textmoney;
-        this.playerInfos.money = c;
-        totalMoneyText.text = Utilities.formatMoney(c);
+        long money = this.playerInfos.money;
+        money += textmoney;
+        this.playerInfos.money = money;
+        totalMoneyText.text = Utilities.formatMoney(money);
 
         // subIndex counts the labels still on screen; it is passed as a delay in seconds, so three
         // quick calls show their labels 0, 1 and 2 seconds apart.

@@ -227,9 +227,9 @@ public class UIChanLeManager : BSingleton<UIChanLeManager>
                 {
                     // Each disc is 0 or 1 with even odds, and that value is also the index into
                     // spriteDia.
-                    int a = UnityEngine.Random.value < 0.5 ? 0 : 1;
-                    resultArr[i] = a;
-                    DiaImageList[i].sprite = spriteDia[a];
+                    int discValue = UnityEngine.Random.value < 0.5 ? 0 : 1;
+                    resultArr[i] = discValue;
+                    DiaImageList[i].sprite = spriteDia[discValue];
 
                 }                
                 animMobat.Play("Mobat");
@@ -266,12 +266,12 @@ public class UIChanLeManager : BSingleton<UIChanLeManager>
         {
             int pos = playerInfo.slot.ConvertPosFromServer(mySlot);
             Debug.Log("Player" + pos);
-            var a = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem<PlayerChanLeManager>("Player" + pos);
-            a.Init(playerInfo);
-            a.transform.SetParent(playerPos[pos]);
-            a.transform.localScale = Vector3.one;
-            a.transform.localPosition = Vector3.zero;
-            PlayerChanLeManagerList.Add(a);
+            var seat = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem<PlayerChanLeManager>("Player" + pos);
+            seat.Init(playerInfo);
+            seat.transform.SetParent(playerPos[pos]);
+            seat.transform.localScale = Vector3.one;
+            seat.transform.localPosition = Vector3.zero;
+            PlayerChanLeManagerList.Add(seat);
         }
         isPlay = false;
     }
@@ -281,12 +281,12 @@ public class UIChanLeManager : BSingleton<UIChanLeManager>
     public void OnPlayerEnterRoom(PLAYER_INFOS info)
     {
         int pos = info.slot.ConvertPosFromServer(mySlot);
-        var a = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem<PlayerChanLeManager>("Player" + pos);
-        a.Init(info);
-        a.transform.SetParent(playerPos[pos]);
-        a.transform.localScale = Vector3.one;
-        a.transform.localPosition = Vector3.zero;
-        PlayerChanLeManagerList.Add(a);
+        var seat = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem<PlayerChanLeManager>("Player" + pos);
+        seat.Init(info);
+        seat.transform.SetParent(playerPos[pos]);
+        seat.transform.localScale = Vector3.one;
+        seat.transform.localPosition = Vector3.zero;
+        PlayerChanLeManagerList.Add(seat);
     }
 
     /// <summary>
