@@ -183,17 +183,17 @@ public class MilistonePanel : MonoBehaviour
     void EnterService(RoomServices room) {
         // The amount sent is the rounded slider value. Ruby goes in the third argument and Xu in
         // the second; the other one is zero.
-        long moveguoptojoin = (long)currentValue;
+        long moneyToJoin = (long)currentValue;
         int autoCharge = btnAutoCharge.isOn ? 1 : 0;
         bankObj.SetActive(false);
 
         if (moneyType == CARDDEF.MONEY.Cash_Ruby)
         {
-            BSingleton<UIGameMgr>.Instance.EnterService(room.id, 0, moveguoptojoin, autoCharge);
+            BSingleton<UIGameMgr>.Instance.EnterService(room.id, 0, moneyToJoin, autoCharge);
         }
         else
         {
-            BSingleton<UIGameMgr>.Instance.EnterService(room.id, moveguoptojoin, 0, autoCharge);
+            BSingleton<UIGameMgr>.Instance.EnterService(room.id, moneyToJoin, 0, autoCharge);
         }
     }
 
