@@ -218,18 +218,17 @@ public class UITLMNManager : BSingleton<UITLMNManager>
     /// </summary>
     public static int ConvertPosFromServer(int pos, int mySlot)
     {
-        int myPos = mySlot;
-        if (pos >= myPos)
+        if (pos >= mySlot)
         {
-            return pos - myPos;
+            return pos - mySlot;
         }
 
-        if (pos > myPos)
+        if (pos > mySlot)
         {
             return pos;
         }
 
-        return 4 + pos - myPos;
+        return 4 + pos - mySlot;
     }
 
     public void OnPlayerEnterRoom(PLAYER_INFOS info)
@@ -696,8 +695,7 @@ public class UITLMNManager : BSingleton<UITLMNManager>
 
     private TLMNPlayer GetPlayer(int idPlayer)
     {
-        TLMNPlayer tlmnPlayer = players.Find(p => (p.playerInfos.playerId.Equals(idPlayer)));
-        return tlmnPlayer;
+        return players.Find(p => (p.playerInfos.playerId.Equals(idPlayer)));
     }
 
 
@@ -745,10 +743,10 @@ public class UITLMNManager : BSingleton<UITLMNManager>
 
     public void OnPlayerShowMoneyFromTotal(int idPlayer, long money)
     {
-        TLMNPlayer gkPlayer = players.Find(o => o.playerInfos.playerId.Equals(idPlayer));
-        if (gkPlayer != null)
+        TLMNPlayer player = players.Find(o => o.playerInfos.playerId.Equals(idPlayer));
+        if (player != null)
         {
-            gkPlayer.showPlusSubMoneyFromTotal(money);
+            player.showPlusSubMoneyFromTotal(money);
         }
     }
 
@@ -855,9 +853,9 @@ public class UITLMNManager : BSingleton<UITLMNManager>
                 }
             }
             player.ShowResult();
-            var obj = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem(strActionResult, player.transform, Vector3.zero);
+            var badge = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem(strActionResult, player.transform, Vector3.zero);
             // Badges are tracked so ResetRoom can despawn them.
-            listObjectPool.Add(obj);
+            listObjectPool.Add(badge);
         }
         DisableButtons();
     }
