@@ -94,8 +94,7 @@ public sealed class UITienLenMNProcess : UIGameProcess {
     }
 
     public override void OnGetMatchData (KBEngine.MATCH_DATA matchdata) {
-        var msg = "OnGetMatchData  ";
-        Debug.LogWarningFormat (msg);
+        Debug.LogWarningFormat ("OnGetMatchData  ");
         BSingleton<UITLMNManager>.Instance.OnGetMatchData (matchdata);
     }
 
@@ -107,8 +106,7 @@ public sealed class UITienLenMNProcess : UIGameProcess {
     }
 
     public override void OnScoreGame (List<SCORE_DATA> lstscores) {
-        var msg = string.Format ("onScoreGame  {0} ", lstscores.Count);
-        Debug.LogWarningFormat (msg);
+        Debug.LogWarningFormat (string.Format ("onScoreGame  {0} ", lstscores.Count));
         foreach (var item in lstscores) {
             List<CardInfo> lstCardHint = new List<CardInfo> ();
             if (item.hint != null) {
