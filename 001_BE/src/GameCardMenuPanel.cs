@@ -68,7 +68,7 @@ public class GameCardMenuPanel : BSingleton<GameCardMenuPanel>
 								// The page number is sent negated as the listener key, so MainSlot
 								// (2) becomes -2.
 								int key = -(ushort)page;
-								Event.fireIn (EventName.Avatar.RemoveServiceInfoListenerReq, (ushort)18, key);
+								Event.fireIn (EventName.Avatar.RemoveServiceInfoListenerReq, (ushort)BE.ServiceType.SLOT, key);
 						}
 				}
 
@@ -76,7 +76,7 @@ public class GameCardMenuPanel : BSingleton<GameCardMenuPanel>
 						var page = slotPage (newpageType);
 						if (page > 0) {
 								int key = -(ushort)page;
-								Event.fireIn (EventName.Avatar.AddServiceInfoListenerReq, (ushort)18, key);
+								Event.fireIn (EventName.Avatar.AddServiceInfoListenerReq, (ushort)BE.ServiceType.SLOT, key);
 						}
 				}
 		}
