@@ -183,10 +183,10 @@ public class GameCardMenuPanel : BSingleton<GameCardMenuPanel>
 				if (mData.typeOfButton == GameButtonData.ButtonType.Collumn) {
 						strItem = "GameButton_Collumn";
 				}
-				var image = ContentMgr.Instance.GetItem (strItem);
-				image.name = mData.ImageUrl;
+				var buttonObject = ContentMgr.Instance.GetItem (strItem);
+				buttonObject.name = mData.ImageUrl;
 
-				var menuButton = image.GetComponent<GameButtonItem> ();
+				var menuButton = buttonObject.GetComponent<GameButtonItem> ();
 				menuButton.SetData (mData, null);
 				lstBtns.Add (menuButton);
 		}
@@ -241,10 +241,10 @@ public class GameCardMenuPanel : BSingleton<GameCardMenuPanel>
 						}
 				}
 
-				var obj = ContentMgr.Instance.GetItem ("GameButtonContanner");
-				obj.transform.SetParent (parentList);
-				obj.transform.localScale = Vector3.one;
-				con = obj.GetComponent<GameButtonContanner> ();
+				var containerObject = ContentMgr.Instance.GetItem ("GameButtonContanner");
+				containerObject.transform.SetParent (parentList);
+				containerObject.transform.localScale = Vector3.one;
+				con = containerObject.GetComponent<GameButtonContanner> ();
 				// Cells go two rows to a container, other types one; a pooled container keeps no old count.
 				if (type == GameButtonData.ButtonType.Cell) {
 						con.SetRowCount (2, type);
@@ -297,24 +297,24 @@ public class GameCardMenuPanel : BSingleton<GameCardMenuPanel>
 
 				// Animates a copy, not the container itself, so the layout group keeps the real
 				// position; the copy ignores layout and is destroyed on arrival.
-				Transform go = Instantiate (item);
-				go.SetParent (item.parent);
-				go.GetComponent<CanvasGroup> ().alpha = 1; 
+				Transform copy = Instantiate (item);
+				copy.SetParent (item.parent);
+				copy.GetComponent<CanvasGroup> ().alpha = 1; 
     
-				LayoutElement layout = go.gameObject.AddComponent<LayoutElement> ();
+				LayoutElement layout = copy.gameObject.AddComponent<LayoutElement> ();
     
-				go.position = item.position;
-				go.localScale = Vector3.one;
-				go.GetComponent<RectTransform> ().sizeDelta = item.GetComponent<RectTransform> ().sizeDelta; 
-				go.gameObject.GetComponent<LayoutElement> ().ignoreLayout = true;
+				copy.position = item.position;
+				copy.localScale = Vector3.one;
+				copy.GetComponent<RectTransform> ().sizeDelta = item.GetComponent<RectTransform> ().sizeDelta; 
+				copy.gameObject.GetComponent<LayoutElement> ().ignoreLayout = true;
 				// Starts the copy 350 units to the right of the target.
-				go.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (item.GetComponent<RectTransform> ().anchoredPosition.x + 350, -item.GetComponent<RectTransform> ().anchoredPosition.y);
-				go.transform.position = new Vector3 (go.transform.position.x, item.position.y, go.transform.position.z);
+				copy.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (item.GetComponent<RectTransform> ().anchoredPosition.x + 350, -item.GetComponent<RectTransform> ().anchoredPosition.y);
+				copy.transform.position = new Vector3 (copy.transform.position.x, item.position.y, copy.transform.position.z);
 
-				go.DOMoveY (item.position.y, timeSortPerItem);
-				go.DOMoveX (item.position.x, timeSortPerItem).OnComplete (delegate() {
+				copy.DOMoveY (item.position.y, timeSortPerItem);
+				copy.DOMoveX (item.position.x, timeSortPerItem).OnComplete (delegate() {
 						item.GetComponent<CanvasGroup> ().alpha = 1;
-						Destroy (go.gameObject);
+						Destroy (copy.gameObject);
 				});
 		}
 
