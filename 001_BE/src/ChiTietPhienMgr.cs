@@ -200,20 +200,18 @@ public class ChiTietPhienMgr : SingletonMonoBehaviour<ChiTietPhienMgr>
         // beyond the list stay hidden.
         for (var i = 0; i < lstTai.Length; i++)
         {
-            var index = i;
-            lstTai[index].SetActive(false);
-            if (index < lstHi.Count)
+            lstTai[i].SetActive(false);
+            if (i < lstHi.Count)
             {
-                lstTai[index].UpdatePhien(lstHi[index]);
+                lstTai[i].UpdatePhien(lstHi[i]);
             }
         }
         for (var i = 0; i < lstXiu.Length; i++)
         {
-            var index = i;
-            lstXiu[index].SetActive(false);
-            if (index < lstLow.Count)
+            lstXiu[i].SetActive(false);
+            if (i < lstLow.Count)
             {
-                lstXiu[index].UpdatePhien(lstLow[index]);
+                lstXiu[i].UpdatePhien(lstLow[i]);
             }
         }
         UpdateTotal();

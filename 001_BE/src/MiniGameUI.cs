@@ -98,9 +98,8 @@ public class MiniGameUI : MonoBehaviour
         BackgroundHeightSizeOpen += itemSize * lstData.Count;
         foreach (GameButtonData data in lstData)
         {
-            GameButtonData gameData = data;
-            if (string.IsNullOrEmpty(gameData.ImageUrl)) continue;
-            LoadItem(gameData);
+            if (string.IsNullOrEmpty(data.ImageUrl)) continue;
+            LoadItem(data);
         }
     }
 

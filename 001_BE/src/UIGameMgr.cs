@@ -429,7 +429,7 @@ public class UIGameMgr : BSingleton<UIGameMgr>
             {
                 if (result)
                 {
-                    (SceneSlotGame.Instance as SceneSlotGame).SetSlotData(info);
+                    SceneSlotGame.Instance.SetSlotData(info);
                 }
                 else
                 {

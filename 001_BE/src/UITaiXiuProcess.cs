@@ -155,7 +155,7 @@ public class UITaiXiuProcess : BSingleton<UITaiXiuProcess>
                     if (curState != 0)
                     {
                         UITaiXiuManager.Instance.resetTX();
-                        UITaiXiuManager.Instance.countDownScore((float)info.duration);
+                        UITaiXiuManager.Instance.countDownScore(info.duration);
                         UITaiXiuManager.Instance.countDownBetting_Status(GameData.LanguageData.GetContent(123));
                     }
                     break;
@@ -167,7 +167,7 @@ public class UITaiXiuProcess : BSingleton<UITaiXiuProcess>
                     if (curState != KBEngine.CARDDEF.TAIXIU_STATE.BET)
                     {
                         UITaiXiuManager.Instance.resetTX();
-                        UITaiXiuManager.Instance.countDownBetting((float)info.duration);
+                        UITaiXiuManager.Instance.countDownBetting(info.duration);
                         UITaiXiuManager.Instance.countDownBetting_Status(GameData.LanguageData.GetContent(121));
                     }
                     UITaiXiuManager.Instance.UpdateTX(info);
