@@ -14,25 +14,25 @@ public class DragUIElement : EventTrigger
     {
         // Brings the window in front of its siblings when dragging starts.
         transform.SetAsLastSibling();
-        Vector3 localPos;
+        Vector3 worldPos;
         RectTransformUtility.ScreenPointToWorldPointInRectangle(
-            GetComponent<RectTransform>(), data.position, data.pressEventCamera, out localPos);
+            GetComponent<RectTransform>(), data.position, data.pressEventCamera, out worldPos);
 
-        prePosition = localPos;
+        prePosition = worldPos;
     }
 
     public override void OnDrag(PointerEventData data)
     {
-        Vector3 localPos;
+        Vector3 worldPos;
         RectTransformUtility.ScreenPointToWorldPointInRectangle(
-            GetComponent<RectTransform>(), data.position, data.pressEventCamera, out localPos);
+            GetComponent<RectTransform>(), data.position, data.pressEventCamera, out worldPos);
 
         // Moves by the world-space change since the last event rather than snapping the pivot to
         // the pointer.
-        delta = localPos - prePosition;
+        delta = worldPos - prePosition;
         transform.position += delta;
 
-        prePosition = localPos;
+        prePosition = worldPos;
     }
 
     public override void OnPointerClick(PointerEventData eventData)

@@ -37,7 +37,7 @@ public class JackpotButton : MonoBehaviour {
         else
         {
             isProcess = true;
-            BSingleton<MiniGameMgr>.Instance.CloseMiniGame("JackpotUIPanel",  (bref) =>
+            BSingleton<MiniGameMgr>.Instance.CloseMiniGame("JackpotUIPanel",  (closed) =>
                 {
                     isProcess = false;
                 });

@@ -14,20 +14,20 @@ public class MiniGameDrag : EventTrigger
     {
         SetAsLastSibling();
 
-        Vector3 v3;
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), data.position, data.pressEventCamera, out v3);
-        prePosition = v3;
+        Vector3 worldPos;
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), data.position, data.pressEventCamera, out worldPos);
+        prePosition = worldPos;
 
         isDragging = true;
     }
 
     public override void OnDrag(PointerEventData data)
     {
-        Vector3 v3;
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), data.position, data.pressEventCamera, out v3);
-        delta = v3 - prePosition;
+        Vector3 worldPos;
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), data.position, data.pressEventCamera, out worldPos);
+        delta = worldPos - prePosition;
         transform.position = transform.position + delta;
-        prePosition = v3;
+        prePosition = worldPos;
     }
 
     public override void OnPointerClick(PointerEventData eventData)
@@ -46,9 +46,9 @@ public class MiniGameDrag : EventTrigger
             || transform.localPosition.x > 960
             || transform.localPosition.x < -960)
         {
-            BSingleton<MiniGameMgr>.Instance.CloseMiniGame(gameObject.name, (bref) =>
+            BSingleton<MiniGameMgr>.Instance.CloseMiniGame(gameObject.name, (closed) =>
             {
-                if (!bref)
+                if (!closed)
                 {
                     SingletonMonoBehaviour<UIManager>.Instance.ClosePanel(gameObject.name);
                 }

@@ -10,18 +10,18 @@ public class MiniGameDragTaiXiu : EventTrigger
     {
         SetAsLastSibling();
 
-        Vector3 vector2d;
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), data.position, data.pressEventCamera, out vector2d);
-        prePosition2D = vector2d;
+        Vector3 worldPos;
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), data.position, data.pressEventCamera, out worldPos);
+        prePosition2D = worldPos;
     }
 
     public override void OnDrag(PointerEventData data)
     {
-        Vector3 vector2d;
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), data.position, data.pressEventCamera, out vector2d);
-        delta2D = vector2d - prePosition2D;
+        Vector3 worldPos;
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(GetComponent<RectTransform>(), data.position, data.pressEventCamera, out worldPos);
+        delta2D = worldPos - prePosition2D;
         transform.position = transform.position + delta2D;
-        prePosition2D = vector2d;
+        prePosition2D = worldPos;
     }
 
     public override void OnEndDrag(PointerEventData eventData)
