@@ -224,8 +224,8 @@ public class GameButtonItem : MonoBehaviour
             case 3:
                 // Type 3 needs a Machine entry for objectName; if none, show an error popup and
                 // reset the state through finishedLoad(false).
-                GameData.Slot.Machine gameObject = GameData.Slot.Machine.GetItem(this.objectName);
-                if(gameObject == null)
+                GameData.Slot.Machine machine = GameData.Slot.Machine.GetItem(this.objectName);
+                if(machine == null)
                 {
                     MessageMgr.ShowPopup(20008, 20009, objectName);
                     finishedLoad(false);
@@ -253,11 +253,11 @@ public class GameButtonItem : MonoBehaviour
         }
 
         // Progress is clamped to 0..1 before use; e.g. 0.456 shows 46%.
-        float p = Mathf.Clamp01(progress);
-        imgDownloading.fillAmount = p;
+        float fraction = Mathf.Clamp01(progress);
+        imgDownloading.fillAmount = fraction;
         if (loadPercent != null)
         {
-            loadPercent.text = Mathf.Round(p * 100).ToString() + "%";
+            loadPercent.text = Mathf.Round(fraction * 100).ToString() + "%";
         }
 
     }
@@ -320,9 +320,9 @@ public class GameButtonItem : MonoBehaviour
     /// </summary>
     public void UpdateTextInfo(string objectName, List < object > lstText)
     {
-        List<object> lst = new List<object>() { this.objectName, objectName };
-        lst.AddRange(lstText);
-        Utils.Logger.LogDebug(lst);
+        List<object> logArgs = new List<object>() { this.objectName, objectName };
+        logArgs.AddRange(lstText);
+        Utils.Logger.LogDebug(logArgs);
         if (this.objectName.ToLower() != objectName.ToLower())
         {
             return;

@@ -180,9 +180,9 @@ public class JackpotUIPanelMgr : BSingleton<JackpotUIPanelMgr>
             itemObject.transform.localPosition = new Vector3(0, 0, 0);
             itemObject.transform.localScale = Vector3.one;
 
-            JackpotPanelItem component = itemObject.GetComponent<JackpotPanelItem>();
-            lstItem.Add(component);
-            component.SetInfo(string.Empty, item.gameName, item.Money);
+            JackpotPanelItem panelItem = itemObject.GetComponent<JackpotPanelItem>();
+            lstItem.Add(panelItem);
+            panelItem.SetInfo(string.Empty, item.gameName, item.Money);
         }
 
         gameObject.GetComponentInChildren<ScrollRect>().verticalNormalizedPosition = 1;

@@ -12,7 +12,7 @@ public class MiniGameMgr : BSingleton<MiniGameMgr>
     public static readonly string OnMiniGameOpen = "MiniGameMgr.OnMiniGameOpen";
     public static readonly string OnMiniGameClose = "MiniGameMgr.OnMiniGameClose";
 
-    GameObject zObj;
+    GameObject spawnedGame;
 
     int _lastSiblingIndex = 0;
 
@@ -131,23 +131,23 @@ public class MiniGameMgr : BSingleton<MiniGameMgr>
 
     public void GetItem(string key, System.Action<GameObject> callback, System.Action<int, float> progress = null)
 	{
-        Action<GameObject> fShowWorldParticle = (go) =>
+        Action<GameObject> onPrefabLoaded = (go) =>
         {
             if(go != null && canvasParent != null)
             {                
-                zObj = LeanPool.Spawn(go);
-                zObj.transform.SetParent(canvasParent);
-                zObj.transform.localScale = Vector3.one;
-                RectTransform rect = zObj.GetComponent<RectTransform>();
+                spawnedGame = LeanPool.Spawn(go);
+                spawnedGame.transform.SetParent(canvasParent);
+                spawnedGame.transform.localScale = Vector3.one;
+                RectTransform rect = spawnedGame.GetComponent<RectTransform>();
                 rect.anchorMin = new Vector2(0.0f, 0);
                 rect.anchorMax = new Vector2(1, 1);
                 rect.offsetMin = new Vector2(0, 0);
                 rect.offsetMax = new Vector2(0, 0);
                 rect.localPosition = new Vector3(rect.localPosition.x, rect.localPosition.y, 0);
-                zObj.transform.SetAsLastSibling();
-                _lastSiblingIndex = zObj.transform.GetSiblingIndex();
+                spawnedGame.transform.SetAsLastSibling();
+                _lastSiblingIndex = spawnedGame.transform.GetSiblingIndex();
 
-                callback(zObj);
+                callback(spawnedGame);
             }
             else
             {
@@ -157,11 +157,11 @@ public class MiniGameMgr : BSingleton<MiniGameMgr>
 
         if (!LocalConfig.Ins.useAssetBunlde)
         {
-            SingletonMonoBehaviour<LoadAssets>.Instance.LoadResouce<GameObject>("MiniGames/" + key + "/" + key, fShowWorldParticle, progress);
+            SingletonMonoBehaviour<LoadAssets>.Instance.LoadResouce<GameObject>("MiniGames/" + key + "/" + key, onPrefabLoaded, progress);
         }
         else
         {
-            SingletonMonoBehaviour<LoadAssets>.Instance.LoadResouce<GameObject>(key, fShowWorldParticle, progress);
+            SingletonMonoBehaviour<LoadAssets>.Instance.LoadResouce<GameObject>(key, onPrefabLoaded, progress);
         }
     }
 
@@ -266,8 +266,8 @@ public class MiniGameMgr : BSingleton<MiniGameMgr>
         }
         miItem.Close((isClose) =>
         {
-            MiniGameItem miItem_1 = miniGames.Values.FirstOrDefault(x => x.activeSelf == true);
-            isMiniGameOpen = (miItem_1 != null);
+            MiniGameItem openItem = miniGames.Values.FirstOrDefault(x => x.activeSelf == true);
+            isMiniGameOpen = (openItem != null);
 
             if (isClose)
             {
