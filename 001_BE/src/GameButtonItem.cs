@@ -210,18 +210,18 @@ public class GameButtonItem : MonoBehaviour
         }
         switch (gameType)
         {
-            case 0:
+            case (int)GameType.Room:
                 BSingleton<UIGameMgr>.Instance.SetGameType(this.gameId);
                 break;
-            case 1://slots
+            case (int)GameType.Slot://slots
                 this.SetState(GameButtonItem.State.downloading);
                 BSingleton<UIGameMgr>.Instance.SlotEnter(this.objectName, this.finishedLoad, this.LoadingProgress);
                 break;
-            case 2://MiniGame
+            case (int)GameType.MiniGame://MiniGame
                 this.SetState(GameButtonItem.State.downloading);
                 BSingleton<MiniGameMgr>.Instance.OpenMiniGame(objectName, this.finishedLoad, this.LoadingProgress);
                 break;
-            case 3:
+            case (int)GameType.MiniSlot:
                 // Type 3 needs a Machine entry for objectName; if none, show an error popup and
                 // reset the state through finishedLoad(false).
                 GameData.Slot.Machine machine = GameData.Slot.Machine.GetItem(this.objectName);

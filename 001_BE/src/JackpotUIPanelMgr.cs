@@ -66,13 +66,13 @@ public class JackpotUIPanelMgr : BSingleton<JackpotUIPanelMgr>
         if (oldboard > -1)
         {
             int slottype = -(((ushort)oldboard << 16) | 0);
-            KBEngine.Event.fireIn(EventName.Avatar.RemoveServiceInfoListenerReq, (object)(ushort)18, (object)slottype);
+            KBEngine.Event.fireIn(EventName.Avatar.RemoveServiceInfoListenerReq, (object)(ushort)BE.ServiceType.SLOT, (object)slottype);
         }
 
         if (newboard > -1)
         {
             int slottype = -(((ushort)newboard << 16) | 0);
-            KBEngine.Event.fireIn(EventName.Avatar.AddServiceInfoListenerReq, (object)(ushort)18, (object)slottype);
+            KBEngine.Event.fireIn(EventName.Avatar.AddServiceInfoListenerReq, (object)(ushort)BE.ServiceType.SLOT, (object)slottype);
         }
     }
 

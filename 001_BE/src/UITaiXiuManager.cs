@@ -347,11 +347,11 @@ public class UITaiXiuManager : BSingleton<UITaiXiuManager> {
         camDice3D.enabled = false;
         iscamDice3DShowing = false;
 
-        txtXiuCCU.text = info.team[0].ToString();
-        txtXiuTotalBeted.text = Utilities.formatMoney(info.bet[0]);
+        txtXiuCCU.text = info.team[(int)TaiXiuInDex.xiu].ToString();
+        txtXiuTotalBeted.text = Utilities.formatMoney(info.bet[(int)TaiXiuInDex.xiu]);
 
-        txtTaiCCU.text = info.team[1].ToString();
-        txtTaiTotalBeted.text = Utilities.formatMoney(info.bet[1]);
+        txtTaiCCU.text = info.team[(int)TaiXiuInDex.tai].ToString();
+        txtTaiTotalBeted.text = Utilities.formatMoney(info.bet[(int)TaiXiuInDex.tai]);
     }
 
     public void OnGetTXBetInfo(long low_team, long hi_team)

@@ -122,7 +122,7 @@ public class UITaiXiuProcess : BSingleton<UITaiXiuProcess>
             return;
         }
 
-        if (gameid != 13)
+        if (gameid != (ushort)KBEngine.GameType.TAIXIU)
             return;
 
         // A listener response is a full resend: the panel is reset, then the info and the bet
@@ -152,7 +152,7 @@ public class UITaiXiuProcess : BSingleton<UITaiXiuProcess>
         {
             case KBEngine.CARDDEF.TAIXIU_STATE.WAIT: //End and Wait
                 {
-                    if (curState != 0)
+                    if (curState != KBEngine.CARDDEF.TAIXIU_STATE.WAIT)
                     {
                         UITaiXiuManager.Instance.resetTX();
                         UITaiXiuManager.Instance.countDownScore(info.duration);
@@ -278,7 +278,7 @@ public class UITaiXiuProcess : BSingleton<UITaiXiuProcess>
     {
         // Money type 0 puts the amount in the gold slot, and any other type puts it in the cash
         // slot. The last argument is 1 here and 0 in DatXiu.
-        if (moneyType == 0)
+        if (moneyType == KBEngine.CARDDEF.MONEY.Gold_Xu_Bac)
         {
             DatCua(serviceId, money, 0, 1);
         }
@@ -289,7 +289,7 @@ public class UITaiXiuProcess : BSingleton<UITaiXiuProcess>
     }
     public void DatXiu(long money)
     {
-        if (moneyType == 0)
+        if (moneyType == KBEngine.CARDDEF.MONEY.Gold_Xu_Bac)
         {
             DatCua(serviceId, money, 0, 0);
         }
