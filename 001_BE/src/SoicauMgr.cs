@@ -129,11 +129,11 @@ public class SoicauMgr : SingletonMonoBehaviour<SoicauMgr>
         listOneNode.Clear();
 
         int maxLength = 20;
-        float len = 10.5f;
+        float midScore = 10.5f;
 
         int start = (results.Count < maxLength) ? 0 : results.Count - maxLength;
         // Vertical distance between the score-3 and score-18 labels, covering 15 points of sum.
-        float desvY = score18.transform.localPosition.y - score3.transform.localPosition.y;
+        float spanY = score18.transform.localPosition.y - score3.transform.localPosition.y;
         lineSum.Points = new Vector2[results.Count - start];
         for (int i = start; i < results.Count; ++i)
         {
@@ -143,8 +143,8 @@ public class SoicauMgr : SingletonMonoBehaviour<SoicauMgr>
             node.transform.localScale = Vector3.one;
             node.GetComponentInChildren<Text>().text = score.ToString();
             // x steps 40.6 per round from -403.2, so the 20th marker sits at 368.2. y = (score -
-            // 10.5) * desvY / 15, which puts a sum of 3 and a sum of 18 exactly desvY apart.
-            Vector3 nextPos = new Vector3(-403.2f + 40.6f * (i - start), (score - len) * desvY / 15f, 0f);
+            // 10.5) * spanY / 15, which puts a sum of 3 and a sum of 18 exactly spanY apart.
+            Vector3 nextPos = new Vector3(-403.2f + 40.6f * (i - start), (score - midScore) * spanY / 15f, 0f);
             node.transform.localPosition = nextPos;
             lineSum.Points[i - start] = nextPos;
             listOneNode.Add(node);

@@ -224,10 +224,10 @@ public class UIGameMgr : BSingleton<UIGameMgr>
         ushort tempserviceId = ChatServiceId(serviceId);
         if (tempserviceId == 0) return 0;
         // PlayerPrefs stores an int, so the time is cast back to UInt32; a missing key reads as 0.
-        UInt32 nBacayServiceTypeLastTime = ((UInt32)PlayerPrefs.GetInt("lastTimeChat" + tempserviceId.ToString(), 0));
-        UInt32 nBacayXuBacWorldLastTime = ((UInt32)PlayerPrefs.GetInt("worldlastTimeChat" + tempserviceId.ToString(), 0));
-        Logger.LogDebug(tempserviceId, nBacayServiceTypeLastTime, nBacayXuBacWorldLastTime, "Infor: ", serviceId, tempServiceId, (ushort)gameType);
-        Event.fireIn(EventName.Avatar.AddChatListenerReq, tempserviceId, nBacayServiceTypeLastTime, nBacayXuBacWorldLastTime);
+        UInt32 serviceLastTime = ((UInt32)PlayerPrefs.GetInt("lastTimeChat" + tempserviceId.ToString(), 0));
+        UInt32 worldLastTime = ((UInt32)PlayerPrefs.GetInt("worldlastTimeChat" + tempserviceId.ToString(), 0));
+        Logger.LogDebug(tempserviceId, serviceLastTime, worldLastTime, "Infor: ", serviceId, tempServiceId, (ushort)gameType);
+        Event.fireIn(EventName.Avatar.AddChatListenerReq, tempserviceId, serviceLastTime, worldLastTime);
 
         if (tempServiceId > 0)
             return (byte)SERVICELISTTYPE.SERVICE;

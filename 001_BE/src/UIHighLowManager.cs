@@ -207,23 +207,23 @@ public class UIHighLowManager : SingletonMonoBehaviour<UIHighLowManager>
     /// </summary>
     private int CompareCard(CardInfo card1, CardInfo card2)
     {
-        int x = card1.cardnumber;
-        int y = card2.cardnumber;
+        int rank1 = card1.cardnumber;
+        int rank2 = card2.cardnumber;
 
-        if (x == 1)
+        if (rank1 == 1)
         {
-            x = 14;
+            rank1 = 14;
         }
 
-        if (y == 1)
+        if (rank2 == 1)
         {
-            y = 14;
+            rank2 = 14;
         }
-        if (x < y)
+        if (rank1 < rank2)
         {
             return -1;
         }
-        else if (x > y)
+        else if (rank1 > rank2)
         {
             return 1;
         }

@@ -256,10 +256,10 @@ public class UITaiXiuManager : BSingleton<UITaiXiuManager> {
         // the dice follow the anchor every frame.
         if(isMove || dragObj != null && dragObj.isDragging)
         {
-            Vector3 r = Camera.main.WorldToScreenPoint(anchorTaiXiu.position);
+            Vector3 screenPos = Camera.main.WorldToScreenPoint(anchorTaiXiu.position);
             // Keeps the dice under the panel's anchor by mapping its screen point into the dice
             // camera at the dice's current depth.
-            transDiceDrag.position = camDice3D.ScreenToWorldPoint (new Vector3(r.x, r.y, transDiceDrag.localPosition.z));
+            transDiceDrag.position = camDice3D.ScreenToWorldPoint (new Vector3(screenPos.x, screenPos.y, transDiceDrag.localPosition.z));
         }
     }
 #endregion
