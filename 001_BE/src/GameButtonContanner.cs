@@ -44,8 +44,8 @@ public class GameButtonContanner : MonoBehaviour {
     return true;
   }
 
-  public void SetActive(bool a) {
-    this.gameObject.SetActive(a);
+  public void SetActive(bool active) {
+    this.gameObject.SetActive(active);
   }
 
   public bool isActive() {

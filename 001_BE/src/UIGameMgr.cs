@@ -211,9 +211,9 @@ public class UIGameMgr : BSingleton<UIGameMgr>
     }
     public void Chat(byte channelId, ushort serviceId, string message)
     {
-        ushort tempserviceId = ChatServiceId(serviceId);
-        if (tempserviceId == 0) return;
-        Event.fireIn(EventName.Avatar.ChatReq, channelId, tempserviceId, message);
+        ushort chatServiceId = ChatServiceId(serviceId);
+        if (chatServiceId == 0) return;
+        Event.fireIn(EventName.Avatar.ChatReq, channelId, chatServiceId, message);
     }
     /// <summary>
     /// Sends the last seen chat times stored per service so only newer history is requested. The
@@ -221,13 +221,13 @@ public class UIGameMgr : BSingleton<UIGameMgr>
     /// </summary>
     public byte AddChatListener(ushort serviceId)
     {
-        ushort tempserviceId = ChatServiceId(serviceId);
-        if (tempserviceId == 0) return 0;
+        ushort chatServiceId = ChatServiceId(serviceId);
+        if (chatServiceId == 0) return 0;
         // PlayerPrefs stores an int, so the time is cast back to UInt32; a missing key reads as 0.
-        UInt32 serviceLastTime = ((UInt32)PlayerPrefs.GetInt("lastTimeChat" + tempserviceId.ToString(), 0));
-        UInt32 worldLastTime = ((UInt32)PlayerPrefs.GetInt("worldlastTimeChat" + tempserviceId.ToString(), 0));
-        Logger.LogDebug(tempserviceId, serviceLastTime, worldLastTime, "Infor: ", serviceId, tempServiceId, (ushort)gameType);
-        Event.fireIn(EventName.Avatar.AddChatListenerReq, tempserviceId, serviceLastTime, worldLastTime);
+        UInt32 serviceLastTime = ((UInt32)PlayerPrefs.GetInt("lastTimeChat" + chatServiceId.ToString(), 0));
+        UInt32 worldLastTime = ((UInt32)PlayerPrefs.GetInt("worldlastTimeChat" + chatServiceId.ToString(), 0));
+        Logger.LogDebug(chatServiceId, serviceLastTime, worldLastTime, "Infor: ", serviceId, tempServiceId, (ushort)gameType);
+        Event.fireIn(EventName.Avatar.AddChatListenerReq, chatServiceId, serviceLastTime, worldLastTime);
 
         if (tempServiceId > 0)
             return (byte)SERVICELISTTYPE.SERVICE;
@@ -236,9 +236,9 @@ public class UIGameMgr : BSingleton<UIGameMgr>
     }
     public void RemoveChatListener(ushort serviceId)
     {
-        ushort tempserviceId = ChatServiceId(serviceId);
-        if (tempserviceId == 0) return;
-        Event.fireIn(EventName.Avatar.RemoveChatListenerReq, tempserviceId);
+        ushort chatServiceId = ChatServiceId(serviceId);
+        if (chatServiceId == 0) return;
+        Event.fireIn(EventName.Avatar.RemoveChatListenerReq, chatServiceId);
     }
     public void ShowTextID(byte channelId, UInt32 textId)
     {
