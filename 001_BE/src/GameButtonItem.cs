@@ -210,22 +210,22 @@ public class GameButtonItem : MonoBehaviour
         }
         switch (gameType)
         {
-            case 0:
+            case (int)GameType.Room:
                 BSingleton<UIGameMgr>.Instance.SetGameType(this.gameId);
                 break;
-            case 1://slots
+            case (int)GameType.Slot://slots
                 this.SetState(GameButtonItem.State.downloading);
                 BSingleton<UIGameMgr>.Instance.SlotEnter(this.objectName, this.finishedLoad, this.LoadingProgress);
                 break;
-            case 2://MiniGame
+            case (int)GameType.MiniGame://MiniGame
                 this.SetState(GameButtonItem.State.downloading);
                 BSingleton<MiniGameMgr>.Instance.OpenMiniGame(objectName, this.finishedLoad, this.LoadingProgress);
                 break;
-            case 3:
+            case (int)GameType.MiniSlot:
                 // Type 3 needs a Machine entry for objectName; if none, show an error popup and
                 // reset the state through finishedLoad(false).
-                GameData.Slot.Machine gameObject = GameData.Slot.Machine.GetItem(this.objectName);
-                if(gameObject == null)
+                GameData.Slot.Machine machine = GameData.Slot.Machine.GetItem(this.objectName);
+                if(machine == null)
                 {
                     MessageMgr.ShowPopup(20008, 20009, objectName);
                     finishedLoad(false);
@@ -253,11 +253,11 @@ public class GameButtonItem : MonoBehaviour
         }
 
         // Progress is clamped to 0..1 before use; e.g. 0.456 shows 46%.
-        float p = Mathf.Clamp01(progress);
-        imgDownloading.fillAmount = p;
+        float fraction = Mathf.Clamp01(progress);
+        imgDownloading.fillAmount = fraction;
         if (loadPercent != null)
         {
-            loadPercent.text = Mathf.Round(p * 100).ToString() + "%";
+            loadPercent.text = Mathf.Round(fraction * 100).ToString() + "%";
         }
 
     }
@@ -320,9 +320,9 @@ public class GameButtonItem : MonoBehaviour
     /// </summary>
     public void UpdateTextInfo(string objectName, List < object > lstText)
     {
-        List<object> lst = new List<object>() { this.objectName, objectName };
-        lst.AddRange(lstText);
-        Utils.Logger.LogDebug(lst);
+        List<object> logArgs = new List<object>() { this.objectName, objectName };
+        logArgs.AddRange(lstText);
+        Utils.Logger.LogDebug(logArgs);
         if (this.objectName.ToLower() != objectName.ToLower())
         {
             return;

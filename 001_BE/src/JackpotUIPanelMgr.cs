@@ -66,13 +66,13 @@ public class JackpotUIPanelMgr : BSingleton<JackpotUIPanelMgr>
         if (oldboard > -1)
         {
             int slottype = -(((ushort)oldboard << 16) | 0);
-            KBEngine.Event.fireIn(EventName.Avatar.RemoveServiceInfoListenerReq, (object)(ushort)18, (object)slottype);
+            KBEngine.Event.fireIn(EventName.Avatar.RemoveServiceInfoListenerReq, (object)(ushort)BE.ServiceType.SLOT, (object)slottype);
         }
 
         if (newboard > -1)
         {
             int slottype = -(((ushort)newboard << 16) | 0);
-            KBEngine.Event.fireIn(EventName.Avatar.AddServiceInfoListenerReq, (object)(ushort)18, (object)slottype);
+            KBEngine.Event.fireIn(EventName.Avatar.AddServiceInfoListenerReq, (object)(ushort)BE.ServiceType.SLOT, (object)slottype);
         }
     }
 
@@ -180,9 +180,9 @@ public class JackpotUIPanelMgr : BSingleton<JackpotUIPanelMgr>
             itemObject.transform.localPosition = new Vector3(0, 0, 0);
             itemObject.transform.localScale = Vector3.one;
 
-            JackpotPanelItem component = itemObject.GetComponent<JackpotPanelItem>();
-            lstItem.Add(component);
-            component.SetInfo(string.Empty, item.gameName, item.Money);
+            JackpotPanelItem panelItem = itemObject.GetComponent<JackpotPanelItem>();
+            lstItem.Add(panelItem);
+            panelItem.SetInfo(string.Empty, item.gameName, item.Money);
         }
 
         gameObject.GetComponentInChildren<ScrollRect>().verticalNormalizedPosition = 1;

@@ -256,10 +256,10 @@ public class UITaiXiuManager : BSingleton<UITaiXiuManager> {
         // the dice follow the anchor every frame.
         if(isMove || dragObj != null && dragObj.isDragging)
         {
-            Vector3 r = Camera.main.WorldToScreenPoint(anchorTaiXiu.position);
+            Vector3 screenPos = Camera.main.WorldToScreenPoint(anchorTaiXiu.position);
             // Keeps the dice under the panel's anchor by mapping its screen point into the dice
             // camera at the dice's current depth.
-            transDiceDrag.position = camDice3D.ScreenToWorldPoint (new Vector3(r.x, r.y, transDiceDrag.localPosition.z));
+            transDiceDrag.position = camDice3D.ScreenToWorldPoint (new Vector3(screenPos.x, screenPos.y, transDiceDrag.localPosition.z));
         }
     }
 #endregion
@@ -347,11 +347,11 @@ public class UITaiXiuManager : BSingleton<UITaiXiuManager> {
         camDice3D.enabled = false;
         iscamDice3DShowing = false;
 
-        txtXiuCCU.text = info.team[0].ToString();
-        txtXiuTotalBeted.text = Utilities.formatMoney(info.bet[0]);
+        txtXiuCCU.text = info.team[(int)TaiXiuInDex.xiu].ToString();
+        txtXiuTotalBeted.text = Utilities.formatMoney(info.bet[(int)TaiXiuInDex.xiu]);
 
-        txtTaiCCU.text = info.team[1].ToString();
-        txtTaiTotalBeted.text = Utilities.formatMoney(info.bet[1]);
+        txtTaiCCU.text = info.team[(int)TaiXiuInDex.tai].ToString();
+        txtTaiTotalBeted.text = Utilities.formatMoney(info.bet[(int)TaiXiuInDex.tai]);
     }
 
     public void OnGetTXBetInfo(long low_team, long hi_team)
