@@ -209,8 +209,8 @@ public class BankCashout : BSingleton<BankCashout>
             textMsg.text = GameData.ErrorMaps.GetDesc("bankcashout", 102);// Số tiền không hợp lệ!!
             return;
         }
-        double tmp = sotien % 1000;
-        if (tmp > 0)
+        double remainder = sotien % 1000;
+        if (remainder > 0)
         {
             textMsg.text = GameData.ErrorMaps.GetDesc("bankcashout", 103);// Số tiền phải là bội số của 1000!!
             return;

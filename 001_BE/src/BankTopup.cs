@@ -259,9 +259,9 @@ public class BankTopup : BSingleton<BankTopup> {
                 // Reset scale because pooled objects keep a scale from their previous parent.
                 cardobj.transform.SetParent(ListParent);// doi parent
                 cardobj.transform.localScale = Vector3.one;
-                CardInfoitem cardback = cardobj.GetComponent<CardInfoitem>();
-                lstCardInfos.Add(cardback);
-                cardback.SetInfo(p);
+                CardInfoitem cardItem = cardobj.GetComponent<CardInfoitem>();
+                lstCardInfos.Add(cardItem);
+                cardItem.SetInfo(p);
             }
             ShowPriceOptions();
         };
