@@ -247,8 +247,8 @@ public class VNCard : BSingleton<VNCard>
     {
         if (orderRes.error == 0)
         {
-            RendaLia.BillingInput minput = new RendaLia.BillingInput("cardcharge", orderRes.orderID, orderRes.shortOrderID, orderRes.timeout, napthe);
-            ClientApp.Misrv.BillingRequest<MarketMgr.DataOutput>(minput, (int error, MarketMgr.DataOutput reOut) =>
+            RendaLia.BillingInput billInput = new RendaLia.BillingInput("cardcharge", orderRes.orderID, orderRes.shortOrderID, orderRes.timeout, napthe);
+            ClientApp.Misrv.BillingRequest<MarketMgr.DataOutput>(billInput, (int error, MarketMgr.DataOutput reOut) =>
             {
                 // Success (1) leaves the wait panel open; OnChargeResp closes it when the charge
                 // result arrives.
@@ -323,10 +323,10 @@ public class VNCard : BSingleton<VNCard>
             lstPackages = ClientApp.gameConfig.GetPackages((byte)RendaLia.PackageType.Card, (byte)MarketMgr.Ins.MoneyType);
             foreach (var pack in lstPackages)
             {
-                GameObject obj = Lean.LeanPool.Spawn(objCardItem);
-                obj.transform.SetParent(ListParent);
-                obj.transform.localScale = Vector3.one;
-                CardInfoitem item = obj.GetComponent<CardInfoitem>();
+                GameObject cardObj = Lean.LeanPool.Spawn(objCardItem);
+                cardObj.transform.SetParent(ListParent);
+                cardObj.transform.localScale = Vector3.one;
+                CardInfoitem item = cardObj.GetComponent<CardInfoitem>();
                 lstCardInfos.Add(item);
                 item.SetInfo(pack);
             }
@@ -454,8 +454,8 @@ public void FillData(string partnerName, string serial,string code)
     
     // Fills the form from a viewed card. A name not in the list makes IndexOf return -1, and the
     // dropdown value is set to that.
-    var m = lstProviders.FirstOrDefault(x => x.Name == partnerName);
-    drpProvider.value = lstProviders.IndexOf(m);
+    var provider = lstProviders.FirstOrDefault(x => x.Name == partnerName);
+    drpProvider.value = lstProviders.IndexOf(provider);
 }
 
 }

@@ -178,7 +178,7 @@ public class VNGetCard : BSingleton<VNGetCard>
     {
         // lstPacks holds the packages the price dropdown lists, in its order.
         var product = lstPacks[drpMenhGia.value];
-        var cart = lstProviders[drpProvider.value];
+        var provider = lstProviders[drpProvider.value];
         int soluong = 0;
         int.TryParse(inputNumber.text, out soluong);
         // A maxPurchase of 0 means the default limit of 3 cards.
@@ -195,7 +195,7 @@ public class VNGetCard : BSingleton<VNGetCard>
             MessageMgr.ShowPopup(GameData.LanguageData.FixMessID.ThongBaoId, 20024);
         });
 
-        VNGetCardInput buy = new VNGetCardInput(product.packageId) { partner = cart.Keycode, amount = product.VNDPrice, quatity = soluong };
+        VNGetCardInput buy = new VNGetCardInput(product.packageId) { partner = provider.Keycode, amount = product.VNDPrice, quatity = soluong };
         // No order id is sent here; buying a card does not use the order request step.
         RendaLia.BillingInput billInput = new RendaLia.BillingInput("buycard", string.Empty, string.Empty, 0, buy);
 
@@ -239,10 +239,10 @@ public class VNGetCard : BSingleton<VNGetCard>
             lstPacks = ClientApp.gameConfig.GetPackages((byte)RendaLia.PackageType.GetCard, (byte)MarketMgr.Ins.MoneyType);
             foreach (var pack in lstPacks)
             {
-                GameObject obj = Lean.LeanPool.Spawn(objCardItem);
-                obj.transform.SetParent(CardinfoContent);
-                obj.transform.localScale = Vector3.one;
-                CardInfoitem item = obj.GetComponent<CardInfoitem>();
+                GameObject cardObj = Lean.LeanPool.Spawn(objCardItem);
+                cardObj.transform.SetParent(CardinfoContent);
+                cardObj.transform.localScale = Vector3.one;
+                CardInfoitem item = cardObj.GetComponent<CardInfoitem>();
                 lstCardInfos.Add(item);
                 item.SetInfo(pack);
             }
