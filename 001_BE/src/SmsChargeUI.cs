@@ -93,13 +93,13 @@ public class SmsChargeUI : BSingleton<SmsChargeUI>
 
     void BillingRequest(MarketMgr.SMSCache sms, RendaLia.ChargePackageInfo pack)
     {
-        RendaLia.BillingInput minput = new RendaLia.BillingInput("smscharge", sms.orderid, sms.shortOrderId, sms.timeOut, datainput);
+        RendaLia.BillingInput billInput = new RendaLia.BillingInput("smscharge", sms.orderid, sms.shortOrderId, sms.timeOut, datainput);
 
         // The row is looked up before the request is sent, so the reply updates the row that was
         // clicked.
         smschargeItemUI uiitem = lstItems.Find(x => x.packageId == datainput.packageId);
 
-        ClientApp.Misrv.BillingRequest<MarketMgr.DataOutput>(minput, (int error, MarketMgr.DataOutput reOut) =>
+        ClientApp.Misrv.BillingRequest<MarketMgr.DataOutput>(billInput, (int error, MarketMgr.DataOutput reOut) =>
         {
             // Here a billing error of 1 means success; any other value is looked up as an error
             // message.

@@ -24,9 +24,9 @@ public class ViewCardUI : BSingleton<ViewCardUI> {
         string[] lstCard = cardList.Split(',');
         foreach (var v in lstCard)
         {
-            string[] arr = v.Split('|');
+            string[] fields = v.Split('|');
 
-            if (arr.Length >= 4)
+            if (fields.Length >= 4)
             {
                 // Loading is asynchronous, so cards may appear in a different order from the list.
                 SingletonMonoBehaviour<LoadAssets>.Instance.LoadInstantiateResouce("ViewCardInfo", 
@@ -36,7 +36,7 @@ public class ViewCardUI : BSingleton<ViewCardUI> {
                         cardobj.transform.SetParent(ViewCardContent);
                         cardobj.transform.localScale = Vector3.one;
                         var cardUI = cardobj.GetComponent<ViewCardInfoUI>();
-                        cardUI.ShowData(arr[0], arr[1], arr[2], arr[3]);
+                        cardUI.ShowData(fields[0], fields[1], fields[2], fields[3]);
                     }
                 });
             }
