@@ -35,7 +35,7 @@ public class DichvuList : MonoBehaviour {
         // A value with a toggle turns it on and its handler is expected to open the tab; larger
         // values, like None, open directly.
         if (tabEnum< toggles.Length)
-            toggles[(int)tabEnum].isOn = true;
+            toggles[tabEnum].isOn = true;
         else
             OpenTab((TabEnum)tabEnum);
     }
