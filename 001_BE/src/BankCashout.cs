@@ -93,7 +93,7 @@ public class BankCashout : BSingleton<BankCashout>
         // already 0 raises no change event, so the bank list and labels would stay unset.
         OnPaymentMethodChagneValue(0);
         // With no package found, pack stays null and CashOut refuses every request.
-        var packs = ClientApp.gameConfig.GetPackages(9, 1);
+        var packs = ClientApp.gameConfig.GetPackages(9, (byte)CARDDEF.MONEY.Cash_Ruby);
         if (packs != null && packs.Count > 0)
         {
             pack = packs[0];

@@ -47,11 +47,11 @@ public class CardInfoitem : MonoBehaviour {
         // unit 1 shows the ruby icon, unit 0 the other; any other value hides both.
         if (iconRuby != null)
         {
-            iconRuby.gameObject.SetActive(info.unit == 1);
+            iconRuby.gameObject.SetActive(info.unit == (byte)KBEngine.CARDDEF.MONEY.Cash_Ruby);
         }
         if (iconBac != null)
         {
-            iconBac.gameObject.SetActive(info.unit == 0);
+            iconBac.gameObject.SetActive(info.unit == (byte)KBEngine.CARDDEF.MONEY.Gold_Xu_Bac);
         }
         // The sprite arrives asynchronously, so a tile reused before it loads can show the
         // previous package's image.
