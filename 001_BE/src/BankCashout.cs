@@ -93,7 +93,7 @@ public class BankCashout : BSingleton<BankCashout>
         // already 0 raises no change event, so the bank list and labels would stay unset.
         OnPaymentMethodChagneValue(0);
         // With no package found, pack stays null and CashOut refuses every request.
-        var packs = ClientApp.gameConfig.GetPackages(9, 1);
+        var packs = ClientApp.gameConfig.GetPackages(9, (byte)CARDDEF.MONEY.Cash_Ruby);
         if (packs != null && packs.Count > 0)
         {
             pack = packs[0];
@@ -209,8 +209,8 @@ public class BankCashout : BSingleton<BankCashout>
             textMsg.text = GameData.ErrorMaps.GetDesc("bankcashout", 102);// Số tiền không hợp lệ!!
             return;
         }
-        double tmp = sotien % 1000;
-        if (tmp > 0)
+        double remainder = sotien % 1000;
+        if (remainder > 0)
         {
             textMsg.text = GameData.ErrorMaps.GetDesc("bankcashout", 103);// Số tiền phải là bội số của 1000!!
             return;
