@@ -18,10 +18,10 @@ public class ChatButton : MonoBehaviour
     {
         // A PermitItem limited to "charge" is added only when the object has none. An existing one
         // is kept unchanged.
-        PermitItem pi = gameObject.GetComponent<PermitItem>();
-        if (pi == null) {
-            pi = gameObject.AddComponent<PermitItem>();
-            pi.permitUsers.Add("charge");
+        PermitItem permitItem = gameObject.GetComponent<PermitItem>();
+        if (permitItem == null) {
+            permitItem = gameObject.AddComponent<PermitItem>();
+            permitItem.permitUsers.Add("charge");
         }
 
         chatButon = gameObject.GetComponent<Button>();
@@ -91,18 +91,18 @@ public class ChatButton : MonoBehaviour
             return;
         }
 
-        SingletonMonoBehaviour<LoadAssets>.Instance.LoadInstantiateResouce("ChatUI", (GameObject zobj) => 
+        SingletonMonoBehaviour<LoadAssets>.Instance.LoadInstantiateResouce("ChatUI", (GameObject chatObj) => 
         {
-            Utils.Logger.LogDebug("LoadInstantiateResouce", "ChatUI", zobj != null);
-            if (zobj)
+            Utils.Logger.LogDebug("LoadInstantiateResouce", "ChatUI", chatObj != null);
+            if (chatObj)
             {
                 // The chat is parented under ViewPos at zero offset and unit scale. Making it the
                 // last sibling draws it above its siblings.
-                zobj.transform.SetParent(ViewPos);
-                zobj.transform.localPosition = Vector3.zero;
-                zobj.transform.localScale = Vector3.one;
-                zobj.transform.SetAsLastSibling();
-                Mgr = zobj.GetComponent<ChatMgr>();
+                chatObj.transform.SetParent(ViewPos);
+                chatObj.transform.localPosition = Vector3.zero;
+                chatObj.transform.localScale = Vector3.one;
+                chatObj.transform.SetAsLastSibling();
+                Mgr = chatObj.GetComponent<ChatMgr>();
 
                 finish(true);
             }
@@ -112,11 +112,11 @@ public class ChatButton : MonoBehaviour
         });
     }
 
-    private void OnLoadChat(bool bref)
+    private void OnLoadChat(bool loaded)
     {
         // The wait panel is closed whether the load succeeded or failed.
         UIManager.CloseWaitPanel();
-        if (bref){
+        if (loaded){
             Mgr.TurnOnChat(fixChatId, maxLine);
         }
     }

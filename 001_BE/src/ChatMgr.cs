@@ -92,11 +92,11 @@ public class ChatMgr : MonoBehaviour
         maxSize = new Vector2(recObj.sizeDelta.x, recObj.rect.height);
 
         /// permitted by all users to charge 
-        PermitItem p = gameObject.GetComponent<PermitItem>();
+        PermitItem permitItem = gameObject.GetComponent<PermitItem>();
         // A PermitItem is added with the "charge" user only when the object has none already.
-        if (p == null) {
-            p = gameObject.AddComponent<PermitItem>();
-            p.permitUsers.Add("charge");
+        if (permitItem == null) {
+            permitItem = gameObject.AddComponent<PermitItem>();
+            permitItem.permitUsers.Add("charge");
         }
     }
 
@@ -167,26 +167,26 @@ public class ChatMgr : MonoBehaviour
         // Walks backwards, collecting up to maxLine visible messages, then prints them oldest
         // first.
         sb = new StringBuilder();
-        int c = 0;
+        int shown = 0;
         int i = lstMsg.Count - 1;
-        List<string> lstF = new List<string>();
+        List<string> lines = new List<string>();
         while (true)
         {
             if (i < 0) break;
-            if (c == maxLine) break;
+            if (shown == maxLine) break;
             string text = lstMsg[i].GetText(curChannelId);
             if (!string.IsNullOrEmpty(text))
             {
-                lstF.Add(text);
-                c++;
+                lines.Add(text);
+                shown++;
             }
             i--;
         }
-        if (lstF.Count > 0)
+        if (lines.Count > 0)
         {
-            for (int j = lstF.Count - 1; j >= 0; j--)
+            for (int j = lines.Count - 1; j >= 0; j--)
             {
-                sb.AppendLine(lstF[j]);
+                sb.AppendLine(lines[j]);
             }
         }
         // Two blank lines are added after the text before the scroll jumps to the bottom.
@@ -253,13 +253,13 @@ public class ChatMgr : MonoBehaviour
         ShowMessage();
     }
 
-    public void AddChatListenerResp(ushort serviceId,List<CHAT_HISTORY> His,uint rowNum,uint lastTimeChat,
+    public void AddChatListenerResp(ushort serviceId,List<CHAT_HISTORY> history,uint rowNum,uint lastTimeChat,
         List<CHAT_HISTORY> lstWorlds, uint worldNum, uint worldlastTimeChat)
     {
         if (fixChatId > 0 && fixChatId != serviceId) return;
         // History replaces the whole list. The world history arguments are not used.
         lstMsg.Clear();
-        foreach (CHAT_HISTORY h in His)
+        foreach (CHAT_HISTORY h in history)
         {
             lstMsg.Add(new MsgText() { channelId = h.channelID, serviceId = serviceId, charName = h.name, msg = h.msg, time = h.time });
         }
