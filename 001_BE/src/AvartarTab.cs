@@ -100,11 +100,11 @@ public class AvartarTab : MonoBehaviour
     {
         // The icon grid is built only once; later calls reuse the objects already in lstObjs.
         if (lstObjs.Count > 0) return;
-        foreach (KeyValuePair<int, AvatarIcon> d in GameData.GameData<AvatarIcon>.dataMap)
+        foreach (KeyValuePair<int, AvatarIcon> entry in GameData.GameData<AvatarIcon>.dataMap)
         {
             // Copied into a local so each toggle's lambda keeps its own icon id.
-            uint iconId = (uint)d.Key;
-            string avatarFileName = d.Value.name;
+            uint iconId = (uint)entry.Key;
+            string avatarFileName = entry.Value.name;
             GameObject avatarIconObj = Instantiate(avatarObject);
             avatarIconObj.transform.SetParent(avatarParent.transform);
             avatarIconObj.transform.localScale = Vector3.one;

@@ -30,13 +30,13 @@ public class DefaultLanguageData {
             {
                 Dictionary<int, Dictionary<string, string>> cfgData = XMLParser.LoadIntMap(xmlDoc, "DefaultLanguage");
 
-                foreach (KeyValuePair<int, Dictionary<string, string>> save in cfgData)
+                foreach (KeyValuePair<int, Dictionary<string, string>> row in cfgData)
                 {
                     DefaultLanguageData newdata = new DefaultLanguageData();
-                    newdata.id = save.Key;
+                    newdata.id = row.Key;
                     // Each row must have a content attribute, or the indexer throws.
-                    newdata.content = save.Value["content"];
-                    dataMap.Add(save.Key, newdata);
+                    newdata.content = row.Value["content"];
+                    dataMap.Add(row.Key, newdata);
                 }
             }
         }
