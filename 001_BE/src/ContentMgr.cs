@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class ContentMgr : SingletonMonoBehaviour<ContentMgr>
 {
-	private GameObject zObj;
+	private GameObject spawnedObj;
 
 	public List<ContentAssistantItem> contents = new List<ContentAssistantItem>();
 
@@ -22,17 +22,17 @@ public class ContentMgr : SingletonMonoBehaviour<ContentMgr>
 	/// </summary>
 	public T GetItem<T>(string key) where T : Component
 	{
-		var zObj = GetItem(key);
-		return zObj
-			? zObj.GetComponent<T>()
+		var go = GetItem(key);
+		return go
+			? go.GetComponent<T>()
 			: default(T);
 	}
 
 	public T GetPrefab<T>(string key) where T : Component
 	{
-		var zObj = GetPrefab(key);
-		return zObj
-			? zObj.GetComponent<T>()
+		var go = GetPrefab(key);
+		return go
+			? go.GetComponent<T>()
 			: default(T);
 	}
 
@@ -56,48 +56,48 @@ public class ContentMgr : SingletonMonoBehaviour<ContentMgr>
 
 	public T GetItem<T>(string key, Vector3 position) where T : Component
 	{
-		zObj = GetItem(key);
-		zObj.transform.position = position;
+		spawnedObj = GetItem(key);
+		spawnedObj.transform.position = position;
 
-		return zObj.GetComponent<T>();
+		return spawnedObj.GetComponent<T>();
 	}
 
 	public GameObject GetItem(string key, Vector3 position)
 	{
-		zObj = GetItem(key);
-		zObj.transform.position = position;
+		spawnedObj = GetItem(key);
+		spawnedObj.transform.position = position;
 
-		return zObj;
+		return spawnedObj;
 	}
 
 	public GameObject GetItem(string key, Vector3 position, Quaternion rotation)
 	{
-		zObj = GetItem(key, position);
-		zObj.transform.rotation = rotation;
+		spawnedObj = GetItem(key, position);
+		spawnedObj.transform.rotation = rotation;
 
-		return zObj;
+		return spawnedObj;
 	}
 
 	public GameObject GetItem(string key, Transform parent, Vector3 localPosition)
 	{
-		zObj = GetItem(key);
-		zObj.transform.SetParent(parent);
+		spawnedObj = GetItem(key);
+		spawnedObj.transform.SetParent(parent);
 		// Scale and local position are set after SetParent, which keeps the world transform, so a
 		// reused instance does not carry its old placement.
-		zObj.transform.localScale = Vector3.one;
-		zObj.transform.localPosition = localPosition;
+		spawnedObj.transform.localScale = Vector3.one;
+		spawnedObj.transform.localPosition = localPosition;
 
-		return zObj;
+		return spawnedObj;
 	}
 
 	public GameObject GetItem(string key, Transform parent, Vector3 localPosition, Vector3 localScale)
 	{
-		zObj = GetItem(key);
-		zObj.transform.SetParent(parent);
-		zObj.transform.localScale = localScale;
-		zObj.transform.localPosition = localPosition;
+		spawnedObj = GetItem(key);
+		spawnedObj.transform.SetParent(parent);
+		spawnedObj.transform.localScale = localScale;
+		spawnedObj.transform.localPosition = localPosition;
 
-		return zObj;
+		return spawnedObj;
 	}
 
 	#endregion
