@@ -59,10 +59,10 @@ public class EventsButton : MonoBehaviour
 
     public void OnAllEventLoad()
     {
-        SingletonMonoBehaviour<UIManager>.Instance.LoadPanel("ViewEventImage", UIManager.UIModuleType.Popup, (bref, panel) => 
+        SingletonMonoBehaviour<UIManager>.Instance.LoadPanel("ViewEventImage", UIManager.UIModuleType.Popup, (loaded, panel) => 
             {
                 UIManager.CloseWaitPanel();
-                if (bref)
+                if (loaded)
                 { 
                     panel.SetVisible(true, false, (show) => { });
                 }        

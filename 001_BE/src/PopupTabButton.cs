@@ -64,10 +64,10 @@ public class PopupTabButton : MonoBehaviour {
     {
         UIManager.ShowWaitPanel();
         // The wait panel closes whatever the result; the tab opens only if the page loaded.
-        SingletonMonoBehaviour<UIManager>.Instance.ShowPage("PopupPage", (bref)=>
+        SingletonMonoBehaviour<UIManager>.Instance.ShowPage("PopupPage", (visible)=>
         {
             UIManager.CloseWaitPanel();
-            if (bref)
+            if (visible)
             {
                 BSingleton<PopupTabManager>.Instance.OpenDefault(Tab, subTab);
                 isOpen = true;
@@ -83,10 +83,10 @@ public class PopupTabButton : MonoBehaviour {
             if (!isOpen)
             {
                 UIManager.ShowWaitPanel();
-                SingletonMonoBehaviour<UIManager>.Instance.ShowPage("PopupPage", (bref) =>
+                SingletonMonoBehaviour<UIManager>.Instance.ShowPage("PopupPage", (visible) =>
                 {
                     UIManager.CloseWaitPanel();
-                    if (bref)
+                    if (visible)
                     {
                         BSingleton<PopupTabManager>.Instance.OpenTab(Tab, subTab);
                         isOpen = true;
