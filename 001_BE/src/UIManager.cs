@@ -48,9 +48,9 @@ public class UIManager : SingletonMonoBehaviour<UIManager> {
     public GameObject FindPanel(string panelName)
     {
         // Case-insensitive name match; returns null when no registered panel matches.
-        UIPanel u = panels.Find((x) => { return x.name.ToLower() == panelName.ToLower(); });
-        if(u != null)
-            return u.gameObject;
+        UIPanel panel = panels.Find((x) => { return x.name.ToLower() == panelName.ToLower(); });
+        if(panel != null)
+            return panel.gameObject;
         else return null;
     }
     /// <summary>
@@ -59,39 +59,39 @@ public class UIManager : SingletonMonoBehaviour<UIManager> {
     /// </summary>
     public void LoadPanel(string prefabName, UIModuleType mtype, Action<bool, UIPanel> onFinished)
     {
-        var obj = panels.Find((x) => { return x.name.ToLower() == prefabName.ToLower(); });
-        if ( obj != null)
+        var panel = panels.Find((x) => { return x.name.ToLower() == prefabName.ToLower(); });
+        if ( panel != null)
         {
             if (onFinished != null)
-                onFinished(true, obj);
+                onFinished(true, panel);
             CloseWaitPanel();
         }
         else
         {
-            System.Action oaction = () =>
+            System.Action loadAction = () =>
             {
-                SingletonMonoBehaviour<LoadAssets>.Instance.LoadInstantiateResouce(prefabName, lObj =>
+                SingletonMonoBehaviour<LoadAssets>.Instance.LoadInstantiateResouce(prefabName, loadedObj =>
                 {
-                    if (lObj != null)
+                    if (loadedObj != null)
                     {
                         // Stretches the new panel to fill its canvas with zero offsets and resets
                         // scale after reparenting.
-                        lObj.transform.SetParent(GetCanvas(mtype));
-                        var rect = lObj.GetComponent<RectTransform>();
+                        loadedObj.transform.SetParent(GetCanvas(mtype));
+                        var rect = loadedObj.GetComponent<RectTransform>();
                         rect.anchorMax = Vector2.one;
                         rect.anchorMin = Vector2.zero;
                         rect.offsetMax = Vector2.zero;
                         rect.offsetMin = Vector2.zero;
-                        lObj.transform.localScale = Vector3.one;
+                        loadedObj.transform.localScale = Vector3.one;
 
-                        UIPanel onjPanel = lObj.GetComponent<UIPanel>();
+                        UIPanel onjPanel = loadedObj.GetComponent<UIPanel>();
                         if (onjPanel == null)
-                            onjPanel = lObj.AddComponent<UIPanel>();
+                            onjPanel = loadedObj.AddComponent<UIPanel>();
                         // Renaming to the prefab name lets later name lookups find this instance.
                         onjPanel.name = prefabName;
                         panels.Add(onjPanel);
                         // Last sibling draws on top of the other panels in that canvas.
-                        lObj.transform.SetAsLastSibling();
+                        loadedObj.transform.SetAsLastSibling();
                         if (onFinished != null)
                             onFinished(true, onjPanel);
                     }
@@ -108,9 +108,9 @@ public class UIManager : SingletonMonoBehaviour<UIManager> {
             // The wait panel is loaded without showing itself first; ShowWaitPanel would otherwise
             // call back into LoadPanel for "WaitPanel".
             if (prefabName != "WaitPanel")
-                ShowWaitPanel(0, oaction);
+                ShowWaitPanel(0, loadAction);
             else
-                oaction();
+                loadAction();
         }
     }
 
@@ -350,9 +350,9 @@ public class UIManager : SingletonMonoBehaviour<UIManager> {
         var onjPanel = SingletonMonoBehaviour<UIManager>.Instance.FindPanel("WaitPanel");
         // The wait panel is loaded on first use; finish runs only if that load succeeds.
         if (onjPanel == null)
-            SingletonMonoBehaviour<UIManager>.Instance.LoadPanel("WaitPanel", UIManager.UIModuleType.Popup, (bref, p) =>
+            SingletonMonoBehaviour<UIManager>.Instance.LoadPanel("WaitPanel", UIManager.UIModuleType.Popup, (loaded, panel) =>
             {
-                if (bref)
+                if (loaded)
                     actShow();
             });
         else
