@@ -53,16 +53,16 @@ public class ViewEventImage : BSingleton<ViewEventImage> {
     IEnumerator fadeInAndOut(GameObject objectToFade, bool fadeIn, float duration)
     {            
         float counter = 0f;
-        float a, b;
+        float fromAlpha, toAlpha;
         if (fadeIn)
         {
-            a = 0;
-            b = 1;
+            fromAlpha = 0;
+            toAlpha = 1;
         }
         else
         {
-            a = 1;
-            b = 0;
+            fromAlpha = 1;
+            toAlpha = 0;
         }
 
         int mode = 0;
@@ -117,8 +117,8 @@ public class ViewEventImage : BSingleton<ViewEventImage> {
         {
             counter += Time.deltaTime;
             // counter can exceed duration on the last frame; Lerp clamps, so alpha ends exactly at
-            // b.
-            float alpha = Mathf.Lerp(a, b, counter / duration);
+            // toAlpha.
+            float alpha = Mathf.Lerp(fromAlpha, toAlpha, counter / duration);
             switch (mode)
             {
                 case 0:
@@ -149,11 +149,11 @@ public class ViewEventImage : BSingleton<ViewEventImage> {
         {
             loadimg = imageUrl;
         }
-        MIUtils.DowndLoadTexture2D(imageUrl, (bref, texture) =>
+        MIUtils.DowndLoadTexture2D(imageUrl, (loaded, texture) =>
         {       
-            if (bref && texture != null)
+            if (loaded && texture != null)
             {
-                downloadSP = Sprite.Create(texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
+                downloadSP = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                 imgShow.overrideSprite = downloadSP;
             }
         });
