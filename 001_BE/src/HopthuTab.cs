@@ -70,12 +70,12 @@ public class HopthuTab : SingletonMonoBehaviour<HopthuTab>
         }
 
         // Copies the new read state into the row so the list agrees after going back.
-        MailItemUI falseState = lstMailItem.Find(x => x.mail.mail_id == mailDetail.mail_id);
-        if (falseState != null)
+        MailItemUI listItem = lstMailItem.Find(x => x.mail.mail_id == mailDetail.mail_id);
+        if (listItem != null)
         {
-            MAIL_INFO _old = falseState.mail;
+            MAIL_INFO _old = listItem.mail;
             _old.state = mailDetail.state;
-            falseState.SetMail(_old);
+            listItem.SetMail(_old);
         }
     }
     void UnitPage()
@@ -115,23 +115,22 @@ public class HopthuTab : SingletonMonoBehaviour<HopthuTab>
         int count = 0;
 
         // Mail in state 6 or above is left out.
-        List<KBEngine.MAIL_INFO> lst = SingletonMonoBehaviour<MailMgr>.Instance.lstMails.Where(x => x.state < 6).ToList();
+        List<KBEngine.MAIL_INFO> mails = SingletonMonoBehaviour<MailMgr>.Instance.lstMails.Where(x => x.state < 6).ToList();
         // Goes backwards over the list sorted oldest first, so the newest mail sits at the top.
-        for (int i = lst.Count - 1; i >= 0; i--)
+        for (int i = mails.Count - 1; i >= 0; i--)
         {
-            int test = i;
             if (count <= lstMailItem.Count - 1)
             {
                 lstMailItem[count].gameObject.SetActive(true);
-                lstMailItem[count].SetMail(lst[test]);
+                lstMailItem[count].SetMail(mails[i]);
                 // Clears the new flag only for reused rows; freshly created rows keep it.
-                lst[test].isNew = false;
+                mails[i].isNew = false;
             }
             else
             {
-                MailItemUI t = CreateMailItem();
-                t.SetMail(lst[test]);
-                lstMailItem.Add(t);
+                MailItemUI newItem = CreateMailItem();
+                newItem.SetMail(mails[i]);
+                lstMailItem.Add(newItem);
             }
             count++;
         }
@@ -220,12 +219,12 @@ public class HopthuTab : SingletonMonoBehaviour<HopthuTab>
         bool isNhan = false;
         btnNhan.gameObject.SetActive(isNhan);
         captchaMgr.gameObject.SetActive(isNhan);
-        itemDetail.SetAttState((MailMgr.MailState)(int)mail.state);
+        itemDetail.SetAttState((MailMgr.MailState)mail.state);
 
-        MailItemUI falseState = lstMailItem.Find(x => x.mail.mail_id == mail.mail_id);
-        if (falseState != null)
+        MailItemUI listItem = lstMailItem.Find(x => x.mail.mail_id == mail.mail_id);
+        if (listItem != null)
         {
-            falseState.SetAttState((MailMgr.MailState)(int)mail.state);
+            listItem.SetAttState((MailMgr.MailState)mail.state);
         }
 
         Utils.Logger.LogDebug(MIUtils.JsonGet(mail));
@@ -254,10 +253,10 @@ public class HopthuTab : SingletonMonoBehaviour<HopthuTab>
             case 5:
                 // For item 5 the count is used as a spin data id, not an amount; unknown ids give
                 // no reward notice.
-                var rsdata = GameData.AsData<GameData.Roulette.SpinData>.Get(itemCount);
-                if (rsdata != null)
+                var spinData = GameData.AsData<GameData.Roulette.SpinData>.Get(itemCount);
+                if (spinData != null)
                 {
-                    ObraNor.RouletteMgr.Instance.AddCount(rsdata.pool_id, rsdata.count);
+                    ObraNor.RouletteMgr.Instance.AddCount(spinData.pool_id, spinData.count);
                     MessageMgr.ShowPopup(20008, 20020, null,
                         MessageMgr.MsgType.OkCancel,
                         (int ok) =>
@@ -267,7 +266,7 @@ public class HopthuTab : SingletonMonoBehaviour<HopthuTab>
                             if (ok == 0)
                             {
                                 PopupTabManager.Instance.ClosePopup();
-                                ObraNor.RouletteMgr.Instance.OpenPool(rsdata.pool_id);
+                                ObraNor.RouletteMgr.Instance.OpenPool(spinData.pool_id);
                             }
                         });
                 }
