@@ -61,7 +61,7 @@ public class HopthuTab : SingletonMonoBehaviour<HopthuTab>
         txtDetail.text = mailDetail.text;
         // States 2 and 3 are the unclaimed attachment states in MailMgr.MailState, so only these
         // show the claim button and captcha.
-        bool isNhan = mailDetail.state == 2 || mailDetail.state == 3;
+        bool isNhan = mailDetail.state == (uint)MailMgr.MailState.textAndAttNoReadNoReceive || mailDetail.state == (uint)MailMgr.MailState.textAndAttReadNoReceive;
         btnNhan.gameObject.SetActive(isNhan);
         captchaMgr.gameObject.SetActive(isNhan);
         if (isNhan)

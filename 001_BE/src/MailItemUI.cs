@@ -35,7 +35,7 @@ public class MailItemUI : MonoBehaviour {
         {
             // States 2 and 3 show the attachment icon; the open button shows only for states below
             // 4.
-            attMail.gameObject.SetActive(minfo.state == 2 || minfo.state == 3);
+            attMail.gameObject.SetActive(minfo.state == (uint)MailMgr.MailState.textAndAttNoReadNoReceive || minfo.state == (uint)MailMgr.MailState.textAndAttReadNoReceive);
         }
         
         btnOpenMail.gameObject.SetActive(minfo.state<4);
@@ -58,7 +58,7 @@ public class MailItemUI : MonoBehaviour {
 
         if (attMail != null)
         {
-            attMail.gameObject.SetActive(mdetail.state == 2 || mdetail.state == 3);
+            attMail.gameObject.SetActive(mdetail.state == (uint)MailMgr.MailState.textAndAttNoReadNoReceive || mdetail.state == (uint)MailMgr.MailState.textAndAttReadNoReceive);
         }
 
         txtTitle.text = mdetail.title;

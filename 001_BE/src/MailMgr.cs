@@ -122,7 +122,7 @@ public class MailMgr : SingletonMonoBehaviour<MailMgr>
         if (index > -1 && errorCode == 0)
         {
             // 4 is textAndAttReadReceive, marking the attachment as claimed.
-            lstMails[index].state = 4;
+            lstMails[index].state = (uint)MailState.textAndAttReadReceive;
         }
         if (index > -1)
             SingletonMonoBehaviour<HopthuTab>.Instance.MailRecvAttachResp(lstMails[index], errorCode);
