@@ -51,7 +51,7 @@ public class HistoryListItemView : MonoBehaviour {
 			serviceName = GameData.LanguageData.GetContent(2218);//hoan tra
 		}
 		dichvuText.text = serviceName;
-		phatsinhText.text = Utilities.formatMoney(long.Parse(data.transMoney.ToString()));
+		phatsinhText.text = Utilities.formatMoney(data.transMoney);
 		soduText.text = Utilities.formatMoney(data.money);
 		motaText.text = data.desc;
 		// Cash history types show the ruby icon; all others show the silver icon.

@@ -72,17 +72,17 @@ public class HistoryMgr : BSingleton<HistoryMgr>
     public void OpenTab(PopupTabManager.SubTabEnum tab)
     {
         //open tab
-        foreach (HistoryTabButton s in buttons)
+        foreach (HistoryTabButton tabButton in buttons)
         {
-            if (s.subTab == tab && s.gameObject.activeSelf)
+            if (tabButton.subTab == tab && tabButton.gameObject.activeSelf)
             {
-                if (s.getButton().isOn)
+                if (tabButton.getButton().isOn)
                 {
-                    s.OnClick(true);
+                    tabButton.OnClick(true);
                 }
                 else
                 {
-                    s.getButton().isOn = true;
+                    tabButton.getButton().isOn = true;
                 }
             }
         }
