@@ -105,8 +105,8 @@ public class MoibanMgr : MonoBehaviour
             var entry = obj as Dictionary<string, object>;
             string friedName = entry["name"].ToString();
 
-            var entry1 = (Dictionary<string, object>)entry["picture"];
-            var data = entry1 ["data"] as Dictionary<string, object>;
+            var picture = (Dictionary<string, object>)entry["picture"];
+            var data = picture ["data"] as Dictionary<string, object>;
             string dataUrl = data ["url"].ToString();
 
             var friendUI = SingletonMonoBehaviour<ContentMgr>.Instance.GetItem("FriendUIDetail");
@@ -238,14 +238,14 @@ public class MoibanMgr : MonoBehaviour
                      NextUrl = string.Empty;
                      if(result.ResultDictionary.ContainsKey("data"))
                      {
-                         var entry = result.ResultDictionary["data"] as List<object>;
-                         DisplayData(entry);
+                         var friendList = result.ResultDictionary["data"] as List<object>;
+                         DisplayData(friendList);
                          if(result.ResultDictionary.ContainsKey("paging"))
                          {
-                               var dicData = result.ResultDictionary["paging"] as Dictionary<string, object>;
-                               if(dicData.ContainsKey("next"))
+                               var paging = result.ResultDictionary["paging"] as Dictionary<string, object>;
+                               if(paging.ContainsKey("next"))
                                {
-                                  NextUrl = dicData["next"].ToString();
+                                  NextUrl = paging["next"].ToString();
                                }
                          }
                      }
