@@ -53,9 +53,9 @@ public sealed class UIBaCayProcess : UIGameProcess
     {
         // Room setup runs only once the page has loaded; if ShowPage reports failure the room,
         // dealer and slider are never initialised.
-        SingletonMonoBehaviour<UIManager>.Instance.ShowPage("GamePlayPage", (bref) =>
+        SingletonMonoBehaviour<UIManager>.Instance.ShowPage("GamePlayPage", (visible) =>
         {
-            if (bref)
+            if (visible)
             {
                 BSingleton<UIBacayManager>.Instance.OnRoomEnter(roomNo, infos);
                 // The dealer is synced after the seats are filled, so the dealer marker has a

@@ -10,9 +10,9 @@ public sealed class UIChanLeProcess : UIGameProcess
 {
     public override void OnRoomEnter(ushort roomNo, int mainHand, List<PLAYER_INFOS> infos)
     {
-        SingletonMonoBehaviour<UIManager>.Instance.ShowPage("GamePlayPage", (bref) =>
+        SingletonMonoBehaviour<UIManager>.Instance.ShowPage("GamePlayPage", (visible) =>
         {
-            if (bref)
+            if (visible)
             {
                 BSingleton<UIChanLeManager>.Instance.OnRoomEnter(roomNo, infos);
             }

@@ -54,10 +54,10 @@ public class ViewCardUI : BSingleton<ViewCardUI> {
         }
         else
         {
-            SingletonMonoBehaviour<UIManager>.Instance.LoadPanel("ViewCard",  UIManager.UIModuleType.Popup, (bref, p) => {
-                if (bref)
+            SingletonMonoBehaviour<UIManager>.Instance.LoadPanel("ViewCard",  UIManager.UIModuleType.Popup, (loaded, panel) => {
+                if (loaded)
                 {
-                    BSingleton<ViewCardUI>.Instance.panel = p;
+                    BSingleton<ViewCardUI>.Instance.panel = panel;
                     BSingleton<ViewCardUI>.Instance.panel.SetVisible(true, false, null);
                     BSingleton<ViewCardUI>.Instance.ShowCardList(cardList);
                 }
