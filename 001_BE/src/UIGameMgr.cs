@@ -387,7 +387,7 @@ public class UIGameMgr : BSingleton<UIGameMgr>
                 MessageMgr.ShowPopup(30000,65535, new object[] { serviceId, "EnterService", errorCode });
                 break;
             default:
-                MessageMgr.ShowPopup((int)errorCode);
+                MessageMgr.ShowPopup(errorCode);
                 break;
         }
     }

@@ -1736,8 +1736,8 @@ namespace BE
           MessageMgr.ShowPopup(LanguageData.ClientString.id_30000, LanguageData.ClientString.id_65535, new object[] { serviceId, "EnterService", errorCode }, MessageMgr.MsgType.None, null);
           break;
         default:
-          MessageMgr.ShowPopup((int)errorCode);
-          TimerHeap.AddTimer((UInt32)2000f, 0, () =>
+          MessageMgr.ShowPopup(errorCode);
+          TimerHeap.AddTimer(2000, 0, () =>
           {
             EnterService();
           });
